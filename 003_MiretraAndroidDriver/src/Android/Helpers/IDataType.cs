@@ -1,0 +1,6 @@
+namespace Miretra.Android.Driver.Helpers.Interfaces {
+	public interface IDataType
+	{
+		int GetItemType();
+	}
+}

@@ -1,0 +1,6 @@
+namespace Miretra.Models
+{
+    public class OrderMapResponse : Api.OrderMapResponse
+    {
+    }
+}

@@ -1,0 +1,13 @@
+using Miretra.Models.Api;
+using Miretra.Models.Helpers;
+
+namespace Miretra.Models.Customer
+{
+    public class ProductSuboption : Api.ProductSuboption
+    {
+        public string CurrentLangName
+        {
+            get => LanguageHelper.SelectProperLanguage(Name, NameLangAr);
+        }
+    }
+}

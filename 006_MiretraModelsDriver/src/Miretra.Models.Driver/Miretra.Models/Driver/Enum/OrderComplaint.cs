@@ -1,0 +1,13 @@
+namespace Miretra.Models.Driver.Enum
+{
+    public enum OrderComplaint
+    {
+        None,
+
+        WrongItems,
+
+        OtherReason,
+
+        CustomerUnavailable
+    }
+}

@@ -1,0 +1,8 @@
+namespace Miretra.Models.Driver.Enum
+{
+    public enum PaymentActionType
+    {
+        Return,
+        Collect
+    }
+}

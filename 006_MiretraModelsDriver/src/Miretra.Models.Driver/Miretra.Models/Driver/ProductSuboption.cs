@@ -1,0 +1,6 @@
+namespace Miretra.Models.Driver
+{
+    public class ProductSuboption : Api.ProductSuboption
+    {
+    }
+}

@@ -1,0 +1,15 @@
+namespace Miretra.Models.Driver
+{
+    public class User : Api.User
+    {
+        public bool LoggedIn { get; set; }
+
+        public string LoginNumber { get; set; }
+
+        public string Password { get; set; }
+
+        public string PushDeviceId { get; set; }
+
+        public Order CurrentOrder { get; set; }
+    }
+}

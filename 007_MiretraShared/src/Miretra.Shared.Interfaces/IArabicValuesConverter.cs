@@ -1,0 +1,7 @@
+namespace Miretra.Shared.Interfaces
+{
+    public interface IArabicValuesConverter
+    {
+        decimal? ConvertToDecimal(string input);
+    }
+}

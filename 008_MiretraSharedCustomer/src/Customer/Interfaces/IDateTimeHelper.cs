@@ -1,0 +1,7 @@
+namespace Miretra.Shared.Customer.Interfaces
+{
+    public interface IDateTimeHelper
+    {
+        bool ScheduledIntroMessageDateCheck();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Miretra.Shared.Customer.Interfaces
+{
+    public enum CachedVendor
+    {
+        Pharmacy,
+        Miretra,
+        Grocery
+    }
+}

@@ -1,0 +1,34 @@
+using GalaSoft.MvvmLight;
+using GalaSoft.MvvmLight.Command;
+using Miretra.IAdapters;
+using Miretra.Models.Enums;
+
+namespace Miretra.Shared.Customer.Vm
+{
+    public class LocationPermissionRequiredVm : ViewModelBase
+    {
+        private readonly ILocationAdapter _locationAdapter;
+        private readonly INavigationAdapter _navigationAdapter;
+
+        public LocationPermissionRequiredVm(ILocationAdapter locationAdapter,
+            INavigationAdapter navigationAdapter)
+        {
+            _locationAdapter = locationAdapter;
+            _navigationAdapter = navigationAdapter;
+        }
+
+        public void OnNavigatedTo()
+        {
+            if (_locationAdapter.HasLocationPermissions)
+            {
+                if (_navigationAdapter.Backstack.Contains(PageName.Welcome))
+                    _navigationAdapter.ClearBackStack();
+
+                _navigationAdapter.Navigate(PageName.Welcome);
+            }
+        }
+
+        public RelayCommand GoToAppPermissionsCommand
+            => new RelayCommand(() => _navigationAdapter.NavigateToAppSettings());
+    }
+}

@@ -5,6 +5,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using OrderStatus = Miretra.Models.Enums.OrderStatus;
 
 namespace Miretra.Models.Customer
 {
@@ -40,7 +41,7 @@ namespace Miretra.Models.Customer
 
         public string VendorImageUrl => Cart?.FirstOrDefault()?.ImageUrl;
 
-        public bool CustomOrder => Flags.HasFlag(Enums.OrderFlags.CustomOrder);
+        public bool CustomOrder => Flags.HasFlag((Api.OrderFlags)Enums.OrderFlags.CustomOrder);
 
         public string VendorCategoryId => Cart?.FirstOrDefault()?.Category;
 

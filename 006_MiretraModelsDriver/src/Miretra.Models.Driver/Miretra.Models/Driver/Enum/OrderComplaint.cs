@@ -8,6 +8,12 @@ namespace Miretra.Models.Driver.Enum
 
         OtherReason,
 
-        CustomerUnavailable
+        CustomerUnavailable,
+
+        none = None,
+
+        OrderDeliveredWithComplaints = OtherReason,
+
+        UnvailableAtDestination = CustomerUnavailable
     }
 }

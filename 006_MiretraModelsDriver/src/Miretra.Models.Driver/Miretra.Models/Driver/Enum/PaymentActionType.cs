@@ -3,6 +3,8 @@ namespace Miretra.Models.Driver.Enum
     public enum PaymentActionType
     {
         Return,
-        Collect
+        Collect,
+        Charge = Collect,
+        Refund = Return
     }
 }

@@ -19,5 +19,26 @@ namespace Miretra.Models.Driver.Enum
         IssueAtDestination,
         
         Holded,
+
+        // names the driver view models use for the same actions
+        GoAndPickVendors = NavigateToPickup,
+
+        ArrivePickUp = ArrivedPickup,
+        AskForVendors = ArrivedPickup,
+
+        OrderPickUp = OrderPickedUp,
+        PickUpConfirmPhotos = OrderPickedUp,
+        WaitingForVendors = OrderPickedUp,
+
+        TaskPickup = NavigateToDestination,
+
+        OrderGoToDestination = ArrivedDestination,
+        GoToDestination = ArrivedDestination,
+
+        OrderDeliveredComplaints = OrderDelivered,
+        DeliverToCustomer = OrderDelivered,
+
+        OrderHolded = Holded,
+        NotForNow = Holded,
     }
 }

@@ -4,6 +4,7 @@ namespace Miretra.Models.Driver.Enum
     {
         Vendor,// in cart is vendor, items and subtotal
         CustomPickp,  //Custom Order 
-        CustomBuy // Custom Order Buy
+        CustomBuy, // Custom Order Buy
+        DELIVERY = Vendor
 	}
 }

@@ -1,0 +1,6 @@
+namespace Miretra.Models.Api
+{
+    public enum ImageStatusType
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Miretra.Models.Api
+{
+    public enum ProductFlags
+    {
+        FreeProduct = 1
+    }
+}

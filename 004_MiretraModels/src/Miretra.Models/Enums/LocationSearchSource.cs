@@ -1,0 +1,7 @@
+namespace Miretra.Models.Enums
+{
+    public enum LocationSearchSource
+    {
+        Google = 1
+    }
+}

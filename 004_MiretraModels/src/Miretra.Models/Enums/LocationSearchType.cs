@@ -1,0 +1,7 @@
+namespace Miretra.Models.Enums
+{
+    public enum LocationSearchType
+    {
+        Partner = 1
+    }
+}

@@ -1,0 +1,8 @@
+namespace Miretra.Models.Enums
+{
+    public enum LogEventCategory
+    {
+        ShowAlert,
+        NoAction
+    }
+}

@@ -1,0 +1,15 @@
+namespace Miretra.Models.Enums
+{
+    public enum OrderHistoryStatus
+    {
+        Active,
+        InProgress = Active,
+        OnDelivery = Active,
+        Pending,
+        Canceled,
+        Done,
+        PatialDone,
+        Returned_To_Driver,
+        Undelivered = Returned_To_Driver
+    }
+}

@@ -1,0 +1,18 @@
+namespace Miretra.Models.Enums
+{
+    /// <summary>
+    /// Payment methods. Member 0 is never sent (Order.PaymentType ignores default values).
+    /// Names of one method share one value.
+    /// </summary>
+    public enum PaymentMethod
+    {
+        Unknown,
+        Cash,
+        COD = Cash,
+        KNet,
+        Knet = KNet,
+        TapCreditCard,
+        OnlinePaymentService = TapCreditCard,
+        TapKnet
+    }
+}

@@ -1,0 +1,7 @@
+namespace Miretra.Models.Enums
+{
+    public enum SpecialOfferType
+    {
+        AddProduct = 1
+    }
+}

@@ -1,0 +1,7 @@
+namespace Miretra.IAdapters
+{
+    public interface IAppCenterEventAdapter
+    {
+        void SendError(string message);
+    }
+}

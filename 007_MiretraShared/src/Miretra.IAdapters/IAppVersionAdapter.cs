@@ -1,0 +1,7 @@
+namespace Miretra.IAdapters
+{
+    public interface IAppVersionAdapter
+    {
+        string AppVersion { get; }
+    }
+}

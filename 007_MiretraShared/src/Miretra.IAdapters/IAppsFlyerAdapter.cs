@@ -1,0 +1,7 @@
+namespace Miretra.IAdapters
+{
+    public interface IAppsFlyerAdapter
+    {
+        string AppsFlyerUID { get; }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Miretra.IAdapters
+{
+    public interface IDeviceInfoAdapter
+    {
+        string Os { get; }
+
+        string UniqueId { get; }
+
+        string Manufacturer { get; }
+
+        string Model { get; }
+    }
+}

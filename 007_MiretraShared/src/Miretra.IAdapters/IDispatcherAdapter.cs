@@ -1,0 +1,9 @@
+using System;
+
+namespace Miretra.IAdapters
+{
+    public interface IDispatcherAdapter
+    {
+        void RunOnUiThread(Action action);
+    }
+}

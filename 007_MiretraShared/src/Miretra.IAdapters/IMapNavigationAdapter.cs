@@ -1,0 +1,9 @@
+using Miretra.Models;
+
+namespace Miretra.IAdapters
+{
+    public interface IMapNavigationAdapter
+    {
+        void OpenExternalNavigation(LatLon destination);
+    }
+}

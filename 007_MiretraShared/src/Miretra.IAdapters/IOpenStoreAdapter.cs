@@ -1,0 +1,7 @@
+namespace Miretra.IAdapters
+{
+    public interface IOpenStoreAdapter
+    {
+        void GoToStore();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Miretra.IAdapters
+{
+    public interface IPhoneCallAdapter
+    {
+        void Call(string phoneNumber);
+    }
+}

@@ -1,0 +1,9 @@
+namespace Miretra.IAdapters
+{
+    public interface ISettingsAdapter
+    {
+        void SaveValue(string value, string key);
+
+        string ReadValue(string key);
+    }
+}

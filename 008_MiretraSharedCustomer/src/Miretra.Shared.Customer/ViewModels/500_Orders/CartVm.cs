@@ -9,9 +9,7 @@ using Miretra.Models;
 using Miretra.Models.Customer;
 using Miretra.Models.Enums;
 using Miretra.Models.Helpers;
-using Miretra.Models.Validators;
 using Miretra.Shared.Customer.Interfaces;
-using Miretra.Shared.Enums;
 
 namespace Miretra.Shared.Customer.Vm
 {

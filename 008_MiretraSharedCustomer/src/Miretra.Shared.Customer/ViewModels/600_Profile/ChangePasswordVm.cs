@@ -4,7 +4,6 @@ using Miretra.IAdapters;
 using Miretra.LocalizedResources;
 using Miretra.Models;
 using Miretra.Models.Enums;
-using Miretra.Models.Validators;
 using Miretra.Shared.Customer.Interfaces;
 
 namespace Miretra.Shared.Customer.Vm

@@ -6,7 +6,6 @@ using Miretra.LocalizedResources;
 using Miretra.Models.Customer;
 using Miretra.Models.Enums;
 using Miretra.Shared.Customer.Interfaces;
-using Miretra.Shared.Framework.Helper;
 using System.Linq;
 
 namespace Miretra.Shared.Customer.Vm

@@ -7,8 +7,10 @@ using Miretra.Models.Enums;
 using Miretra.Models.Customer;
 using Miretra.Models.Api;
 using Segment.Model;
-using Miretra.Shared.Customer.Constants;
 using Miretra.IAdapters;
+using Product = Miretra.Models.Customer.Product;
+using Location = Miretra.Models.Customer.Location;
+using Order = Miretra.Models.Customer.Order;
 
 namespace Miretra.Shared.Customer.Classes
 {

@@ -20,6 +20,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using HubConnection = Microsoft.AspNetCore.SignalR.Client.HubConnection;
 using Order = Miretra.Models.Customer.Order;
+using OrderStatus = Miretra.Models.Enums.OrderStatus;
 
 namespace Miretra.Shared.Customer.Vm
 {

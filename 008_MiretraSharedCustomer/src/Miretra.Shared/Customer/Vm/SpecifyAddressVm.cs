@@ -13,6 +13,11 @@ using Miretra.Shared.Interfaces;
 using System;
 using System.Linq;
 using System.Net;
+using Order = Miretra.Models.Customer.Order;
+using Location = Miretra.Models.Customer.Location;
+using Area = Miretra.Models.Customer.Area;
+using AddressDetails = Miretra.Models.Customer.AddressDetails;
+using LocationPoint = Miretra.Models.Customer.LocationPoint;
 
 namespace Miretra.Shared.Customer.Vm
 {

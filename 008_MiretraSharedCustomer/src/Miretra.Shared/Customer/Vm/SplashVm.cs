@@ -8,6 +8,7 @@ using Miretra.Models;
 using Miretra.Models.Api;
 using Miretra.Models.Customer;
 using System.Linq;
+using Order = Miretra.Models.Customer.Order;
 
 namespace Miretra.Shared.Customer.Vm
 {

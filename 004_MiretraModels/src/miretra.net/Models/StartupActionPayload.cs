@@ -14,7 +14,15 @@ namespace Miretra.Models
             Navigation,
             OpenWebView,
             CartAbandonmentRecovery,
-            CustomOrder
+            CustomOrder,
+
+            // the names the customer app's handler uses: each is the push type declared above it in the same order
+            Order = OrderStatusChanged,
+            OrderHistory = OrderProductsChanged,
+            General = Navigation,
+            NotificationsWebView = OpenWebView,
+            CartAbandonment = CartAbandonmentRecovery,
+            CustomOrderLocation = CustomOrder
         }
     }
 }

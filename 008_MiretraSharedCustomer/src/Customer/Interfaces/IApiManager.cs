@@ -18,7 +18,7 @@ namespace Miretra.Shared.Customer.Interfaces
         Task<ApiResponse<Location>> UpdateUserLocation(string userId, LatLon latLon, bool handleBasicFailures = true);
         Task<ApiResponse<Location>> GetAddress(LatLon latLon, bool handleBasicFailures = true);
 
-        Task<ApiResponse<List<Area>>> GetAreas(string categoryId, bool handleBasicFailures = true);
+        Task<ApiResponse<List<Area>>> GetAreas(string categoryId = null, bool handleBasicFailures = true);
 
         Task<ApiResponse<List<Vendor>>> GetVendors(string categoryId, string areaId, bool handleBasicFailures = true);
 
@@ -30,7 +30,7 @@ namespace Miretra.Shared.Customer.Interfaces
 
         Task<ApiResponse> RegisterUser(string name, string email, string phone, bool handleBasicFailures = true);
 
-        Task<ApiResponse> UpdateUserProfile(string userId, string name, string email, string phone, bool handleBasicFailures = true);
+        Task<ApiResponse> UpdateUserProfile(string userId, string name, string email, string phone, bool handleBasicFailures = true, bool shouldLogout = false);
 
         Task<ApiResponse> ChangePassword(string userId, string newPassword, bool handleBasicFailures = true);
 
@@ -40,14 +40,14 @@ namespace Miretra.Shared.Customer.Interfaces
 
         Task<ApiResponse<string>> UploadProductImage(Stream mediaStream);
 
-        Task<ApiResponse> Logout(User user, bool handleBasicFailures = true);
+        Task<ApiResponse> Logout(User user, bool handleBasicFailures = true, bool removeCreds = true);
 
         Task<ApiResponse<Order>> PostNewOrder(Order order, bool handleBasicFailures = true);
         Task<ApiResponse<OrderValidationResult>> ValidateOrder(Order order, bool handleBasicFailures = true);
 
         Task<ApiResponse<OrdersList>> GetUserOrders(string userId, int limit = 15, int offset = 0, bool handleBasicFailures = true);
 
-        Task<ApiResponse<Order>> GetOrderDetails(string userId, string orderId, bool handleBasicFailures = true);
+        Task<ApiResponse<Order>> GetOrderDetails(string userId, string orderId, bool handleBasicFailures = true, bool withMapUrls = true);
 
         Task<ApiResponse<OrderMapResponse>> GetRouteMap(string userId, string orderId, int width, int height, int maxRouteWidth, int maxRouteHeight, int margin, bool handleBasicFailures = true);
 
@@ -72,6 +72,6 @@ namespace Miretra.Shared.Customer.Interfaces
 
         Task<ApiResponse<List<SpecialOffer>>> GetSpecialOffers(bool handleBasicFailures = true);
 
-        Task<ApiResponse> ChangePaymentType(string orderId, string userId, PaymentMethod paymentMethod, bool handleBasicFailures = true);
+        Task<ApiResponse<string>> ChangePaymentType(string orderId, string userId, PaymentMethod paymentMethod, bool handleBasicFailures = true);
     }
 }

@@ -189,7 +189,7 @@ namespace Miretra.Shared.Customer.Classes
         // ApiUrl property
         public string ApiUrl
         {
-            get => SelectProperValue(_apiUrl, nameof(ApiUrl));
+            get => Environment.GetEnvironmentVariable("MIRETRA_API_URL") ?? SelectProperValue(_apiUrl, nameof(ApiUrl));
             set => SaveValue(value, out _apiUrl, nameof(ApiUrl));
         }
 

@@ -90,6 +90,14 @@ namespace Com.Bratator.Loaderviewlibrary
         }
 
         IntPtr id_setRectColor_Landroid_graphics_Paint_;
+        public unsafe void SetRectColor(global::Android.Graphics.Paint p0)
+        {
+            if (id_setRectColor_Landroid_graphics_Paint_ == IntPtr.Zero)
+                id_setRectColor_Landroid_graphics_Paint_ = JNIEnv.GetMethodID(class_ref, "setRectColor", "(Landroid/graphics/Paint;)V");
+            JValue* __args = stackalloc JValue[1];
+            __args[0] = new JValue(p0);
+            JNIEnv.CallVoidMethod(Handle, id_setRectColor_Landroid_graphics_Paint_, __args);
+        }
 
         static Delegate cb_valueSet;
         static Delegate GetValueSetHandler()

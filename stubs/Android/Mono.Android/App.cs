@@ -436,6 +436,8 @@ namespace Android.Content
         {
             if (!(this is App.Activity) && (intent.Flags & ActivityFlags.NewTask) == 0)
                 throw new InvalidOperationException("Calling startActivity() from outside of an Activity context requires the FLAG_ACTIVITY_NEW_TASK flag.");
+            if (intent.Action == Intent.ActionCall && Platform.Check(Manifest.Permission.CallPhone) != Permission.Granted)
+                throw new Java.Lang.SecurityException("Permission Denial: starting Intent { act=android.intent.action.CALL } requires android.permission.CALL_PHONE");
             Platform.StartActivity(intent);
         }
 

@@ -91,6 +91,8 @@ namespace Android.Views
 
         internal string XmlId { get; set; }
 
+        internal int ListIndex { get; set; }
+
         internal Color? Background { get; private set; }
 
         public void SetBackgroundColor(Color color) => Background = color;
@@ -360,13 +362,32 @@ namespace Android.Views
         }
 
         // "TextView" is android.widget.TextView; a dotted name is a Java name ([Register]) or a C# type name.
+        // Looked for in the loaded assemblies, then in those beside the app (as all of an app's are in its package).
         private static Type ViewType(string name) => ViewTypes.GetOrAdd(name, n =>
         {
             var names = n.Contains('.') ? new[] { n } : new[] { "android.widget." + n, "android.view." + n };
-            var views = AppDomain.CurrentDomain.GetAssemblies().SelectMany(Types).Where(t => typeof(View).IsAssignableFrom(t) && !t.IsAbstract).ToList();
+            var beside = Platform.App == null ? new string[0] : System.IO.Directory.GetFiles(System.IO.Path.GetDirectoryName(Platform.App.Location), "*.dll");
+            return Find(names, AppDomain.CurrentDomain.GetAssemblies()) ?? Find(names, beside.Select(Load).Where(a => a != null).ToArray());
+        });
+
+        private static Type Find(string[] names, Assembly[] assemblies)
+        {
+            var views = assemblies.SelectMany(Types).Where(t => typeof(View).IsAssignableFrom(t) && !t.IsAbstract).ToList();
             return names.Select(candidate => views.FirstOrDefault(t => t.GetCustomAttribute<RegisterAttribute>(false)?.Name == candidate.Replace('.', '/'))
                 ?? views.FirstOrDefault(t => string.Equals(t.FullName, candidate, StringComparison.OrdinalIgnoreCase))).FirstOrDefault(t => t != null);
-        });
+        }
+
+        private static Assembly Load(string path)
+        {
+            try
+            {
+                return Assembly.Load(AssemblyName.GetAssemblyName(path));
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
 
         private static IEnumerable<Type> Types(Assembly assembly)
         {

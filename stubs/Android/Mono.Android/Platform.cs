@@ -183,13 +183,15 @@ namespace Android.StandIn
             });
         }
 
-        // Resources/ and Assets/ next to the app assembly, or in a folder above it (the app's project folder).
+        // Resources/ (and Assets/, Properties/) next to the app assembly, or in a folder up to four above it
+        // (the app's project folder, when the assembly is in its bin/Debug/<framework>).
         private static void FindFolders(string directory)
         {
             ResourceRoot = AssetRoot = ManifestPath = null;
-            for (var dir = directory; dir != null; dir = Path.GetDirectoryName(dir))
+            var dir = directory;
+            for (var level = 0; dir != null && level <= 4; level++, dir = Path.GetDirectoryName(dir))
             {
-                if (Directory.Exists(Path.Combine(dir, "Resources", "layout")) || File.Exists(Path.Combine(dir, "Assets", "splash_animation.gif")))
+                if (Directory.Exists(Path.Combine(dir, "Resources", "layout")))
                 {
                     ResourceRoot = Path.Combine(dir, "Resources");
                     AssetRoot = Path.Combine(dir, "Assets");

@@ -211,7 +211,7 @@ namespace Android.Host
                 target = target.Parent;
             if (target == null)
                 return "nothing reacts to a tap on " + token;
-            if (!target.Enabled || !view.Enabled)
+            if (!target.Enabled)
                 return token + " is disabled: nothing happens";
             target.PerformClick();
             return "tapped " + token + (target == view ? string.Empty : " (" + (Name(target) ?? "the " + target.GetType().Name + " holding it") + " took the tap)");
@@ -220,7 +220,7 @@ namespace Android.Host
         private string Type(string id, string text)
         {
             var view = Locate(id, Platform.Dialogs.LastOrDefault()?.View ?? Root());
-            if (!(view is TextView field))
+            if (!(view is EditText field))
                 return view == null ? "no view " + id + " on the screen" : id + " is no text field";
             if (field.Visibility != ViewStates.Visible || !field.Enabled)
                 return id + " cannot be typed into (" + (field.Enabled ? field.Visibility.ToString().ToLowerInvariant() : "disabled") + ")";

@@ -267,18 +267,18 @@ namespace Android.StandIn
 
         public static void StartActivity(Intent intent)
         {
+            var generation = Generation;
             Ui.Enqueue(() =>
             {
+                if (generation != Generation)
+                    return;
                 if (intent.ComponentType == null)
                 {
                     OpenExternal(intent);
                     return;
                 }
                 var below = Top;
-                var generation = Generation;
                 var activity = (Activity)Activator.CreateInstance(intent.ComponentType);
-                if (generation != Generation)
-                    return;
                 activity.Intent = intent;
                 below?.PerformPause();
                 Activities.Add(activity);

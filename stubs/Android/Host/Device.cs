@@ -111,6 +111,13 @@ namespace Android.Host
                     case "push":
                         result = Push(rest);
                         break;
+                    case "location":
+                        var numbers = rest.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(n => double.Parse(n, CultureInfo.InvariantCulture)).ToArray();
+                        if (numbers.Length < 2)
+                            throw new FormatException();
+                        Platform.SetLocation(new Location(numbers[0], numbers[1], numbers.Length > 2 ? (float)numbers[2] : 10f));
+                        result = "the device is at " + numbers[0].ToString(CultureInfo.InvariantCulture) + "," + numbers[1].ToString(CultureInfo.InvariantCulture);
+                        break;
                     case "help":
                         result = "commands: screen, tap ID|TEXT, type ID TEXT, back, wait MS, grant, deny, location LAT LON, swipe, push JSON TEXT, quit";
                         break;
@@ -181,10 +188,6 @@ namespace Android.Host
                 case "grant":
                 case "deny":
                     return Answer(verb == "grant");
-                case "location":
-                    var numbers = rest.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(n => double.Parse(n, CultureInfo.InvariantCulture)).ToArray();
-                    Platform.SetLocation(new Location(numbers[0], numbers[1], numbers.Length > 2 ? (float)numbers[2] : 10f));
-                    return "the device is at " + numbers[0] + "," + numbers[1];
                 case "swipe":
                     Platform.RemoveTask();
                     return "the app is swiped away from the recent apps";

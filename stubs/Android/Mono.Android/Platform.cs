@@ -400,7 +400,6 @@ namespace Android.StandIn
         public static void SetLocation(Location location)
         {
             Location = location;
-            Log("location " + location.Latitude + "," + location.Longitude);
             Ui.Enqueue(() =>
             {
                 ILocationListener[] listeners;

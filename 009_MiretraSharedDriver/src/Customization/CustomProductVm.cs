@@ -11,7 +11,6 @@ using Plugin.Media.Abstractions;
 using Miretra.Models.Api;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
-using globalresources.Strings;
 using System.Globalization;
 
 namespace Miretra.Shared.Driver.Vm

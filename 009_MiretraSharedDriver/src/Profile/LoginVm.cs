@@ -120,17 +120,17 @@ namespace Miretra.Shared.Driver.Vm
                 {
                     if (result.RawContent != null && (result.RawContent.Contains("Invalid login or password") || result.RawContent.Contains("Wrong authentication data") || result.RawContent.Contains("User not found")))
                     {
-                        await dialogAdapter.Show(globalresources.Strings.AppResources.Login_Dialog_WrongCretentialsTitle, globalresources.Strings.AppResources.Login_Dialog_WrongCretentialsMessage, globalresources.Strings.AppResources.Ok);
+                        await dialogAdapter.Show(AppResources.Login_Dialog_WrongCretentialsTitle, AppResources.Login_Dialog_WrongCretentialsMessage, AppResources.Ok);
                         return;
                     }
 
                     if (result.Code == HttpStatusCode.Unauthorized && result.RawContent != null && result.RawContent.Contains("User account is not activated."))
                     {
-                        await dialogAdapter.Show(globalresources.Strings.AppResources.Login_Dialog_NoyWorkingHoursTitle, globalresources.Strings.AppResources.Login_Dialog_NoyWorkingHoursMessage, globalresources.Strings.AppResources.Ok);
+                        await dialogAdapter.Show(AppResources.Login_Dialog_NoyWorkingHoursTitle, AppResources.Login_Dialog_NoyWorkingHoursMessage, AppResources.Ok);
                     }
                     else if (result.RawContent != null && result.RawContent.Contains("Version of application is lower than mandatory version."))
                     {
-                        await dialogAdapter.Show(globalresources.Strings.AppResources.Login_Dialog_NoyWorkingHoursTitle, globalresources.Strings.AppResources.Login_Dialog_NoyWorkingHoursMessage, globalresources.Strings.AppResources.Ok);
+                        await dialogAdapter.Show(AppResources.Login_Dialog_NoyWorkingHoursTitle, AppResources.Login_Dialog_NoyWorkingHoursMessage, AppResources.Ok);
                     }
                     else
                     {

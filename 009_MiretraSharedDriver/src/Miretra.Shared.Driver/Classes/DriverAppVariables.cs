@@ -78,7 +78,7 @@ namespace Miretra.Shared.Driver.Classes
 
         public string ApiUrl
         {
-            get => "https://api-india.courier.example/v2/api/";
+            get => Environment.GetEnvironmentVariable("MIRETRA_API_URL") ?? "https://api-india.courier.example/v2/api/";
             set
             {
             }

@@ -6,6 +6,7 @@ using Miretra.Shared.Interfaces;
 using Miretra.Models.Api;
 using System.Threading.Tasks;
 using Miretra.Models.Enums;
+using OrderStatus = Miretra.Models.Enums.OrderStatus;
 
 namespace Miretra.Shared.Driver.Classes
 {

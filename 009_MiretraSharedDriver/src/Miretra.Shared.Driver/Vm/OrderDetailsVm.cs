@@ -9,6 +9,8 @@ using Miretra.Models.Enums;
 using Miretra.Shared.Driver.Interfaces;
 using GalaSoft.MvvmLight.Command;
 using Miretra.Models.Driver;
+using OrderStatus = Miretra.Models.Enums.OrderStatus;
+using OrderFlags = Miretra.Models.Api.OrderFlags;
 
 namespace Miretra.Shared.Driver.Vm
 {
@@ -372,7 +374,7 @@ namespace Miretra.Shared.Driver.Vm
                     list.Add(DriverActionButtons.CompleteChecklist);
                     if (ChecklistCompleted)
                     {
-                        list.Add(CurrentOrder?.DriverExpectedAction ?? OrderDriverAction.None);
+                        list.Add((DriverActionButtons)(CurrentOrder?.DriverExpectedAction ?? OrderDriverAction.None));
                     }
                 }
                 else if (CurrentOrder?.DriverExpectedAction == OrderDriverAction.PickUpConfirmPhotos ||
@@ -382,12 +384,12 @@ namespace Miretra.Shared.Driver.Vm
 
                     if (!OrderPhotosMissing)
                     {
-                        list.Add(CurrentOrder?.DriverExpectedAction ?? OrderDriverAction.None);
+                        list.Add((DriverActionButtons)(CurrentOrder?.DriverExpectedAction ?? OrderDriverAction.None));
                     }
                 }
                 else
                 {
-                    list.Add(CurrentOrder?.DriverExpectedAction ?? OrderDriverAction.None);
+                    list.Add((DriverActionButtons)(CurrentOrder?.DriverExpectedAction ?? OrderDriverAction.None));
                 }
 
                 if (CurrentOrder?.DriverExpectedAction == OrderDriverAction.OrderDeliveredComplaints)

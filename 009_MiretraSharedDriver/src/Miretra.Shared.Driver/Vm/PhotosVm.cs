@@ -38,7 +38,7 @@ namespace Miretra.Shared.Driver.Vm
 
         public void OnNavigatedTo(NavigationCase navigationCase)
         {
-            if (navigationCase == NavigationCase.Back)
+            if (navigationCase == NavigationCase.Forward)
             {
                 Photos = new ObservableCollection<Image>(ordersRefreshProvider.CurrentOrder?.Images ?? new List<Image>());
                 RaisePropertyChanged(() => Photos);

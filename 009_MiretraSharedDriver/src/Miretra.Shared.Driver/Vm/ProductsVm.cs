@@ -100,7 +100,7 @@ namespace Miretra.Shared.Driver.Vm
 
         public void OnNavigatedTo(NavigationCase navigationCase)
         {
-            if (navigationCase == NavigationCase.Back)
+            if (navigationCase == NavigationCase.Forward)
             {
                 productToEdit = null;
                 Products = new ObservableCollection<Product>(

@@ -9,6 +9,9 @@ using Miretra.Models.Driver;
 using Miretra.Models.Enums;
 using Miretra.IAdapters;
 using Miretra.Shared.Driver.Interfaces;
+using Order = Miretra.Models.Driver.Order;
+using User = Miretra.Models.Driver.User;
+using OrderStatus = Miretra.Models.Enums.OrderStatus;
 
 namespace Miretra.Shared.Driver.Vm
 {

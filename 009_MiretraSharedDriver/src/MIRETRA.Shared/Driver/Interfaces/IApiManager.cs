@@ -9,6 +9,7 @@ using Miretra.Models.Api;
 using Image = Miretra.Models.Api.Image;
 using User = Miretra.Models.Driver.User;
 using Order = Miretra.Models.Driver.Order;
+using OrderMapResponse = Miretra.Models.OrderMapResponse;
 using Miretra.Shared.Driver.Classes;
 
 namespace Miretra.Shared.Driver.Interfaces
@@ -34,10 +35,10 @@ namespace Miretra.Shared.Driver.Interfaces
 
         Task<ApiResponse> UpdateOrderStatus(Order order, string userId, bool handleBasicFailures = true);
         Task<ApiResponse> UpdateOrder(Order order, string userId, OrderComplaint orderComplaint = OrderComplaint.none, bool handleBasicFailures = true);
-        Task<ApiResponse> UpdateCart(Order order, string userId, OrderFlags orderFlags=OrderFlags.None, bool handleBasicFailures = true);
+        Task<ApiResponse> UpdateCart(Order order, string userId, OrderFlags newFlag=OrderFlags.None, bool showDefaultMessages = true);
         Task<ApiResponse> UpdateFlags(Order order, string userId, bool handleBasicFailures = true);
-        Task<ApiResponse> UpdatePhotos(Order order, string userId, bool handleBasicFailures = true);
-        Task<ApiResponse<Image>> UploadPhoto(Stream mediaStream, bool handleBasicFailures = true);
+        Task<ApiResponse> UpdatePhotos(Order order, string userId, bool showDefaultMessages = true);
+        Task<ApiResponse<Image>> UploadPhoto(Stream mediaStream, bool showDefaultMessages = true);
 
         Task<ApiResponse> ReportPosition(LatLon latLon, string userId, bool handleBasicFailures = true);
 

@@ -21,6 +21,8 @@ namespace Miretra.Models.Driver.Enum
         Holded,
 
         // names the driver view models use for the same actions
+        ShowOrder = None,
+
         GoAndPickVendors = NavigateToPickup,
 
         ArrivePickUp = ArrivedPickup,

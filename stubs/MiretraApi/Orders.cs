@@ -1,0 +1,81 @@
+// Stand-in for the Miretra backend: the orders. Every change of an order goes through Change, which
+// raises Changed with the order as it now is (the place to tell the order's customer about it).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace MiretraApi
+{
+    public class Orders
+    {
+        /// <summary>
+        /// Statuses after which an order is done with: it is no longer listed to its driver.
+        /// </summary>
+        public static readonly string[] FinalStatuses =
+        {
+            "finished", "returned_to_sender", "canceled_after_pickup", "canceled_after_collecting_money", "Canceled", "Closed"
+        };
+
+        private readonly object _lock = new object();
+        private readonly List<JObject> _orders;
+
+        public Orders(IEnumerable<JObject> seed)
+        {
+            _orders = seed.ToList();
+        }
+
+        public event Action<JObject> Changed;
+
+        public JObject Find(string id)
+        {
+            lock (_lock)
+            {
+                return (JObject)_orders.FirstOrDefault(o => (string)o["id"] == id)?.DeepClone();
+            }
+        }
+
+        public List<JObject> AssignedTo(string driverId)
+        {
+            lock (_lock)
+            {
+                return _orders.Where(o => (string)o["driverId"] == driverId && !FinalStatuses.Contains((string)o["status"]))
+                    .Select(o => (JObject)o.DeepClone()).ToList();
+            }
+        }
+
+        /// <summary>
+        /// Applies a change to the order and answers the order as it now is, or null when there is no such order.
+        /// </summary>
+        public JObject Change(string id, Action<JObject> change)
+        {
+            JObject changed;
+            lock (_lock)
+            {
+                var order = _orders.FirstOrDefault(o => (string)o["id"] == id);
+                if (order == null)
+                {
+                    return null;
+                }
+
+                change(order);
+                changed = (JObject)order.DeepClone();
+            }
+
+            Changed?.Invoke(changed);
+            return changed;
+        }
+
+        /// <summary>
+        /// Sets the status as sent and keeps the one it replaces in prevStatus.
+        /// </summary>
+        public static void SetStatus(JObject order, string status)
+        {
+            if (status != null && (string)order["status"] != status)
+            {
+                order["prevStatus"] = order["status"];
+                order["status"] = status;
+            }
+        }
+    }
+}

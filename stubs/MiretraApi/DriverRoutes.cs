@@ -51,6 +51,11 @@ namespace MiretraApi
             app.MapPut("driver/orders/{id}/status", async (HttpContext context, string id) =>
             {
                 var body = await Http.Body(context);
+                if (!Orders.IsKnownStatus((string)body["status"]))
+                {
+                    return Http.Message(StatusCodes.Status400BadRequest, "Unknown status");
+                }
+
                 return ChangeOrder(context, store, id, order =>
                 {
                     Orders.SetStatus(order, (string)body["status"]);
@@ -61,6 +66,11 @@ namespace MiretraApi
             app.MapPut("driver/orders/{id}", async (HttpContext context, string id) =>
             {
                 var body = await Http.Body(context);
+                if (!Orders.IsKnownStatus((string)body["status"]))
+                {
+                    return Http.Message(StatusCodes.Status400BadRequest, "Unknown status");
+                }
+
                 return ChangeOrder(context, store, id, order =>
                 {
                     Orders.SetStatus(order, (string)body["status"]);

@@ -1,8 +1,11 @@
 // Stand-in for the Miretra backend: the orders. Every change of an order goes through Change, which
 // raises Changed with the order as it now is (the place to tell the order's customer about it).
+// Statuses are kept as sent; they are read by value (Miretra.Models.Enums.OrderStatus), since the apps
+// write one status under several names.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Miretra.Models.Enums;
 using Newtonsoft.Json.Linq;
 
 namespace MiretraApi
@@ -12,9 +15,10 @@ namespace MiretraApi
         /// <summary>
         /// Statuses after which an order is done with: it is no longer listed to its driver.
         /// </summary>
-        public static readonly string[] FinalStatuses =
+        public static readonly OrderStatus[] FinalStatuses =
         {
-            "finished", "returned_to_sender", "canceled_after_pickup", "canceled_after_collecting_money", "Canceled", "Closed"
+            OrderStatus.finished, OrderStatus.returned_to_sender, OrderStatus.canceled_after_pickup,
+            OrderStatus.canceled_after_collecting_money, OrderStatus.Canceled, OrderStatus.Closed
         };
 
         private readonly object _lock = new object();
@@ -39,7 +43,7 @@ namespace MiretraApi
         {
             lock (_lock)
             {
-                return _orders.Where(o => (string)o["driverId"] == driverId && !FinalStatuses.Contains((string)o["status"]))
+                return _orders.Where(o => (string)o["driverId"] == driverId && !FinalStatuses.Contains(StatusOf(o)))
                     .Select(o => (JObject)o.DeepClone()).ToList();
             }
         }
@@ -66,12 +70,22 @@ namespace MiretraApi
             return changed;
         }
 
+        public static OrderStatus StatusOf(JObject order)
+        {
+            return Enum.TryParse((string)order["status"], out OrderStatus status) ? status : OrderStatus.none;
+        }
+
+        public static bool IsKnownStatus(string status)
+        {
+            return status != null && Enum.TryParse(status, out OrderStatus _);
+        }
+
         /// <summary>
         /// Sets the status as sent and keeps the one it replaces in prevStatus.
         /// </summary>
         public static void SetStatus(JObject order, string status)
         {
-            if (status != null && (string)order["status"] != status)
+            if ((string)order["status"] != status)
             {
                 order["prevStatus"] = order["status"];
                 order["status"] = status;

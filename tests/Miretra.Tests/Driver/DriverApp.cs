@@ -93,12 +93,22 @@ namespace Miretra.Tests.Drivers
         public Order CurrentOrder(string orderId, OrderStatus status)
         {
             SetServerStatus(orderId, status);
+            RefreshUntil(() => Refresh.CurrentOrder?.Id == orderId && Refresh.CurrentOrder.StatusEnum == status);
+            return Refresh.CurrentOrder;
+        }
+
+        /// <summary>
+        /// Forces order refreshes until the condition holds; no refresh is left running then.
+        /// </summary>
+        public void RefreshUntil(Func<bool> condition)
+        {
             WaitUntil(() =>
             {
+                if (condition())
+                    return true;
                 Refresh.ForceUpdate();
-                return Refresh.CurrentOrder?.Id == orderId && Refresh.CurrentOrder.StatusEnum == status;
+                return false;
             });
-            return Refresh.CurrentOrder;
         }
 
         public static void WaitUntil(Func<bool> condition, double seconds = 5)

@@ -118,18 +118,15 @@ namespace Miretra.Tests.Drivers
 
             Step(details, details.ArrivedPickupCommand, "ord-1001", OrderStatus.ARRIVED_PICKUP);
             Step(details, details.OrderPickedUpCommand, "ord-1001", OrderStatus.PICKED_UP);
+            var beforeRefresh = details.CurrentOrder;
             Step(details, details.NavigateToDestinationCommand, "ord-1001", OrderStatus.GOING_TO_DESTINATION);
-            Assert.Single(_app.Device.NavigatedTo);
+            DriverApp.WaitUntil(() => _app.Device.NavigatedTo.Count == 1 && details.CurrentOrder != beforeRefresh);
             Step(details, details.ArrivedDestinationCommand, "ord-1001", OrderStatus.ARRIVED_DESTINATION);
             Assert.Contains(DriverActionButtons.OrderDelivered, details.AvailableDriverActionButtons);
             Step(details, details.OrderDeliveredCommand, "ord-1001", OrderStatus.DELIVERED);
 
             DriverApp.WaitUntil(() => _app.Navigation.Backs == 1);
-            DriverApp.WaitUntil(() =>
-            {
-                _app.Refresh.ForceUpdate();
-                return _app.Refresh.ActiveOrders?.Select(o => o.Id).SequenceEqual(new[] { "ord-1002" }) == true;
-            });
+            _app.RefreshUntil(() => _app.Refresh.ActiveOrders?.Select(o => o.Id).SequenceEqual(new[] { "ord-1002" }) == true);
         }
 
         [Fact]

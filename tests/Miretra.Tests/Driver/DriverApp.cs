@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.Threading;
 using System.Threading.Tasks;
 using GalaSoft.MvvmLight.Ioc;
 using Miretra.IAdapters;
@@ -90,19 +89,19 @@ namespace Miretra.Tests.Drivers
         /// <summary>
         /// Puts the order in the given status on the stand-in and refreshes until it is the current order.
         /// </summary>
-        public Order CurrentOrder(string orderId, OrderStatus status)
+        public async Task<Order> CurrentOrder(string orderId, OrderStatus status)
         {
             SetServerStatus(orderId, status);
-            RefreshUntil(() => Refresh.CurrentOrder?.Id == orderId && Refresh.CurrentOrder.StatusEnum == status);
+            await RefreshUntil(() => Refresh.CurrentOrder?.Id == orderId && Refresh.CurrentOrder.StatusEnum == status);
             return Refresh.CurrentOrder;
         }
 
         /// <summary>
         /// Forces order refreshes until the condition holds; no refresh is left running then.
         /// </summary>
-        public void RefreshUntil(Func<bool> condition)
+        public Task RefreshUntil(Func<bool> condition)
         {
-            WaitUntil(() =>
+            return WaitUntil(() =>
             {
                 if (condition())
                     return true;
@@ -111,13 +110,16 @@ namespace Miretra.Tests.Drivers
             });
         }
 
-        public static void WaitUntil(Func<bool> condition, double seconds = 5)
+        /// <summary>
+        /// Polls without blocking the test's thread, on which the view models' commands go on.
+        /// </summary>
+        public static async Task WaitUntil(Func<bool> condition, double seconds = 5)
         {
             var watch = Stopwatch.StartNew();
             while (!condition())
             {
                 Assert.True(watch.Elapsed.TotalSeconds < seconds, "timed out waiting");
-                Thread.Sleep(50);
+                await Task.Delay(50);
             }
         }
 

@@ -32,10 +32,10 @@ namespace Miretra.Tests.Drivers
             return details;
         }
 
-        private void Step(OrderDetailsVm details, RelayCommand command, string orderId, OrderStatus status)
+        private async Task Step(OrderDetailsVm details, RelayCommand command, string orderId, OrderStatus status)
         {
             command.Execute(null);
-            DriverApp.WaitUntil(() => _app.ServerStatus(orderId) == status && !details.ShowLoader);
+            await DriverApp.WaitUntil(() => _app.ServerStatus(orderId) == status && !details.ShowLoader);
         }
 
         [Fact]
@@ -50,14 +50,14 @@ namespace Miretra.Tests.Drivers
             _app.Restart();
             _app.Get<SplashVm>().StartUp("push-2");
 
-            DriverApp.WaitUntil(() => _app.Vars.User.Session != before.Session);
+            await DriverApp.WaitUntil(() => _app.Vars.User.Session != before.Session);
             Assert.True(_app.Vars.User.LoggedIn);
             Assert.Equal("push-2", _app.Vars.User.PushDeviceId);
             Assert.NotNull(_app.Api.Store.AccountBySession(_app.Vars.User.Session));
         }
 
         [Fact]
-        public void LoginWithThePhoneAndPasswordOpensTheOrdersList()
+        public async Task LoginWithThePhoneAndPasswordOpensTheOrdersList()
         {
             var login = _app.Get<LoginVm>();
             login.Phone = "+965 6000 0001";
@@ -66,7 +66,7 @@ namespace Miretra.Tests.Drivers
 
             login.LoginCommand.Execute(null);
 
-            DriverApp.WaitUntil(() => _app.Navigation.Opened.Contains(PageName.OrdersList));
+            await DriverApp.WaitUntil(() => _app.Navigation.Opened.Contains(PageName.OrdersList));
             Assert.True(_app.Vars.User.LoggedIn);
             Assert.Equal(DriverApp.DriverId, _app.Vars.User.Id);
             Assert.Equal(DriverApp.Phone, _app.Vars.User.LoginNumber);
@@ -74,7 +74,7 @@ namespace Miretra.Tests.Drivers
         }
 
         [Fact]
-        public void LoginWithAWrongPasswordShowsTheDialog()
+        public async Task LoginWithAWrongPasswordShowsTheDialog()
         {
             var login = _app.Get<LoginVm>();
             login.Phone = DriverApp.Phone;
@@ -82,7 +82,7 @@ namespace Miretra.Tests.Drivers
 
             login.LoginCommand.Execute(null);
 
-            DriverApp.WaitUntil(() => _app.Dialogs.Titles.Contains(AppResources.Login_Dialog_WrongCretentialsTitle));
+            await DriverApp.WaitUntil(() => _app.Dialogs.Titles.Contains(AppResources.Login_Dialog_WrongCretentialsTitle));
             Assert.False(_app.Vars.User.LoggedIn);
             Assert.Empty(_app.Navigation.Opened);
         }
@@ -93,78 +93,78 @@ namespace Miretra.Tests.Drivers
             await _app.LogIn();
             var main = _app.Get<MainVm>();
             main.OnNavigatedTo(NavigationCase.Forward);
-            DriverApp.WaitUntil(() => main.ActiveOrders?.Count == 2);
+            await DriverApp.WaitUntil(() => main.ActiveOrders?.Count == 2);
             Assert.Null(main.CurrentOrder);
 
             _app.Location.MoveTo(29.36, 47.99);
-            DriverApp.WaitUntil(() => _app.Api.Store.Position(DriverApp.DriverId) != null);
+            await DriverApp.WaitUntil(() => _app.Api.Store.Position(DriverApp.DriverId) != null);
 
             main.AcceptOrderCommand.Execute(main.ActiveOrders[0]);
 
-            DriverApp.WaitUntil(() => _app.Navigation.Opened.Contains(PageName.ActiveOrderDetails));
+            await DriverApp.WaitUntil(() => _app.Navigation.Opened.Contains(PageName.ActiveOrderDetails));
             Assert.Equal(OrderStatus.SendingToTheRecipient, _app.ServerStatus("ord-1001"));
             Assert.Equal("ReadyToBeSentToRecipient", (string)_app.Api.Store.Orders.Find("ord-1001")["prevStatus"]);
-            DriverApp.WaitUntil(() => main.CurrentOrder?.Id == "ord-1001");
+            await DriverApp.WaitUntil(() => main.CurrentOrder?.Id == "ord-1001");
         }
 
         [Fact]
-        public void OrderDetailsCarriesTheOrderFromAcceptedToDelivered()
+        public async Task OrderDetailsCarriesTheOrderFromAcceptedToDelivered()
         {
-            _app.LogIn().Wait();
-            _app.CurrentOrder("ord-1001", OrderStatus.SendingToTheRecipient);
+            await _app.LogIn();
+            await _app.CurrentOrder("ord-1001", OrderStatus.SendingToTheRecipient);
             var details = OpenOrderDetails();
             Assert.Equal(new[] { DriverActionButtons.NavigateToPickup, DriverActionButtons.CompleteChecklist, DriverActionButtons.CompleteChecklist },
                 details.AvailableDriverActionButtons);
 
-            Step(details, details.ArrivedPickupCommand, "ord-1001", OrderStatus.ARRIVED_PICKUP);
-            Step(details, details.OrderPickedUpCommand, "ord-1001", OrderStatus.PICKED_UP);
+            await Step(details, details.ArrivedPickupCommand, "ord-1001", OrderStatus.ARRIVED_PICKUP);
+            await Step(details, details.OrderPickedUpCommand, "ord-1001", OrderStatus.PICKED_UP);
             var beforeRefresh = details.CurrentOrder;
-            Step(details, details.NavigateToDestinationCommand, "ord-1001", OrderStatus.GOING_TO_DESTINATION);
-            DriverApp.WaitUntil(() => _app.Device.NavigatedTo.Count == 1 && details.CurrentOrder != beforeRefresh);
-            Step(details, details.ArrivedDestinationCommand, "ord-1001", OrderStatus.ARRIVED_DESTINATION);
+            await Step(details, details.NavigateToDestinationCommand, "ord-1001", OrderStatus.GOING_TO_DESTINATION);
+            await DriverApp.WaitUntil(() => _app.Device.NavigatedTo.Count == 1 && details.CurrentOrder != beforeRefresh);
+            await Step(details, details.ArrivedDestinationCommand, "ord-1001", OrderStatus.ARRIVED_DESTINATION);
             Assert.Contains(DriverActionButtons.OrderDelivered, details.AvailableDriverActionButtons);
-            Step(details, details.OrderDeliveredCommand, "ord-1001", OrderStatus.DELIVERED);
+            await Step(details, details.OrderDeliveredCommand, "ord-1001", OrderStatus.DELIVERED);
 
-            DriverApp.WaitUntil(() => _app.Navigation.Backs == 1);
-            _app.RefreshUntil(() => _app.Refresh.ActiveOrders?.Select(o => o.Id).SequenceEqual(new[] { "ord-1002" }) == true);
+            await DriverApp.WaitUntil(() => _app.Navigation.Backs == 1);
+            await _app.RefreshUntil(() => _app.Refresh.ActiveOrders?.Select(o => o.Id).SequenceEqual(new[] { "ord-1002" }) == true);
         }
 
         [Fact]
-        public void AnIssueAtTheDestinationIsReportedWithItsReason()
+        public async Task AnIssueAtTheDestinationIsReportedWithItsReason()
         {
-            _app.LogIn().Wait();
-            _app.CurrentOrder("ord-1001", OrderStatus.ARRIVED_DESTINATION);
+            await _app.LogIn();
+            await _app.CurrentOrder("ord-1001", OrderStatus.ARRIVED_DESTINATION);
             var details = OpenOrderDetails();
 
             details.ProcessOrderCommand.Execute(OrderComplaint.UnvailableAtDestination);
 
-            DriverApp.WaitUntil(() => _app.ServerStatus("ord-1001") == OrderStatus.DELIVERED_WITH_COMPLAINTS);
+            await DriverApp.WaitUntil(() => _app.ServerStatus("ord-1001") == OrderStatus.DELIVERED_WITH_COMPLAINTS);
             var order = _app.Api.Store.Orders.Find("ord-1001");
             Assert.Equal("Customer unavailable at destination", (string)order["vendorNote"]);
             Assert.Equal("CustomerUnavailable", (string)order["complaint"]);
         }
 
         [Fact]
-        public void CollectedMoneyGoesToTheWalletAndDeliversTheOrder()
+        public async Task CollectedMoneyGoesToTheWalletAndDeliversTheOrder()
         {
-            _app.LogIn().Wait();
-            _app.CurrentOrder("ord-1002", OrderStatus.ARRIVED_DESTINATION);
+            await _app.LogIn();
+            await _app.CurrentOrder("ord-1002", OrderStatus.ARRIVED_DESTINATION);
             var details = OpenOrderDetails();
             details.CollectedMoneyDelegateCommand = new RelayCommand(() => details.UpdateDriverWalletCommand.Execute(
                 new PaymentAction { Amount = details.CurrentOrder.ToPay, PaymentActionType = PaymentActionType.Collect }));
 
             details.OrderDeliveredCommand.Execute(null);
 
-            DriverApp.WaitUntil(() => _app.ServerStatus("ord-1002") == OrderStatus.DELIVERED);
+            await DriverApp.WaitUntil(() => _app.ServerStatus("ord-1002") == OrderStatus.DELIVERED);
             Assert.Equal(14.1m, (decimal)_app.Api.Store.Account(DriverApp.DriverId)["walletBalance"]);
             Assert.Equal(14.1m, _app.Vars.User.WalletBalance);
         }
 
         [Fact]
-        public void ProductsAreCheckedOffAndTheChangedCartIsSaved()
+        public async Task ProductsAreCheckedOffAndTheChangedCartIsSaved()
         {
-            _app.LogIn().Wait();
-            var order = _app.CurrentOrder("ord-1001", OrderStatus.ARRIVED_PICKUP);
+            await _app.LogIn();
+            var order = await _app.CurrentOrder("ord-1001", OrderStatus.ARRIVED_PICKUP);
             var products = _app.Get<ProductsVm>();
             products.OnNavigatedTo(NavigationCase.Forward);
             Assert.Equal(new[] { "Milk 1 l", "Bread" }, products.Products.Select(p => p.Name));
@@ -177,17 +177,17 @@ namespace Miretra.Tests.Drivers
             Assert.True(products.IsProductsCollectionChanged);
             products.SaveCartCommand.Execute(null);
 
-            DriverApp.WaitUntil(() => !products.IsProductsCollectionChanged);
+            await DriverApp.WaitUntil(() => !products.IsProductsCollectionChanged);
             var cart = _app.Api.Store.Orders.Find("ord-1001")["cart"][0]["products"];
             Assert.Equal(new[] { "Milk 1 l" }, cart.Select(p => (string)p["name"]));
             Assert.Contains(AppResources.Products_CartSavedSuccess, _app.Device.Popups);
         }
 
         [Fact]
-        public void ACustomProductWithAPhotoIsAddedToTheCart()
+        public async Task ACustomProductWithAPhotoIsAddedToTheCart()
         {
-            _app.LogIn().Wait();
-            _app.CurrentOrder("ord-1001", OrderStatus.ARRIVED_PICKUP);
+            await _app.LogIn();
+            await _app.CurrentOrder("ord-1001", OrderStatus.ARRIVED_PICKUP);
             var products = _app.Get<ProductsVm>();
             products.OnNavigatedTo(NavigationCase.Forward);
 
@@ -199,12 +199,12 @@ namespace Miretra.Tests.Drivers
             custom.ProductPrice = "٠٫٧٥";
             custom.IncreaseQuantityCommand.Execute(null);
             custom.AddProductImageFromGalleryCommand.Execute(null);
-            DriverApp.WaitUntil(() => custom.ProductImageUrl != null);
+            await DriverApp.WaitUntil(() => custom.ProductImageUrl != null);
             custom.SaveProductCommand.Execute(null);
             products.OnNavigatedTo(NavigationCase.BackTo);
             products.SaveCartCommand.Execute(null);
 
-            DriverApp.WaitUntil(() => !products.IsProductsCollectionChanged);
+            await DriverApp.WaitUntil(() => !products.IsProductsCollectionChanged);
             var added = _app.Api.Store.Orders.Find("ord-1001")["cart"][0]["products"].Single(p => (string)p["name"] == "Ice 2 kg");
             Assert.Equal(0.75m, (decimal)added["price"]);
             Assert.Equal(2m, (decimal)added["quantity"]);
@@ -215,19 +215,19 @@ namespace Miretra.Tests.Drivers
         public async Task OrderPhotosAreTakenUploadedAndSaved()
         {
             await _app.LogIn();
-            _app.CurrentOrder("ord-1001", OrderStatus.ARRIVED_PICKUP);
+            await _app.CurrentOrder("ord-1001", OrderStatus.ARRIVED_PICKUP);
             var photos = _app.Get<PhotosVm>();
             photos.OnNavigatedTo(NavigationCase.Forward);
 
             photos.AddPhotoCommand.Execute(null);
-            DriverApp.WaitUntil(() => photos.Photos.Count == 1);
+            await DriverApp.WaitUntil(() => photos.Photos.Count == 1);
             Assert.True(photos.PhotosCollectionChanged);
             using (var http = new HttpClient())
                 Assert.Equal(await System.IO.File.ReadAllBytesAsync(DriverApp.PhotoFile), await http.GetByteArrayAsync(photos.Photos[0].Url));
 
             photos.SavePhotosCommand.Execute(null);
 
-            DriverApp.WaitUntil(() => _app.Navigation.Backs == 1);
+            await DriverApp.WaitUntil(() => _app.Navigation.Backs == 1);
             Assert.Equal(photos.Photos[0].Url, (string)_app.Api.Store.Orders.Find("ord-1001")["images"][0]["url"]);
         }
 
@@ -240,10 +240,10 @@ namespace Miretra.Tests.Drivers
 
             main.FundWalletOperation = true;
             main.UpdateDriverWalletCommand.Execute(2.5m);
-            DriverApp.WaitUntil(() => main.User.WalletBalance == 12.5m && !main.ShowLoader);
+            await DriverApp.WaitUntil(() => main.User.WalletBalance == 12.5m && !main.ShowLoader);
             main.FundWalletOperation = false;
             main.UpdateDriverWalletCommand.Execute(4m);
-            DriverApp.WaitUntil(() => main.User.WalletBalance == 8.5m && !main.ShowLoader);
+            await DriverApp.WaitUntil(() => main.User.WalletBalance == 8.5m && !main.ShowLoader);
 
             Assert.Equal(8.5m, (decimal)_app.Api.Store.Account(DriverApp.DriverId)["walletBalance"]);
             Assert.Equal(2, _app.Device.Popups.Count(p => p == AppResources.Wallet_Change_Confirmation));
@@ -256,7 +256,7 @@ namespace Miretra.Tests.Drivers
 
             _app.Get<BreakVm>().GoBackCommand.Execute(null);
 
-            DriverApp.WaitUntil(() => _app.Navigation.Backs == 1);
+            await DriverApp.WaitUntil(() => _app.Navigation.Backs == 1);
             Assert.NotEqual(before.Session, _app.Vars.User.Session);
             Assert.NotNull(_app.Api.Store.AccountBySession(_app.Vars.User.Session));
             Assert.True(DateTime.Now - _app.Vars.LastBreakTime < TimeSpan.FromMinutes(1));
@@ -276,7 +276,7 @@ namespace Miretra.Tests.Drivers
             Assert.Equal(0, _app.Navigation.Backs);
             await http.PostAsync("backoffice/drivers/drv-1/shift", null);
 
-            DriverApp.WaitUntil(() => _app.Navigation.Backs == 1, 8);
+            await DriverApp.WaitUntil(() => _app.Navigation.Backs == 1, 8);
             Assert.False(awaiting.AwaitingForShift);
             Assert.NotNull(_app.Api.Store.AccountBySession(_app.Vars.User.Session));
         }
@@ -289,11 +289,11 @@ namespace Miretra.Tests.Drivers
             _app.SetServerStatus("ord-1002", OrderStatus.Canceled);
             var main = _app.Get<MainVm>();
             main.OnNavigatedTo(NavigationCase.Forward);
-            DriverApp.WaitUntil(() => main.ActiveOrders?.Count == 0);
+            await DriverApp.WaitUntil(() => main.ActiveOrders?.Count == 0);
 
             main.LogoutDriverCommand.Execute(null);
 
-            DriverApp.WaitUntil(() => _app.Navigation.Opened.Contains(PageName.Welcome));
+            await DriverApp.WaitUntil(() => _app.Navigation.Opened.Contains(PageName.Welcome));
             Assert.False(_app.Vars.User.LoggedIn);
             Assert.False(_app.Location.Started);
             Assert.Null(_app.Api.Store.AccountBySession(_app.Vars.User.Session));

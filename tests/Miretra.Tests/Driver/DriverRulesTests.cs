@@ -30,12 +30,12 @@ namespace Miretra.Tests.Drivers
             var raised = 0;
             _app.Refresh.OnNewData += (sender, args) => Interlocked.Increment(ref raised);
 
-            _app.CurrentOrder("ord-1002", OrderStatus.SendingToTheRecipient);
+            await _app.CurrentOrder("ord-1002", OrderStatus.SendingToTheRecipient);
             Assert.Equal(new[] { "ord-1002", "ord-1001" }, _app.Refresh.ActiveOrders.Select(o => o.Id));
 
             _app.SetServerStatus("ord-1002", OrderStatus.DELIVERED);
             _app.SetServerStatus("ord-1001", OrderStatus.Canceled);
-            _app.RefreshUntil(() => _app.Refresh.ActiveOrders?.Count == 0);
+            await _app.RefreshUntil(() => _app.Refresh.ActiveOrders?.Count == 0);
             Assert.Null(_app.Refresh.CurrentOrder);
             Assert.True(raised >= 2);
         }
@@ -47,20 +47,20 @@ namespace Miretra.Tests.Drivers
             var hints = _app.Get<IDriverHintsProvider>();
             _app.Location.MoveTo(29.3859, 47.9774);
 
-            _app.CurrentOrder("ord-1001", OrderStatus.SendingToTheRecipient);
-            DriverApp.WaitUntil(() => hints.CurrentOrderHint == AppResources.Main_GoToPickupHint + " (1.1 km)");
+            await _app.CurrentOrder("ord-1001", OrderStatus.SendingToTheRecipient);
+            await DriverApp.WaitUntil(() => hints.CurrentOrderHint == AppResources.Main_GoToPickupHint + " (1.1 km)");
 
-            var order = _app.CurrentOrder("ord-1001", OrderStatus.ARRIVED_PICKUP);
+            var order = await _app.CurrentOrder("ord-1001", OrderStatus.ARRIVED_PICKUP);
             _app.Location.MoveTo(29.3759, 47.9774);
-            DriverApp.WaitUntil(() => hints.CurrentOrderHint == AppResources.Main_CompleteChecklistHint);
+            await DriverApp.WaitUntil(() => hints.CurrentOrderHint == AppResources.Main_CompleteChecklistHint);
 
             foreach (var product in order.Cart[0].Products)
                 _app.Get<IChecklistProvider>().CheckProduct(order, product);
             _app.Location.MoveTo(29.3759, 47.9774);
-            DriverApp.WaitUntil(() => hints.CurrentOrderHint == AppResources.Main_PickupTheOrderHint);
+            await DriverApp.WaitUntil(() => hints.CurrentOrderHint == AppResources.Main_PickupTheOrderHint);
 
-            _app.CurrentOrder("ord-1001", OrderStatus.ARRIVED_DESTINATION);
-            DriverApp.WaitUntil(() => hints.CurrentOrderHint == AppResources.Main_GiveTheOrderToTheCustomerHint);
+            await _app.CurrentOrder("ord-1001", OrderStatus.ARRIVED_DESTINATION);
+            await DriverApp.WaitUntil(() => hints.CurrentOrderHint == AppResources.Main_GiveTheOrderToTheCustomerHint);
         }
 
         [Fact]
@@ -68,22 +68,22 @@ namespace Miretra.Tests.Drivers
         {
             await _app.LogIn();
             var geofence = _app.Get<IGeofenceProvider>();
-            _app.CurrentOrder("ord-1001", OrderStatus.SendingToTheRecipient);
+            await _app.CurrentOrder("ord-1001", OrderStatus.SendingToTheRecipient);
             Assert.False(geofence.IsNearPickup);
 
             _app.Location.MoveTo(29.3759, 47.9774);
-            DriverApp.WaitUntil(() => _app.ServerStatus("ord-1001") == OrderStatus.ARRIVED_PICKUP);
+            await DriverApp.WaitUntil(() => _app.ServerStatus("ord-1001") == OrderStatus.ARRIVED_PICKUP);
             Assert.True(geofence.IsNearPickup);
 
-            _app.CurrentOrder("ord-1001", OrderStatus.GOING_TO_DESTINATION);
+            await _app.CurrentOrder("ord-1001", OrderStatus.GOING_TO_DESTINATION);
             Assert.False(geofence.IsNearDestination);
             _app.Location.MoveTo(29.3340, 48.0750);
-            DriverApp.WaitUntil(() => _app.ServerStatus("ord-1001") == OrderStatus.ARRIVED_DESTINATION);
+            await DriverApp.WaitUntil(() => _app.ServerStatus("ord-1001") == OrderStatus.ARRIVED_DESTINATION);
             Assert.True(geofence.IsNearDestination);
         }
 
         [Fact]
-        public void TheChecklistCountsVendorDeliveredProductsAndIsKeptOnTheDevice()
+        public async Task TheChecklistCountsVendorDeliveredProductsAndIsKeptOnTheDevice()
         {
             var milk = new Product { Name = "Milk" };
             var order = new Order { Id = "o-1", Cart = new List<Vendor> { new Vendor { Products = new List<Product> { milk, new Product { Name = "Bread", VendorDelivered = true } } } } };
@@ -101,7 +101,7 @@ namespace Miretra.Tests.Drivers
         }
 
         [Fact]
-        public void AnOrderIsActiveFromItsAcceptanceUntilItIsDelivered()
+        public async Task AnOrderIsActiveFromItsAcceptanceUntilItIsDelivered()
         {
             var helper = _app.Get<IOrderStatusHelper>();
 

@@ -158,6 +158,7 @@ namespace Miretra.Tests.Drivers
             await DriverApp.WaitUntil(() => _app.ServerStatus("ord-1002") == OrderStatus.DELIVERED);
             Assert.Equal(14.1m, (decimal)_app.Api.Store.Account(DriverApp.DriverId)["walletBalance"]);
             Assert.Equal(14.1m, _app.Vars.User.WalletBalance);
+            Assert.True(_app.Vars.User.LoggedIn);
         }
 
         [Fact]
@@ -247,6 +248,7 @@ namespace Miretra.Tests.Drivers
 
             Assert.Equal(8.5m, (decimal)_app.Api.Store.Account(DriverApp.DriverId)["walletBalance"]);
             Assert.Equal(2, _app.Device.Popups.Count(p => p == AppResources.Wallet_Change_Confirmation));
+            Assert.True(_app.Vars.User.LoggedIn);
         }
 
         [Fact]

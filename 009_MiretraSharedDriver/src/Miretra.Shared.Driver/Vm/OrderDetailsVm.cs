@@ -204,6 +204,7 @@ namespace Miretra.Shared.Driver.Vm
                 userResult.Content.LoginNumber = appVariables.User.LoginNumber;
                 userResult.Content.Password = appVariables.User.Password;
                 userResult.Content.Session = appVariables.User.Session;
+                userResult.Content.LoggedIn = appVariables.User.LoggedIn;
                 appVariables.User = userResult.Content;
             }
 

@@ -266,6 +266,7 @@ namespace Miretra.Shared.Driver.Vm
                     userResult.Content.Password = _appVariables.User.Password;
 
                     userResult.Content.Session = _appVariables.User.Session;
+                    userResult.Content.LoggedIn = _appVariables.User.LoggedIn;
                     _appVariables.User = userResult.Content;
 
                     User.WalletBalance = userResult.Content.WalletBalance;

@@ -36,11 +36,14 @@ namespace MiretraApi
             builder.Logging.SetMinimumLevel(LogLevel.Warning);
 
             store = Store.Load(Path.Combine(AppContext.BaseDirectory, "data.json"));
+            builder.Services.AddSingleton(store);
+            builder.Services.AddSignalR();
 
             var app = builder.Build();
             SharedRoutes.Map(app, store);
             DriverRoutes.Map(app, store);
             BackOfficeRoutes.Map(app, store);
+            CustomerRoutes.Map(app, store);
             return app;
         }
     }

@@ -39,6 +39,32 @@ namespace MiretraApi
             }
         }
 
+        public List<JObject> OfUser(string userId)
+        {
+            lock (_lock)
+            {
+                return _orders.Where(o => (string)o["userId"] == userId).Select(o => (JObject)o.DeepClone()).ToList();
+            }
+        }
+
+        /// <summary>
+        /// Adds a new order, numbered after the others, and answers it as it now is.
+        /// </summary>
+        public JObject Add(JObject order)
+        {
+            lock (_lock)
+            {
+                var number = 1001 + _orders.Count;
+                order["id"] = "ord-" + number;
+                order["orderNumber"] = number.ToString();
+                _orders.Add(order);
+                order = (JObject)order.DeepClone();
+            }
+
+            Changed?.Invoke(order);
+            return order;
+        }
+
         public List<JObject> AssignedTo(string driverId)
         {
             lock (_lock)

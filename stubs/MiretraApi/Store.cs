@@ -1,6 +1,7 @@
 // Stand-in for the Miretra backend: the data it keeps in memory. Seeded from data.json (areas, vendors with
-// products, accounts of customers and drivers, remote config, promo codes, special offers, orders); while it
-// runs it also keeps sessions, uploaded images and the positions users report.
+// products, keywords, accounts of customers and drivers, remote config, payment methods, promo codes, special
+// offers, orders); while it runs it also keeps new accounts, sessions, uploaded images, the positions users report,
+// the SMS codes it sends and the access tokens of the order status hub.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,6 +16,8 @@ namespace MiretraApi
         private readonly Dictionary<string, string> _sessions = new Dictionary<string, string>();
         private readonly Dictionary<string, StoredImage> _images = new Dictionary<string, StoredImage>();
         private readonly Dictionary<string, JObject> _positions = new Dictionary<string, JObject>();
+        private readonly List<SentCode> _codes = new List<SentCode>();
+        private readonly Dictionary<string, string> _hubTokens = new Dictionary<string, string>();
 
         private Store(JObject seed)
         {
@@ -52,6 +55,16 @@ namespace MiretraApi
                 return Accounts.FirstOrDefault(a => (string)a["role"] == role &&
                     (phone != null ? (string)a["phone"] == phone : (string)a["id"] == id));
             }
+        }
+
+        public JObject AddAccount(JObject account)
+        {
+            lock (_lock)
+            {
+                Accounts.Add(account);
+            }
+
+            return account;
         }
 
         /// <summary>
@@ -148,6 +161,71 @@ namespace MiretraApi
                 return _positions.TryGetValue(accountId, out var position) ? (JObject)position.DeepClone() : null;
             }
         }
+
+        /// <summary>
+        /// Sends a new code of the given digits to the phone by SMS: the stand-in's SMS gateway is its log (standard
+        /// output); the code is also kept for LastCode and the back office.
+        /// </summary>
+        public string SendCode(string phone, string purpose, int digits)
+        {
+            var code = System.Security.Cryptography.RandomNumberGenerator.GetInt32((int)Math.Pow(10, digits - 1), (int)Math.Pow(10, digits)).ToString();
+            lock (_lock)
+            {
+                _codes.Add(new SentCode(phone, purpose, code, DateTimeOffset.UtcNow));
+            }
+
+            Console.WriteLine("SMS to " + phone + ": your Miretra " + purpose + " is " + code);
+            return code;
+        }
+
+        /// <summary>
+        /// The last code sent to the phone (for the purpose, when given), or null.
+        /// </summary>
+        public SentCode LastCode(string phone, string purpose = null)
+        {
+            lock (_lock)
+            {
+                return _codes.LastOrDefault(c => c.Phone == phone && (purpose == null || c.Purpose == purpose));
+            }
+        }
+
+        public string IssueHubToken(string hubName)
+        {
+            var token = Guid.NewGuid().ToString("N");
+            lock (_lock)
+            {
+                _hubTokens[token] = hubName;
+            }
+
+            return token;
+        }
+
+        public string HubOf(string token)
+        {
+            lock (_lock)
+            {
+                return token != null && _hubTokens.TryGetValue(token, out var hubName) ? hubName : null;
+            }
+        }
+    }
+
+    public class SentCode
+    {
+        public SentCode(string phone, string purpose, string code, DateTimeOffset at)
+        {
+            Phone = phone;
+            Purpose = purpose;
+            Code = code;
+            At = at;
+        }
+
+        public string Phone { get; }
+
+        public string Purpose { get; }
+
+        public string Code { get; }
+
+        public DateTimeOffset At { get; }
     }
 
     public class StoredImage

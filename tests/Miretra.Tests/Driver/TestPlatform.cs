@@ -96,10 +96,11 @@ namespace Miretra.Tests.Drivers
     }
 
     /// <summary>
-    /// The rest of the device: settings in a dictionary, the UI thread runs inline, messages are recorded.
+    /// The rest of the device: settings in a dictionary, the UI thread runs inline, messages and push tags are recorded.
     /// </summary>
     public class TestDevice : ISettingsAdapter, IDispatcherAdapter, IAppVersionAdapter, IBottomBarPopupAdapter, IPhoneCallAdapter,
-        IMapNavigationAdapter, IAppCenterEventAdapter, ILanguageAdapter, IDeviceInfoAdapter
+        IMapNavigationAdapter, IAppCenterEventAdapter, ILanguageAdapter, IDeviceInfoAdapter, IOpenStoreAdapter, IAppsFlyerAdapter,
+        ISolneTraNotificationsAdapter
     {
         public ConcurrentDictionary<string, string> Settings { get; } = new ConcurrentDictionary<string, string>();
 
@@ -142,5 +143,17 @@ namespace Miretra.Tests.Drivers
         public string Manufacturer => "Test";
 
         public string Model => "Test";
+
+        public ConcurrentQueue<string> PushTags { get; } = new ConcurrentQueue<string>();
+
+        public void GoToStore()
+        {
+        }
+
+        public string AppsFlyerUID => "test-appsflyer";
+
+        public void RegisterUserTag(string tag) => PushTags.Enqueue(tag);
+
+        public void RegisterVendorOrderCreatedTags(string categoryId, string vendorName) => PushTags.Enqueue(categoryId + ": " + vendorName);
     }
 }

@@ -86,7 +86,7 @@ namespace Miretra.Shared.Customer.Vm
         {
             NewOrder = _orderCreator.Order;
 
-            if (_navigationAdapter.Backstack.Contains(PageName.CategorySubcategories))
+            if (_navigationAdapter.Backstack.Contains(PageName.Areas))
             {
                 var newAddress = SimpleIoc.Default.GetInstance<AreasVm>().ExposedAddress;
                 var newArea = SimpleIoc.Default.GetInstance<AreasVm>().ExposedArea;

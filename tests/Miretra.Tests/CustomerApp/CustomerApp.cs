@@ -85,14 +85,18 @@ namespace Miretra.Tests.CustomerApp
         }
 
         /// <summary>
-        /// A new order from the vendor to the saved address of that name, as the home page starts it.
+        /// A new order from the vendor to the saved address of that name (none when null), as the home page starts it.
         /// </summary>
         public async Task<Vendor> NewOrder(string vendorId, string address = "Home")
         {
             var vendor = (await Get<IApiManager>().GetVendor(vendorId)).Content;
             Orders.Create();
             Orders.AddCategory(new Category { Id = "groceries", Name = "Groceries" });
-            Orders.AddDeliveryAddress(Vars.User.SavedLocations.First(l => l.Name == address));
+            if (address != null)
+            {
+                Orders.AddDeliveryAddress(Vars.User.SavedLocations.First(l => l.Name == address));
+            }
+
             Orders.AddVendor(vendor);
             return vendor;
         }

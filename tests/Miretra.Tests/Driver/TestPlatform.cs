@@ -57,10 +57,13 @@ namespace Miretra.Tests.Drivers
     {
         public ConcurrentQueue<string> Titles { get; } = new ConcurrentQueue<string>();
 
+        public ConcurrentQueue<string> Messages { get; } = new ConcurrentQueue<string>();
+
         public bool Answer { get; set; } = true;
 
         public Task<bool> Show(string title, string message, string ok, string cancel = null)
         {
+            Messages.Enqueue(message);
             Titles.Enqueue(title ?? message);
             return Task.FromResult(Answer);
         }

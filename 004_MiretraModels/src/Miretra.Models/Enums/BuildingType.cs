@@ -17,6 +17,8 @@ namespace Miretra.Models.Enums
         House,
         Villa = House,
         Office,
-        Office_Building = Office
+        Office_Building = Office,
+        Unknown = None,
+        Room_within_a_house = Office + 1
     }
 }

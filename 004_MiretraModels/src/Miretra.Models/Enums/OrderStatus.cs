@@ -38,6 +38,8 @@ namespace Miretra.Models.Enums
         SentToTheBranch,
         ReadyToBeSentToRecipient,
         Readyforpickup = ReadyToBeSentToRecipient,
+        ReadyForPickup = ReadyToBeSentToRecipient,
+        ReadyForCollection = ReadyToBeSentToRecipient,
         order_accepted_on_road,
         order_accepted_vendor_in_progress,
         DeliveryArrivedAtVendorsStore = order_accepted_vendor_in_progress,
@@ -52,6 +54,7 @@ namespace Miretra.Models.Enums
         ARRIVED_PICKUP = order_accepted_driver_arived,
         ArrivedPickup = order_accepted_driver_arived,
         DriverArrivedToStore = order_accepted_driver_arived,
+        Loading = order_accepted_driver_arived,
         issue_at_pickup,
         order_picked_up,
         PICKED_UP = order_picked_up,
@@ -74,6 +77,9 @@ namespace Miretra.Models.Enums
         OnTheWayReturning,
         returned_to_sender,
         canceled_after_pickup,
-        canceled_after_collecting_money
+        canceled_after_collecting_money,
+
+        // named by the driver's products screen (swaps), never sent here
+        Supply
     }
 }

@@ -13,6 +13,12 @@ namespace Miretra.Models.Enums
         Knet = KNet,
         TapCreditCard,
         OnlinePaymentService = TapCreditCard,
-        TapKnet
+        TapKnet,
+
+        // names the driver's order details screen uses
+        OnDelivery = Cash,
+        Card = TapCreditCard,
+        Internal = TapKnet + 1,
+        SavedCard
     }
 }

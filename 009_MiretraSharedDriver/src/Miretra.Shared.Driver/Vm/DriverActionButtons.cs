@@ -12,6 +12,11 @@ namespace Miretra.Shared.Driver.Vm
         OrderDeliveredWithComplaints,
         Holded,
         CompleteChecklist,
-        EditOrderPhotos
+        EditOrderPhotos,
+
+        // names the order details screen uses for the same buttons
+        GoToDestination = NavigateToDestination,
+        IssueAtDestination = OrderDeliveredWithComplaints,
+        OrderHolded = Holded
     }
 }

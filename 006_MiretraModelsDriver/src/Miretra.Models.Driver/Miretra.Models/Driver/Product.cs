@@ -14,6 +14,9 @@ namespace Miretra.Models.Driver
 
         public bool Checked { get; set; }
 
+        [JsonProperty(PropertyName = "specialInstructions")]
+        public string SpecialInstructions { get; set; }
+
         [JsonProperty(PropertyName = "options")]
         public List<ProductOption> Options { get; set; }
     }

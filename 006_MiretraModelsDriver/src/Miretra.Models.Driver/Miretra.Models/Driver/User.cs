@@ -1,7 +1,12 @@
+using Newtonsoft.Json;
+
 namespace Miretra.Models.Driver
 {
     public class User : Api.User
     {
+        [JsonProperty("userNumber")]
+        public string UserNumber { get; set; }
+
         public bool LoggedIn { get; set; }
 
         public string LoginNumber { get; set; }

@@ -14,6 +14,11 @@ namespace Miretra.Models.Driver.Enum
 
         OrderDeliveredWithComplaints = OtherReason,
 
-        UnvailableAtDestination = CustomerUnavailable
+        UnvailableAtDestination = CustomerUnavailable,
+
+        // names the order details' issue dialog uses, by what each of its messages says
+        MissingProducts = WrongItems,
+        Other = OtherReason,
+        CannotReachLocation = CustomerUnavailable
     }
 }

@@ -5,6 +5,8 @@ namespace Miretra.Models.Driver.Enum
         Return,
         Collect,
         Charge = Collect,
-        Refund = Return
+        Refund = Return,
+        CollectedMoney = Collect,
+        BroughtBackFee = Return
     }
 }

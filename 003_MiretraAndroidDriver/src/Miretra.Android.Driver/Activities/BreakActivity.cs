@@ -3,7 +3,6 @@ using Android.OS;
 using Android.Widget;
 using Miretra.Android.Adapters;
 using Miretra.Android.Adapters.Helpers;
-using Miretra.Android.Driver.Resources.layout;
 using Miretra.Shared.Driver.Vm;
 
 namespace Miretra.Android.Driver.Activities

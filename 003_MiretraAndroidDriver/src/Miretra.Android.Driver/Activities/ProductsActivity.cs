@@ -12,12 +12,12 @@ using Miretra.Shared.Driver.Vm;
 using GalaSoft.MvvmLight.Helpers;
 using ImageViews.Photo;
 using Miretra.IAdapters;
-using Miretra.Android.Driver.Resources.layout;
 using Android.Support.V7.Widget;
 using Miretra.Models.Enums;
 using Miretra.Models.Driver.Enum;
 using Miretra.Models.Driver;
 using Miretra.Models.Api;
+using OrderStatus = Miretra.Models.Enums.OrderStatus;
 
 namespace Miretra.Android.Driver.Activities
 {

@@ -32,6 +32,7 @@ using Miretra.Shared.Driver;
 using Miretra.Shared.Driver.Vm;
 using Android.Text;
 using System.Globalization;
+using OrderStatus = Miretra.Models.Enums.OrderStatus;
 
 namespace Miretra.Android.Driver.Activities
 {

@@ -13,7 +13,6 @@ using Miretra.Android.Adapters.Helpers;
 using Miretra.Android.Driver.Activities;
 using Miretra.Android.Driver.Helpers.Classes;
 using Miretra.Android.Driver.Helpers.Interfaces;
-using Miretra.Shared.Driver.ViewModels;
 using Miretra.Models.Driver;
 using Java.Lang;
 using Miretra.Models.Driver.Enum;

@@ -3,7 +3,6 @@ using Android.Net;
 using Android.Runtime;
 using Android.Views;
 using GalaSoft.MvvmLight.Ioc;
-using Miretra.Android.Manager;
 using Miretra.Models.Driver.Enum;
 using Miretra.Shared.Driver.Interfaces;
 using Org.Json;
@@ -14,10 +13,7 @@ using Miretra.Android.Adapters;
 using Miretra.Android.Driver.Helpers;
 using Miretra.Models;
 using Miretra.Models.Enums;
-using Miretra.Models.StartupActions;
 using Miretra.Shared.Interfaces;
-using Miretra.Shared.Services;
-using Miretra.Shared.ViewModels;
 using Plugin.CurrentActivity;
 using Exception = System.Exception;
 using Object = Java.Lang.Object;
@@ -79,6 +75,7 @@ namespace Miretra.Android.Driver.Helpers
 	        });
 	        
 			SimpleIoc.Default.GetInstance<IOrdersRefreshProvider>().ForceUpdate();
+			additionalStartupAction?.Invoke();
         }
     }
 }

@@ -172,6 +172,7 @@ namespace Android.StandIn
                 {
                     Granted.Clear();
                     Preferences.Clear();
+                    Location = InitialLocation();
                 }
                 lock (Crashes)
                     Crashes.Clear();

@@ -100,7 +100,8 @@ namespace Miretra.Tests.DriverApp
             Shows<ProductsActivity>();
             Until(() => Text("tvProductName[3]") == "Ice 2 kg");
             Tap("cardViewSaveCart");
-            Until(() => Order()["cart"][0]["products"].Count() == 3);
+            Until(() => _device.Find("cardViewSaveCart").Visibility == ViewStates.Gone);
+            Assert.Equal(3, Order()["cart"][0]["products"].Count());
             Assert.Equal(2m, (decimal)Order()["cart"][0]["products"][2]["quantity"]);
             _device.Run("back");
             Tap("card_view_order_details_edit_order_photos");
@@ -114,8 +115,9 @@ namespace Miretra.Tests.DriverApp
             Tap(AppResources.Yes);
             Until(() => Status() == OrderStatus.PICKED_UP);
             Tap("card_view_order_details_go_to_destination");
-            Until(() => Status() == OrderStatus.GOING_TO_DESTINATION);
-            Assert.Contains("back to the app", _device.Run("back"));
+            Until(() => _device.Screen().Contains("in front: another app, android.intent.action.VIEW google.navigation:q=29.334,48.075"));
+            Assert.Equal(OrderStatus.GOING_TO_DESTINATION, Status());
+            _device.Run("back");
             Tap("card_view_order_details_arrived_destination");
             Tap(AppResources.Yes);
             Until(() => Status() == OrderStatus.ARRIVED_DESTINATION);
@@ -143,9 +145,8 @@ namespace Miretra.Tests.DriverApp
             Assert.Equal(6m, (decimal)_api.Store.Account(Drivers.DriverApp.DriverId)["walletBalance"]);
 
             Assign("ord-1002", Drivers.DriverApp.DriverId);
-            _device.Run("push {\"type\":\"ORDER_ASSIGNED\"} A new order");
+            var output = _device.Run("push {\"type\":\"ORDER_ASSIGNED\"} A new order");
             Until(() => Text("activeOrderTitle[2]") == "Assigned order: 1002");
-            var output = string.Empty;
             Until(() => (output += _device.TakeOutput()).Contains("sound: new_order_sound"));
 
             var main = _device.CurrentActivity;

@@ -89,7 +89,7 @@ namespace Miretra.Tests.DriverApp
             Tap(AppResources.Yes);
             Until(() => Status() == OrderStatus.ARRIVED_PICKUP);
 
-            // at the pickup: a product the customer lacks is added and the cart saved, then a photo of the order
+            // at the pickup: a product is added to the cart and the cart saved, then a photo of the order is taken
             Tap("card_view_order_details_complete_checklist");
             Tap("cardViewAddProduct");
             Shows<CustomProductActivity>();

@@ -1,9 +1,11 @@
 // Stand-in for the Miretra backend: the rules of a customer's order, as the customer app sends it (its Order:
 // the vendor under "Vendor", the cart's products with their quantities and chosen options, the address under "to").
-// An order is valid when the vendor is active and open by its opening hours (Kuwait time), delivers to the address's
-// area, every product is the vendor's, active, with each required option chosen, and the cart holds at least the
-// vendor's minimum items. Totals come from the vendor's own prices (product price plus the chosen suboptions), less
-// the promo code (percent or value off the subtotal, or free delivery), plus the vendor's delivery fee.
+// An order is valid when the vendor is active and open by its opening hours (Kuwait time; seven periods are those of
+// Monday to Sunday, fewer hold on every day), delivers to the address's area, every product is the vendor's, active,
+// with each required option chosen, and the cart holds at least the vendor's minimum items. A custom order (flag
+// CustomOrder) goes to the Miretra vendor with the customer's own products at the customer's prices. Totals come from
+// the vendor's own prices (product price plus the chosen suboptions), less the promo code (percent or value off the
+// subtotal, or free delivery), plus the vendor's delivery fee.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -33,8 +35,9 @@ namespace MiretraApi
 
         public static bool IsOpen(JObject vendor, DateTimeOffset at)
         {
-            var time = at.ToOffset(KuwaitOffset).TimeOfDay;
-            return vendor["openingHours"] is JArray hours && hours.Any(h =>
+            var local = at.ToOffset(KuwaitOffset);
+            var time = local.TimeOfDay;
+            return vendor["openingHours"] is JArray all && (all.Count == 7 ? new[] { all[((int)local.DayOfWeek + 6) % 7] } : all.ToArray()).Any(h =>
             {
                 var from = TimeSpan.Parse((string)h["from"], CultureInfo.InvariantCulture);
                 var to = TimeSpan.Parse((string)h["to"], CultureInfo.InvariantCulture);
@@ -90,11 +93,12 @@ namespace MiretraApi
             }
 
             var quote = new Quote(null) { Vendor = vendor };
+            var custom = (((int?)Get(order, "flags") ?? 0) & (int)Miretra.Models.Api.OrderFlags.CustomOrder) != 0;
             foreach (var item in Get(Get(order, "cart")?.First, "products")?.Children<JObject>() ?? Enumerable.Empty<JObject>())
             {
-                var product = vendor["products"].Children<JObject>().FirstOrDefault(p => (string)p["id"] == (string)item["id"]);
+                var product = custom ? item : vendor["products"].Children<JObject>().FirstOrDefault(p => (string)p["id"] == (string)item["id"]);
                 var quantity = (decimal?)item["quantity"] ?? 0;
-                if (product == null || !(bool)product["active"])
+                if (product == null || !(custom || (bool)product["active"]))
                 {
                     return new Quote((string)item["name"] + " is not available.");
                 }
@@ -128,7 +132,7 @@ namespace MiretraApi
                 quote.Products.Add(line);
                 quote.Items += quantity;
                 quote.Subtotal += quantity * price;
-                quote.PreparationTime = Math.Max(quote.PreparationTime, (int)product["preparationTime"]);
+                quote.PreparationTime = Math.Max(quote.PreparationTime, (int?)product["preparationTime"] ?? 0);
             }
 
             var minimum = (int?)vendor["minimumItems"] ?? 1;

@@ -26,12 +26,13 @@ namespace MiretraApi
 
         public static void Map(IEndpointRouteBuilder app, Store store)
         {
-            OrderStatusHub.Forward(app.ServiceProvider.GetRequiredService<IHubContext<OrderStatusHub>>(), store.Orders);
+            OrderStatusHub.Forward(app.ServiceProvider.GetRequiredService<IHubContext<OrderStatusHub>>(), store);
             app.MapHub<OrderStatusHub>(OrderStatusHub.Path);
 
             MapCatalogue(app, store);
             MapUsers(app, store);
             MapOrders(app, store);
+            CustomerAccountRoutes.Map(app, store);
         }
 
         private static void MapCatalogue(IEndpointRouteBuilder app, Store store)
@@ -98,7 +99,7 @@ namespace MiretraApi
             app.MapGet("promo-codes/{code}", (string code) =>
             {
                 var promo = CustomerOrders.PromoCode(store, code);
-                return promo == null ? Error(StatusCodes.Status404NotFound, "Promo code " + code + " not found") : Http.Json(promo);
+                return promo == null ? Error(StatusCodes.Status404NotFound, "Promotional code " + code + " not found") : Http.Json(promo);
             });
         }
 
@@ -169,7 +170,7 @@ namespace MiretraApi
                     return Error(StatusCodes.Status400BadRequest, "Please wait for SMS or wait at least 3 minutes for new password request");
                 }
 
-                store.ChangeAccount(customer, c => c["password"] = store.SendCode(phone, "password", 6));
+                store.ChangeAccount(customer, c => c["password"] = store.SendCode(phone, "password", 4));
                 return Http.Json(new { });
             });
 
@@ -266,14 +267,14 @@ namespace MiretraApi
             }));
 
             app.MapGet("users/{id}/orders/{orderId}", (HttpContext context, string id, string orderId) =>
-                WithOrder(context, store, id, orderId, (customer, order) => Http.Json(order)));
+                WithOrder(context, store, id, orderId, (customer, order) => Http.Json(OrderView(context, store, order))));
 
             app.MapPost("users/{id}/orders/{orderId}/payments", (HttpContext context, string id, string orderId) =>
-                WithOrder(context, store, id, orderId, (customer, order) => Orders.StatusOf(order) != OrderStatus.Pending_Payment
-                    ? Error(StatusCodes.Status400BadRequest, "Order " + orderId + " is paid")
+                WithOrder(context, store, id, orderId, (customer, order) => (decimal)order["toPay"] == 0 || CustomerOrders.PaymentMethodOf(order) == PaymentMethod.Cash
+                    ? Error(StatusCodes.Status400BadRequest, "Order " + orderId + " is paid or paid in cash")
                     : Http.Json(PaymentUrl(context, orderId), StatusCodes.Status201Created)));
 
-            // the online payment page: the customer pays or cancels; a paid order goes to the driver
+            // the online payment page: the customer pays or cancels; an order placed to be paid online goes to the driver once paid
             app.MapGet("payments/{orderId}", (string orderId) =>
             {
                 var order = store.Orders.Find(orderId);
@@ -289,9 +290,9 @@ namespace MiretraApi
                 var paid = (await context.Request.ReadFormAsync())["result"] == "paid";
                 var order = paid ? store.Orders.Change(orderId, o =>
                 {
+                    o["toPay"] = 0;
                     if (Orders.StatusOf(o) == OrderStatus.Pending_Payment)
                     {
-                        o["toPay"] = 0;
                         o["driverId"] = CustomerOrders.DriverId(store);
                         Orders.SetStatus(o, nameof(OrderStatus.ReadyToBeSentToRecipient));
                     }
@@ -338,6 +339,7 @@ namespace MiretraApi
 
             var vendor = quote.Vendor;
             var cash = payment == PaymentMethod.Cash;
+            var flags = (int?)CustomerOrders.Get(order, "flags") ?? 0;
             var placed = store.Orders.Add(new JObject
             {
                 ["userId"] = customer["id"],
@@ -350,8 +352,9 @@ namespace MiretraApi
                 ["estimatedPreparationTime"] = quote.PreparationTime,
                 ["customerEstimatedDeliveryTime"] = quote.DeliveryTime,
                 ["description"] = CustomerOrders.Get(order, "description"),
-                ["from"] = CustomerOrders.LocationOf(vendor),
+                ["from"] = (flags & (int)Miretra.Models.Api.OrderFlags.CustomOrder) != 0 ? CustomerOrders.Get(order, "from") : CustomerOrders.LocationOf(vendor),
                 ["to"] = to,
+                ["scheduleDeliveryAt"] = CustomerOrders.Get(order, "scheduleDeliveryAt"),
                 ["cart"] = new JArray(new JObject
                 {
                     ["id"] = vendor["id"], ["name"] = vendor["name"], ["nameLangAr"] = vendor["nameLangAr"], ["category"] = vendor["category"],
@@ -365,7 +368,7 @@ namespace MiretraApi
                 ["toPay"] = quote.Total - quote.UsedWalletCredits,
                 ["promoCode"] = quote.Promo?["code"],
                 ["paymentType"] = (int)payment,
-                ["flags"] = 0
+                ["flags"] = flags
             });
 
             if (!cash)
@@ -410,7 +413,22 @@ namespace MiretraApi
             return user;
         }
 
-        private static string PaymentUrl(HttpContext context, string orderId) => Http.BaseUrl(context) + "payments/" + orderId;
+        /// <summary>
+        /// An order as its customer sees it: with the ways it may be paid, and while a driver brings it, the route to follow.
+        /// </summary>
+        private static JObject OrderView(HttpContext context, Store store, JObject order)
+        {
+            order["availablePaymentMethods"] = new JArray(CustomerOrders.PaymentMethods(store).Cast<int>());
+            var status = Orders.StatusOf(order);
+            if (order["driverId"]?.Type == JTokenType.String && status >= OrderStatus.order_accepted_driver_on_road && status <= OrderStatus.order_delivered)
+            {
+                order["customerDeliveryRoute"] = Http.BaseUrl(context) + "users/" + order["userId"] + "/orders/" + order["id"] + "/route-map";
+            }
+
+            return order;
+        }
+
+        public static string PaymentUrl(HttpContext context, string orderId) => Http.BaseUrl(context) + "payments/" + orderId;
 
         /// <summary>
         /// A phone number as kept: its digits only.
@@ -428,7 +446,7 @@ namespace MiretraApi
         /// <summary>
         /// Runs the action for the customer of the request's session; when an id is given it must be the customer's own.
         /// </summary>
-        private static IResult WithCustomer(HttpContext context, Store store, string id, Func<JObject, IResult> action)
+        public static IResult WithCustomer(HttpContext context, Store store, string id, Func<JObject, IResult> action)
         {
             var customer = Http.Caller(context, store);
             if (customer == null || (string)customer["role"] != "customer")
@@ -439,7 +457,7 @@ namespace MiretraApi
             return id != null && (string)customer["id"] != id ? Error(StatusCodes.Status403Forbidden, "Not the account of this session") : action(customer);
         }
 
-        private static IResult WithOrder(HttpContext context, Store store, string id, string orderId, Func<JObject, JObject, IResult> action)
+        public static IResult WithOrder(HttpContext context, Store store, string id, string orderId, Func<JObject, JObject, IResult> action)
         {
             return WithCustomer(context, store, id, customer =>
             {

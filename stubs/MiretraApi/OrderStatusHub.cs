@@ -2,7 +2,8 @@
 // to hear about its orders. GET hubs/{hubName} (CustomerRoutes) hands out the hub's address and an access token for the
 // hub name "customer_<userId>"; a connection with that token joins the group of that name, one without a known token is
 // closed. Every order change (Orders.Changed) goes to the group of the order's customer as "updateOrderStatus" with
-// {orderId, status}.
+// {orderId, status}; every position a driver reports (Store.PositionChanged) goes to the customers of the driver's
+// orders as "updateDriverLocation" with {orderId, location: {lat, lng}}.
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.SignalR;
@@ -39,12 +40,20 @@ namespace MiretraApi
         }
 
         /// <summary>
-        /// Tells the customer of each changed order about it.
+        /// Tells the customer of each changed order about it, and the customers of a driver's orders where the driver is.
         /// </summary>
-        public static void Forward(IHubContext<OrderStatusHub> hub, Orders orders)
+        public static void Forward(IHubContext<OrderStatusHub> hub, Store store)
         {
-            orders.Changed += order => hub.Clients.Group("customer_" + (string)order["userId"]).SendAsync("updateOrderStatus",
+            store.Orders.Changed += order => hub.Clients.Group("customer_" + (string)order["userId"]).SendAsync("updateOrderStatus",
                 new Dictionary<string, string> { ["orderId"] = (string)order["id"], ["status"] = (string)order["status"] });
+            store.PositionChanged += (accountId, lat, lng) =>
+            {
+                foreach (var order in store.Orders.AssignedTo(accountId))
+                {
+                    hub.Clients.Group("customer_" + (string)order["userId"]).SendAsync("updateDriverLocation",
+                        new { orderId = (string)order["id"], location = new { lat, lng } });
+                }
+            };
         }
     }
 }

@@ -1,7 +1,8 @@
 // Stand-in for the Miretra backend: the data it keeps in memory. Seeded from data.json (areas, vendors with
 // products, keywords, accounts of customers and drivers, remote config, payment methods, promo codes, special
-// offers, orders); while it runs it also keeps new accounts, sessions, uploaded images, the positions users report,
-// the SMS codes it sends and the access tokens of the order status hub.
+// offers, orders, known places); while it runs it also keeps new accounts, sessions, uploaded images, the positions
+// users report (PositionChanged tells of each), support requests, the SMS codes it sends and the access tokens of the
+// order status hub.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -34,6 +35,13 @@ namespace MiretraApi
         public List<JObject> Accounts { get; }
 
         public Orders Orders { get; }
+
+        /// <summary>
+        /// Raised with the account id, latitude and longitude each time a user reports a position.
+        /// </summary>
+        public event Action<string, double, double> PositionChanged;
+
+        public List<JObject> SupportRequests { get; } = new List<JObject>();
 
         public static Store Load(string path)
         {
@@ -152,6 +160,8 @@ namespace MiretraApi
             {
                 _positions[accountId] = new JObject { ["lat"] = lat, ["lng"] = lng, ["at"] = DateTimeOffset.UtcNow };
             }
+
+            PositionChanged?.Invoke(accountId, lat, lng);
         }
 
         public JObject Position(string accountId)
@@ -159,6 +169,14 @@ namespace MiretraApi
             lock (_lock)
             {
                 return _positions.TryGetValue(accountId, out var position) ? (JObject)position.DeepClone() : null;
+            }
+        }
+
+        public void AddSupportRequest(JObject request)
+        {
+            lock (_lock)
+            {
+                SupportRequests.Add(request);
             }
         }
 

@@ -7,5 +7,11 @@ namespace Miretra.Models.Api
     {
         [JsonProperty(PropertyName = "KuwaitCityLocation")]
         public List<double> KuwaitCityLocation { get; set; }
+
+        /// <summary>
+        /// The lowest app version that may still be used (ICustomerAppVariables.MandatoryVersion); none when empty.
+        /// </summary>
+        [JsonProperty(PropertyName = "MandatoryVersion")]
+        public string MandatoryVersion { get; set; }
     }
 }

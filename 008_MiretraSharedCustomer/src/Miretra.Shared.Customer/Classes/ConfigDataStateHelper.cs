@@ -64,6 +64,7 @@ namespace Miretra.Shared.Customer.Classes
                 _appVariables.Categories = config.Categories;
                 _appVariables.PaymentGateways = config.PaymentGateways;
                 _appVariables.Introduction = config.Introduction;
+                _appVariables.MandatoryVersion = config.MandatoryVersion;
                 if (config.KuwaitCityLocation != null)
                 {
                     _appVariables.KuwaitCityLocation = config.KuwaitCityLocationLatLon;

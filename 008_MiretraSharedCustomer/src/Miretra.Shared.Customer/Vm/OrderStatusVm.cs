@@ -12,6 +12,7 @@ using Miretra.Shared.Interfaces;
 using Microsoft.AspNetCore.Http.Connections;
 using Microsoft.AspNetCore.Http.Connections.Client;
 using Microsoft.AspNetCore.SignalR.Client;
+using Microsoft.Extensions.DependencyInjection;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -164,6 +165,7 @@ namespace Miretra.Shared.Customer.Vm
                     .WithUrl(response.Content.ServiceUrl, HttpTransportType.WebSockets, options=> {
                         options.AccessTokenProvider = () => Task.FromResult(response.Content.AccessToken);
                     })
+                    .AddNewtonsoftJsonProtocol()
                     .Build();
 
 

@@ -309,7 +309,7 @@ namespace Miretra.Shared.Customer.Vm
             if (_userAddressesHelper.CheckIfImportantDataLocationAddressChangedFromMapPin(editedExposedAddress))
             {
                 var addressComponents = editedExposedAddress.DetailedAddress.StreetNumber + ",+" + editedExposedAddress.DetailedAddress.Street + ",+" + editedExposedAddress.DetailedAddress.Area;
-                var locationResponse = await _apiManager.GetLocationFromAddress(addressComponents);
+                var locationResponse = await _apiManager.GetLocationFromAddress(addressComponents, false);
                 if (!locationResponse.Success)
                 {
                     if (locationResponse.Code == HttpStatusCode.NotFound)

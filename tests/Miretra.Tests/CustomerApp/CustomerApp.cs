@@ -72,6 +72,15 @@ namespace Miretra.Tests.CustomerApp
         public IOrderCreator Orders => Get<IOrderCreator>();
 
         /// <summary>
+        /// The start as the splash page runs it: the config, the areas and the special vendors downloaded.
+        /// </summary>
+        public async Task StartUp()
+        {
+            Get<SplashVm>().StartUp();
+            await Until(() => Vars.Areas?.ContainsKey("all") == true && Vars.CachedVendors?.Count == 2);
+        }
+
+        /// <summary>
         /// Logs in through the login page.
         /// </summary>
         public async Task LogIn(string phone = Phone, string password = Password)

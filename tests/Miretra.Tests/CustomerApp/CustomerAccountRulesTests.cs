@@ -1,0 +1,85 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Miretra.Models;
+using Miretra.Models.Customer;
+using Miretra.Models.Enums;
+using Miretra.Shared.Customer.Vm;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Miretra.Tests.CustomerApp
+{
+    /// <summary>
+    /// The rules the account, address and home screen jobs rest on: promo codes used up, the user's position, geocoding misses.
+    /// </summary>
+    [Collection("SimpleIoc")]
+    public class CustomerAccountRulesTests : IDisposable
+    {
+        private readonly CustomerApp _app = new CustomerApp();
+
+        public void Dispose() => _app.Dispose();
+
+        [Fact]
+        public async Task APromoCodeUsedUpByAnOrderGivesWayToTheNextKeptCode()
+        {
+            var store = _app.Api.Store;
+            store.ChangeAccount(store.Account(CustomerApp.UserId), a => a["promoCodes"] = new JArray("WELCOME10", "FREEDEL"));
+            await _app.LogIn();
+            await _app.NewOrder("vendor-grocery");
+            await _app.Fill(("prod-milk", 2));
+            var checkout = await _app.Checkout();
+            Assert.Equal("WELCOME10", checkout.PromoCode);
+            checkout.ProcessOrderCommand.Execute(null);
+            await CustomerApp.Until(() => checkout.OrderSuccess);
+            Assert.Equal(PromoCodeType.FullyUsed, _app.Vars.User.AvailablePromoCodes.Single(c => c.Code == "WELCOME10").DisplayType);
+
+            await _app.NewOrder("vendor-grocery");
+            await _app.Fill(("prod-milk", 2));
+            checkout = await _app.Checkout();
+            Assert.Equal("FREEDEL", checkout.PromoCode);
+            await CustomerApp.Until(() => checkout.PromoCodeValidated);
+            Assert.Equal(0.9m, checkout.Total);
+        }
+
+        [Fact]
+        public async Task AwayFromTheSavedPlacesTheHomeScreenShowsTheAddressFoundAtTheUsersPosition()
+        {
+            await _app.StartUp();
+            await _app.LogIn();
+            var main = _app.Get<MainVm>();
+            main.OnNavigatedTo();
+            _app.Location.MoveTo(29.3897, 47.9983);
+            await CustomerApp.Until(() => main.UserAddress != null);
+            Assert.True(main.IsLocationFound);
+            Assert.Equal("Arabian Gulf St, Sharq", main.UserAddress.Address);
+            Assert.Equal("Sharq", _app.Vars.User.CurrentAddress.DetailedAddress.AreaModel.Id);
+        }
+
+        [Fact]
+        public async Task AnAddressWhoseStreetIsNotFoundIsPlacedAtItsAreasCentreWithoutAnError()
+        {
+            await _app.StartUp();
+            await _app.LogIn();
+            await _app.NewOrder("vendor-grocery", null);
+            var sharq = _app.Vars.Areas["all"].Single(a => a.Id == "Sharq");
+            var specify = _app.Get<SpecifyAddressVm>();
+            specify.ExposedAddress = new Location
+            {
+                DetailedAddress = new AddressDetails { AreaModel = sharq },
+                LocationPoint = new LocationPoint { LatLon = new LatLon(29.3897, 47.9983) }
+            };
+            specify.OnNavigatedTo();
+            specify.Street = "Unknown St";
+            specify.BuildingNumberOrName = "4";
+            specify.ChangeBuildingTypeCommand.Execute(BuildingType.House);
+            specify.Name = "Sara";
+            specify.Phone = "+96550000001";
+            specify.UpdateLocationCommand.Execute(null);
+
+            await CustomerApp.Until(() => _app.Navigation.Backs == 1, 1.5);
+            Assert.Empty(_app.Dialogs.Titles);
+            Assert.Equal(29.382, specify.ExposedAddress.LocationPoint.LatLon.Lat);
+        }
+    }
+}

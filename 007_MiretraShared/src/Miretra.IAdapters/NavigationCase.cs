@@ -3,7 +3,8 @@ namespace Miretra.IAdapters
     /// <summary>
     /// How a screen is reached or left; the platform hands it to the view models.
     /// A screen opened anew gets Forward, a screen shown again when the one above it closes gets BackTo,
-    /// a screen coming back from the background gets Appearing; names of one case share one value.
+    /// a screen coming back from the background gets Appearing, a screen left by going back gets Back;
+    /// names of one case share one value.
     /// </summary>
     public enum NavigationCase
     {
@@ -14,9 +15,9 @@ namespace Miretra.IAdapters
         OpenBySelf = Forward,
         BackTo,
         CurrentVm = BackTo,
+        GoingBack = BackTo,
         Appearing,
         Back,
-        GoingBack = Back,
         BackNavigation = Back,
         Background
     }

@@ -45,19 +45,7 @@ namespace Miretra.Tests.Drivers
         /// </summary>
         public void Restart()
         {
-            SimpleIoc.Default.Reset();
-            SimpleIoc.Default.Register<INavigationAdapter>(() => Navigation);
-            SimpleIoc.Default.Register<IDialogAdapter>(() => Dialogs);
-            SimpleIoc.Default.Register<ILocationAdapter>(() => Location);
-            SimpleIoc.Default.Register<ISettingsAdapter>(() => Device);
-            SimpleIoc.Default.Register<IDispatcherAdapter>(() => Device);
-            SimpleIoc.Default.Register<IAppVersionAdapter>(() => Device);
-            SimpleIoc.Default.Register<IBottomBarPopupAdapter>(() => Device);
-            SimpleIoc.Default.Register<IPhoneCallAdapter>(() => Device);
-            SimpleIoc.Default.Register<IMapNavigationAdapter>(() => Device);
-            SimpleIoc.Default.Register<IAppCenterEventAdapter>(() => Device);
-            SimpleIoc.Default.Register<ILanguageAdapter>(() => Device);
-            SimpleIoc.Default.Register<IDeviceInfoAdapter>(() => Device);
+            TestPlatform.Register(Navigation, Dialogs, Location, Device);
             new SharedVmLocator();
         }
 

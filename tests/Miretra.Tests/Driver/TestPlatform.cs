@@ -2,12 +2,39 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using GalaSoft.MvvmLight.Ioc;
 using Miretra.IAdapters;
 using Miretra.Models;
 using Miretra.Models.Enums;
 
 namespace Miretra.Tests.Drivers
 {
+    /// <summary>
+    /// The test adapters in a fresh SimpleIoc, where a platform registers its own before `new SharedVmLocator()`.
+    /// </summary>
+    public static class TestPlatform
+    {
+        public static void Register(TestNavigation navigation, TestDialogs dialogs, TestLocation location, TestDevice device)
+        {
+            SimpleIoc.Default.Reset();
+            SimpleIoc.Default.Register<INavigationAdapter>(() => navigation);
+            SimpleIoc.Default.Register<IDialogAdapter>(() => dialogs);
+            SimpleIoc.Default.Register<ILocationAdapter>(() => location);
+            SimpleIoc.Default.Register<ISettingsAdapter>(() => device);
+            SimpleIoc.Default.Register<IDispatcherAdapter>(() => device);
+            SimpleIoc.Default.Register<IAppVersionAdapter>(() => device);
+            SimpleIoc.Default.Register<IBottomBarPopupAdapter>(() => device);
+            SimpleIoc.Default.Register<IPhoneCallAdapter>(() => device);
+            SimpleIoc.Default.Register<IMapNavigationAdapter>(() => device);
+            SimpleIoc.Default.Register<IAppCenterEventAdapter>(() => device);
+            SimpleIoc.Default.Register<ILanguageAdapter>(() => device);
+            SimpleIoc.Default.Register<IDeviceInfoAdapter>(() => device);
+            SimpleIoc.Default.Register<IOpenStoreAdapter>(() => device);
+            SimpleIoc.Default.Register<IAppsFlyerAdapter>(() => device);
+            SimpleIoc.Default.Register<ISolneTraNotificationsAdapter>(() => device);
+        }
+    }
+
     /// <summary>
     /// Navigation as the platform contract has it: Navigate pushes the page, GoBack pops it; both are recorded.
     /// </summary>

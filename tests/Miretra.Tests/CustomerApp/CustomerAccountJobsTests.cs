@@ -65,7 +65,7 @@ namespace Miretra.Tests.CustomerApp
             await details.OnNavigatedTo();
             Assert.Equal(PaymentMethod.Cash, details.PaymentType);
             Assert.True(details.ShowButtonChange);
-            Assert.Equal(new[] { PaymentMethod.Cash, PaymentMethod.TapCreditCard }, details.PaymentMethods.Keys);
+            Assert.Equal(new[] { PaymentMethod.Cash, PaymentMethod.TapKnet, PaymentMethod.TapCreditCard }, details.PaymentMethods.Keys);
 
             details.ChangePaymentMethodCommand.Execute(PaymentMethod.OnlinePaymentService);
             await CustomerApp.Until(() => details.PaymentType == PaymentMethod.TapCreditCard);
@@ -77,7 +77,7 @@ namespace Miretra.Tests.CustomerApp
         public async Task ThePaymentPageOfAnOrderGoesBackWhenThePaymentFailsAndWhenItIsDone()
         {
             await _app.LogIn();
-            Store.Orders.Change("ord-1002", o => o["paymentType"] = (int)PaymentMethod.TapCreditCard);
+            Store.Orders.Change("ord-1002", o => o["paymentType"] = (int)PaymentMethod.TapKnet);
             var details = _app.Get<OrderDetailsVm>();
             details.ExposedOrder = new Order { Id = "ord-1002" };
             await details.OnNavigatedTo();

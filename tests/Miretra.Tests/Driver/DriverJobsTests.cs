@@ -118,6 +118,10 @@ namespace Miretra.Tests.Drivers
 
             await Step(details, details.ArrivedPickupCommand, "ord-1001", OrderStatus.ARRIVED_PICKUP);
             await Step(details, details.OrderPickedUpCommand, "ord-1001", OrderStatus.PICKED_UP);
+            var pickedUp = details.CurrentOrder;
+            await _app.RefreshUntil(() => details.CurrentOrder != pickedUp);
+            Assert.Equal(OrderStatus.PICKED_UP, details.CurrentOrder.StatusEnum);
+            Assert.Equal(0, _app.Navigation.Backs);
             var beforeRefresh = details.CurrentOrder;
             await Step(details, details.NavigateToDestinationCommand, "ord-1001", OrderStatus.GOING_TO_DESTINATION);
             await DriverApp.WaitUntil(() => _app.Device.NavigatedTo.Count == 1 && details.CurrentOrder != beforeRefresh);
@@ -127,6 +131,18 @@ namespace Miretra.Tests.Drivers
 
             await DriverApp.WaitUntil(() => _app.Navigation.Backs == 1);
             await _app.RefreshUntil(() => _app.Refresh.ActiveOrders?.Select(o => o.Id).SequenceEqual(new[] { "ord-1002" }) == true);
+        }
+
+        [Fact]
+        public async Task AnOrderPutOnHoldOpensWithTheHoldCard()
+        {
+            await _app.LogIn();
+            await _app.CurrentOrder("ord-1001", OrderStatus.issue_at_pickup);
+
+            var details = OpenOrderDetails();
+
+            Assert.Equal(new[] { DriverActionButtons.Holded, DriverActionButtons.OrderDelivered }, details.AvailableDriverActionButtons);
+            Assert.Equal(0, _app.Navigation.Backs);
         }
 
         [Fact]

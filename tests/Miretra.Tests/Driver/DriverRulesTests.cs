@@ -108,6 +108,8 @@ namespace Miretra.Tests.Drivers
             Assert.False(helper.IsActive(OrderStatus.ReadyToBeSentToRecipient));
             Assert.True(helper.IsActive(OrderStatus.SendingToTheRecipient));
             Assert.True(helper.IsActive(OrderStatus.ARRIVED_PICKUP));
+            Assert.True(helper.IsActive(OrderStatus.issue_at_pickup));
+            Assert.True(helper.IsActive(OrderStatus.PICKED_UP));
             Assert.True(helper.IsActive(OrderStatus.GOING_TO_DESTINATION));
             Assert.True(helper.IsActive(OrderStatus.ARRIVED_DESTINATION));
             Assert.False(helper.IsActive(OrderStatus.DELIVERED));

@@ -85,6 +85,7 @@ namespace Miretra.Tests.DriverDevice
             Tap("imageViewActionUncheck[2]");
             _device.Run("back");
             Shows<OrderDetailsActivity>();
+            Until(() => _device.Find("image_view_order_details_complete_checklist_completed").Visibility == ViewStates.Visible);
             Tap("card_view_order_details_arrived_pickup");
             Tap(AppResources.Yes);
             Until(() => Status() == OrderStatus.ARRIVED_PICKUP);
@@ -121,6 +122,13 @@ namespace Miretra.Tests.DriverDevice
             Tap("card_view_order_details_arrived_destination");
             Tap(AppResources.Yes);
             Until(() => Status() == OrderStatus.ARRIVED_DESTINATION);
+
+            // left at the destination, the order is the current one on the list and opens again
+            _device.Run("back");
+            Shows<MainActivity>();
+            Until(() => Text("activeOrderTitle[1]") == "Current order:  1001");
+            Tap("layoutOfActiveOrderAcceptOrder[1]");
+            Shows<OrderDetailsActivity>();
             Tap("card_view_order_details_order_delivered");
             Until(() => Status() == OrderStatus.DELIVERED);
 
@@ -162,6 +170,23 @@ namespace Miretra.Tests.DriverDevice
             Tap(AppResources.Yes);
             Shows<LoginActivity>();
             Assert.Null(_api.Store.Account(Drivers.DriverApp.DriverId)["pushDeviceId"]);
+            Assert.Empty(_device.Crashes);
+        }
+
+        [Fact]
+        public void CustomOrdersAndAKnetOrderAreListedAndOpen()
+        {
+            _api.Store.Orders.Change("ord-1001", o => { o["flags"] = 2; o["paymentType"] = (int)PaymentMethod.TapKnet; }); // a custom buy
+            _api.Store.Orders.Change("ord-1002", o => { o["flags"] = 2; o["subtotalValue"] = 0; }); // a custom pickup
+            Start();
+            LogIn();
+            Until(() => Text("activeOrderTitle[1]") == "Assigned order: 1001" && Text("activeOrderTitle[2]") == "Assigned order: 1002");
+
+            Tap("layoutOfActiveOrderAcceptOrder[1]");
+            Tap(AppResources.Yes);
+            Shows<OrderDetailsActivity>();
+            Until(() => Text("text_view_order_details_order_type") == "Custom buy");
+            Assert.Equal(AppResources.PaymentTypeKnet, Text("text_view_order_details_type_of_payment"));
             Assert.Empty(_device.Crashes);
         }
 

@@ -11,14 +11,14 @@ namespace Miretra.Models.Enums
         COD = Cash,
         KNet,
         Knet = KNet,
+        TapKnet = KNet,
         TapCreditCard,
         OnlinePaymentService = TapCreditCard,
-        TapKnet,
 
         // names the driver's order details screen uses
         OnDelivery = Cash,
         Card = TapCreditCard,
-        Internal = TapKnet + 1,
+        Internal = TapCreditCard + 1,
         SavedCard
     }
 }

@@ -16,6 +16,8 @@ namespace Miretra.Shared.Driver.Classes
                 case OrderStatus.OnTheWayToPickup:
                 case OrderStatus.WaitingAssignment:
                 case OrderStatus.ArrivedPickup:
+                case OrderStatus.issue_at_pickup:
+                case OrderStatus.PICKED_UP:
                 case OrderStatus.OnTheWayToDestination:
                 case OrderStatus.OnTheWayReturning:
                 case OrderStatus.ArrivedDestination:

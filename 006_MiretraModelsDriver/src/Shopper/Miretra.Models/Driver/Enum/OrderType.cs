@@ -12,12 +12,12 @@ namespace Miretra.Models.Driver.Enum
         FromPartner = Vendor,
         PickupOnly = CustomPickp,
         Buy = CustomBuy,
+        Basic = Vendor, // its products under their own categories
+        Groceries = CustomBuy, // the orders list's icons: a custom buy is shopping,
+        Laundry = CustomPickp, // a custom pickup is collected and brought, as laundry is
 
         // types the Android screens name that no order here has
-        Groceries = CustomBuy + 1,
-        Laundry,
-        Basic,
-        scm,
+        scm = CustomBuy + 1,
         Errand
 	}
 }

@@ -111,32 +111,32 @@ namespace Miretra.Android.Driver
 		public partial class Id
 		{
 			
-			// aapt resource value: 0x7F0900EF
-			public const int activeOrderHint = 2131296495;
-			
-			// aapt resource value: 0x7F0900EA
-			public const int activeOrderLocationArea = 2131296490;
-			
-			// aapt resource value: 0x7F0900E9
-			public const int activeOrderStoreName = 2131296489;
-			
-			// aapt resource value: 0x7F0900E8
-			public const int activeOrderTime = 2131296488;
-			
-			// aapt resource value: 0x7F0900E7
-			public const int activeOrderTitle = 2131296487;
-			
-			// aapt resource value: 0x7F0900EC
-			public const int activeOrderToLocationArea = 2131296492;
-			
-			// aapt resource value: 0x7F0900ED
-			public const int activeOrderToPayDescription = 2131296493;
-			
-			// aapt resource value: 0x7F0900EE
-			public const int activeOrderToPayValue = 2131296494;
+			// aapt resource value: 0x7F0900F0
+			public const int activeOrderHint = 2131296496;
 			
 			// aapt resource value: 0x7F0900EB
-			public const int activeOrderToStoreName = 2131296491;
+			public const int activeOrderLocationArea = 2131296491;
+			
+			// aapt resource value: 0x7F0900EA
+			public const int activeOrderStoreName = 2131296490;
+			
+			// aapt resource value: 0x7F0900E9
+			public const int activeOrderTime = 2131296489;
+			
+			// aapt resource value: 0x7F0900E8
+			public const int activeOrderTitle = 2131296488;
+			
+			// aapt resource value: 0x7F0900ED
+			public const int activeOrderToLocationArea = 2131296493;
+			
+			// aapt resource value: 0x7F0900EE
+			public const int activeOrderToPayDescription = 2131296494;
+			
+			// aapt resource value: 0x7F0900EF
+			public const int activeOrderToPayValue = 2131296495;
+			
+			// aapt resource value: 0x7F0900EC
+			public const int activeOrderToStoreName = 2131296492;
 			
 			// aapt resource value: 0x7F090001
 			public const int addressDetails1 = 2131296257;
@@ -153,50 +153,50 @@ namespace Miretra.Android.Driver
 			// aapt resource value: 0x7F090005
 			public const int addressName = 2131296261;
 			
-			// aapt resource value: 0x7F0900DE
-			public const int buttonAddressDoesntExist = 2131296478;
-			
-			// aapt resource value: 0x7F0900DC
-			public const int buttonCannotFindLocation = 2131296476;
+			// aapt resource value: 0x7F0900DF
+			public const int buttonAddressDoesntExist = 2131296479;
 			
 			// aapt resource value: 0x7F0900DD
-			public const int buttonOtherIssues = 2131296477;
+			public const int buttonCannotFindLocation = 2131296477;
 			
-			// aapt resource value: 0x7F0900AB
-			public const int card_view_order_details_arrived_destination = 2131296427;
+			// aapt resource value: 0x7F0900DE
+			public const int buttonOtherIssues = 2131296478;
 			
-			// aapt resource value: 0x7F0900A3
-			public const int card_view_order_details_arrived_pickup = 2131296419;
+			// aapt resource value: 0x7F0900AC
+			public const int card_view_order_details_arrived_destination = 2131296428;
 			
-			// aapt resource value: 0x7F0900A0
-			public const int card_view_order_details_complete_checklist = 2131296416;
+			// aapt resource value: 0x7F0900A4
+			public const int card_view_order_details_arrived_pickup = 2131296420;
 			
-			// aapt resource value: 0x7F0900A6
-			public const int card_view_order_details_edit_order_photos = 2131296422;
-			
-			// aapt resource value: 0x7F0900AA
-			public const int card_view_order_details_go_to_destination = 2131296426;
-			
-			// aapt resource value: 0x7F09009F
-			public const int card_view_order_details_go_to_pickup = 2131296415;
-			
-			// aapt resource value: 0x7F0900AF
-			public const int card_view_order_details_issue_at_destination = 2131296431;
-			
-			// aapt resource value: 0x7F0900AE
-			public const int card_view_order_details_order_delivered = 2131296430;
-			
-			// aapt resource value: 0x7F0900B0
-			public const int card_view_order_details_order_holded = 2131296432;
+			// aapt resource value: 0x7F0900A1
+			public const int card_view_order_details_complete_checklist = 2131296417;
 			
 			// aapt resource value: 0x7F0900A7
-			public const int card_view_order_details_order_picked_up = 2131296423;
+			public const int card_view_order_details_edit_order_photos = 2131296423;
 			
-			// aapt resource value: 0x7F0900CD
-			public const int cardViewAddImage = 2131296461;
+			// aapt resource value: 0x7F0900AB
+			public const int card_view_order_details_go_to_destination = 2131296427;
 			
-			// aapt resource value: 0x7F090105
-			public const int cardViewAddProduct = 2131296517;
+			// aapt resource value: 0x7F0900A0
+			public const int card_view_order_details_go_to_pickup = 2131296416;
+			
+			// aapt resource value: 0x7F0900B0
+			public const int card_view_order_details_issue_at_destination = 2131296432;
+			
+			// aapt resource value: 0x7F0900AF
+			public const int card_view_order_details_order_delivered = 2131296431;
+			
+			// aapt resource value: 0x7F0900B1
+			public const int card_view_order_details_order_holded = 2131296433;
+			
+			// aapt resource value: 0x7F0900A8
+			public const int card_view_order_details_order_picked_up = 2131296424;
+			
+			// aapt resource value: 0x7F0900CE
+			public const int cardViewAddImage = 2131296462;
+			
+			// aapt resource value: 0x7F090106
+			public const int cardViewAddProduct = 2131296518;
 			
 			// aapt resource value: 0x7F09000D
 			public const int cardViewBuildingType = 2131296269;
@@ -207,89 +207,89 @@ namespace Miretra.Android.Driver
 			// aapt resource value: 0x7F09007B
 			public const int cardViewDriverWallet = 2131296379;
 			
-			// aapt resource value: 0x7F0900F4
-			public const int cardViewLogin = 2131296500;
+			// aapt resource value: 0x7F0900F5
+			public const int cardViewLogin = 2131296501;
 			
-			// aapt resource value: 0x7F09007E
-			public const int cardViewNoActiveOrders = 2131296382;
+			// aapt resource value: 0x7F09007F
+			public const int cardViewNoActiveOrders = 2131296383;
 			
-			// aapt resource value: 0x7F0900C7
-			public const int cardViewPrice = 2131296455;
+			// aapt resource value: 0x7F0900C8
+			public const int cardViewPrice = 2131296456;
 			
-			// aapt resource value: 0x7F0900C4
-			public const int cardViewProductDescription = 2131296452;
+			// aapt resource value: 0x7F0900C5
+			public const int cardViewProductDescription = 2131296453;
 			
-			// aapt resource value: 0x7F0900C2
-			public const int cardViewProductName = 2131296450;
+			// aapt resource value: 0x7F0900C3
+			public const int cardViewProductName = 2131296451;
 			
-			// aapt resource value: 0x7F090106
-			public const int cardViewSaveCart = 2131296518;
+			// aapt resource value: 0x7F090107
+			public const int cardViewSaveCart = 2131296519;
 			
-			// aapt resource value: 0x7F0900B4
-			public const int cardViewSaveOrderPhotos = 2131296436;
+			// aapt resource value: 0x7F0900B5
+			public const int cardViewSaveOrderPhotos = 2131296437;
 			
-			// aapt resource value: 0x7F0900D7
-			public const int cardViewSaveProduct = 2131296471;
+			// aapt resource value: 0x7F0900D8
+			public const int cardViewSaveProduct = 2131296472;
 			
-			// aapt resource value: 0x7F0900E5
-			public const int cardViweDialogOk = 2131296485;
+			// aapt resource value: 0x7F0900E6
+			public const int cardViweDialogOk = 2131296486;
 			
-			// aapt resource value: 0x7F0900CB
-			public const int controlQuantity = 2131296459;
+			// aapt resource value: 0x7F0900CC
+			public const int controlQuantity = 2131296460;
 			
 			// aapt resource value: 0x7F090024
 			public const int deliveryInstructions = 2131296292;
 			
-			// aapt resource value: 0x7F0900D9
-			public const int edit_text_dialog_selectable_input = 2131296473;
+			// aapt resource value: 0x7F0900DA
+			public const int edit_text_dialog_selectable_input = 2131296474;
 			
-			// aapt resource value: 0x7F0900E3
-			public const int editTextAmount = 2131296483;
+			// aapt resource value: 0x7F0900E4
+			public const int editTextAmount = 2131296484;
+			
+			// aapt resource value: 0x7F0900F4
+			public const int editTextPassword = 2131296500;
 			
 			// aapt resource value: 0x7F0900F3
-			public const int editTextPassword = 2131296499;
+			public const int editTextPhone = 2131296499;
 			
-			// aapt resource value: 0x7F0900F2
-			public const int editTextPhone = 2131296498;
+			// aapt resource value: 0x7F0900C9
+			public const int editTextPrice = 2131296457;
 			
-			// aapt resource value: 0x7F0900C8
-			public const int editTextPrice = 2131296456;
+			// aapt resource value: 0x7F0900C6
+			public const int editTextProductDescription = 2131296454;
 			
-			// aapt resource value: 0x7F0900C5
-			public const int editTextProductDescription = 2131296453;
+			// aapt resource value: 0x7F0900C4
+			public const int editTextProductName = 2131296452;
 			
-			// aapt resource value: 0x7F0900C3
-			public const int editTextProductName = 2131296451;
-			
-			// aapt resource value: 0x7F0900BC
-			public const int gifImageView = 2131296444;
-			
-			// aapt resource value: 0x7F0900AC
-			public const int image_view_order_details_arrived_destination_correct_location = 2131296428;
+			// aapt resource value: 0x7F0900BD
+			public const int gifImageView = 2131296445;
 			
 			// aapt resource value: 0x7F0900AD
-			public const int image_view_order_details_arrived_destination_incorrect_location = 2131296429;
+			public const int image_view_order_details_arrived_destination_correct_location = 2131296429;
 			
-			// aapt resource value: 0x7F0900A4
-			public const int image_view_order_details_arrived_pickup_correct_location = 2131296420;
+			// aapt resource value: 0x7F0900AE
+			public const int image_view_order_details_arrived_destination_incorrect_location = 2131296430;
 			
 			// aapt resource value: 0x7F0900A5
-			public const int image_view_order_details_arrived_pickup_incorrect_location = 2131296421;
+			public const int image_view_order_details_arrived_pickup_correct_location = 2131296421;
 			
-			// aapt resource value: 0x7F0900A1
-			public const int image_view_order_details_complete_checklist_completed = 2131296417;
+			// aapt resource value: 0x7F0900A6
+			public const int image_view_order_details_arrived_pickup_incorrect_location = 2131296422;
 			
 			// aapt resource value: 0x7F0900A2
-			public const int image_view_order_details_complete_checklist_incompleted = 2131296418;
+			public const int image_view_order_details_complete_checklist_completed = 2131296418;
 			
-			// aapt resource value: 0x7F0900A8
-			public const int image_view_order_details_order_picked_up_correct_location = 2131296424;
+			// aapt resource value: 0x7F0900A3
+			public const int image_view_order_details_complete_checklist_incompleted = 2131296419;
 			
 			// aapt resource value: 0x7F0900A9
-			public const int image_view_order_details_order_picked_up_incorrect_location = 2131296425;
+			public const int image_view_order_details_order_picked_up_correct_location = 2131296425;
 			
-			// aapt resource value: 0x7F090082
-			public const int image_view_order_details_order_type = 2131296386;
+			// aapt resource value: 0x7F0900AA
+			public const int image_view_order_details_order_picked_up_incorrect_location = 2131296426;
+			
+			// aapt resource value: 0x7F090083
+			public const int image_view_order_details_order_type = 2131296387;
 			
 			// aapt resource value: 0x7F090031
 			public const int imageAddressNotverified = 2131296305;
@@ -297,239 +297,242 @@ namespace Miretra.Android.Driver
 			// aapt resource value: 0x7F090032
 			public const int imageAddressVerified = 2131296306;
 			
-			// aapt resource value: 0x7F0900CA
-			public const int imageDecrease = 2131296458;
+			// aapt resource value: 0x7F0900CB
+			public const int imageDecrease = 2131296459;
 			
-			// aapt resource value: 0x7F0900CC
-			public const int imageIncrease = 2131296460;
-			
-			// aapt resource value: 0x7F090101
-			public const int imageViewActionCheck = 2131296513;
-			
-			// aapt resource value: 0x7F090103
-			public const int imageViewActionEdit = 2131296515;
+			// aapt resource value: 0x7F0900CD
+			public const int imageIncrease = 2131296461;
 			
 			// aapt resource value: 0x7F090102
-			public const int imageViewActionUncheck = 2131296514;
+			public const int imageViewActionCheck = 2131296514;
+			
+			// aapt resource value: 0x7F090104
+			public const int imageViewActionEdit = 2131296516;
+			
+			// aapt resource value: 0x7F090103
+			public const int imageViewActionUncheck = 2131296515;
 			
 			// aapt resource value: 0x7F090039
 			public const int imageViewBuildingType = 2131296313;
 			
-			// aapt resource value: 0x7F090108
-			public const int imageViewExpandedProduct = 2131296520;
-			
-			// aapt resource value: 0x7F0900CF
-			public const int imageViewProduct = 2131296463;
-			
-			// aapt resource value: 0x7F0900E1
-			public const int imageViewRemove = 2131296481;
+			// aapt resource value: 0x7F090109
+			public const int imageViewExpandedProduct = 2131296521;
 			
 			// aapt resource value: 0x7F0900D0
-			public const int imageViewRemoveProductImage = 2131296464;
+			public const int imageViewProduct = 2131296464;
 			
-			// aapt resource value: 0x7F0900E6
-			public const int ivActiveOrderType = 2131296486;
+			// aapt resource value: 0x7F0900E2
+			public const int imageViewRemove = 2131296482;
 			
-			// aapt resource value: 0x7F0900B6
-			public const int ivExpandedImage = 2131296438;
+			// aapt resource value: 0x7F0900D1
+			public const int imageViewRemoveProductImage = 2131296465;
+			
+			// aapt resource value: 0x7F0900E7
+			public const int ivActiveOrderType = 2131296487;
+			
+			// aapt resource value: 0x7F0900B7
+			public const int ivExpandedImage = 2131296439;
+			
+			// aapt resource value: 0x7F0900FB
+			public const int ivProductEmpty = 2131296507;
 			
 			// aapt resource value: 0x7F0900FA
-			public const int ivProductEmpty = 2131296506;
+			public const int ivProductImage = 2131296506;
 			
-			// aapt resource value: 0x7F0900F9
-			public const int ivProductImage = 2131296505;
+			// aapt resource value: 0x7F0900E1
+			public const int ivProductPhoto = 2131296481;
+			
+			// aapt resource value: 0x7F09008E
+			public const int layout_order_details_collect_amount = 2131296398;
+			
+			// aapt resource value: 0x7F09009B
+			public const int layout_order_details_customer_delivery = 2131296411;
+			
+			// aapt resource value: 0x7F090098
+			public const int layout_order_details_customer_pickup = 2131296408;
+			
+			// aapt resource value: 0x7F090096
+			public const int layout_order_details_driver_instructions = 2131296406;
 			
 			// aapt resource value: 0x7F0900E0
-			public const int ivProductPhoto = 2131296480;
-			
-			// aapt resource value: 0x7F09008D
-			public const int layout_order_details_collect_amount = 2131296397;
-			
-			// aapt resource value: 0x7F09009A
-			public const int layout_order_details_customer_delivery = 2131296410;
-			
-			// aapt resource value: 0x7F090097
-			public const int layout_order_details_customer_pickup = 2131296407;
-			
-			// aapt resource value: 0x7F090095
-			public const int layout_order_details_driver_instructions = 2131296405;
-			
-			// aapt resource value: 0x7F0900DF
-			public const int layoutAddPhoto = 2131296479;
+			public const int layoutAddPhoto = 2131296480;
 			
 			// aapt resource value: 0x7F090045
 			public const int layoutAddressVerifiedStatus = 2131296325;
 			
-			// aapt resource value: 0x7F0900BE
-			public const int layoutBreak = 2131296446;
+			// aapt resource value: 0x7F0900BF
+			public const int layoutBreak = 2131296447;
 			
-			// aapt resource value: 0x7F0900B2
-			public const int layoutContainer = 2131296434;
+			// aapt resource value: 0x7F0900B3
+			public const int layoutContainer = 2131296435;
 			
-			// aapt resource value: 0x7F0900E4
-			public const int layoutDialogJustCancel = 2131296484;
+			// aapt resource value: 0x7F0900E5
+			public const int layoutDialogJustCancel = 2131296485;
 			
-			// aapt resource value: 0x7F0900B5
-			public const int layoutEnlargedImageBackground = 2131296437;
+			// aapt resource value: 0x7F0900B6
+			public const int layoutEnlargedImageBackground = 2131296438;
 			
 			// aapt resource value: 0x7F090051
 			public const int layoutExtraInstructions = 2131296337;
 			
-			// aapt resource value: 0x7F090086
-			public const int layoutGalnenixOrderNumber = 2131296390;
-			
 			// aapt resource value: 0x7F090087
-			public const int layoutGalnenixOrderNumber2 = 2131296391;
+			public const int layoutGalnenixOrderNumber = 2131296391;
 			
-			// aapt resource value: 0x7F0900CE
-			public const int layoutImageSection = 2131296462;
+			// aapt resource value: 0x7F090088
+			public const int layoutGalnenixOrderNumber2 = 2131296392;
+			
+			// aapt resource value: 0x7F0900CF
+			public const int layoutImageSection = 2131296463;
 			
 			// aapt resource value: 0x7F09007D
 			public const int layoutLogout = 2131296381;
 			
+			// aapt resource value: 0x7F0900D4
+			public const int layoutMarkAsAvailable = 2131296468;
+			
 			// aapt resource value: 0x7F0900D3
-			public const int layoutMarkAsAvailable = 2131296467;
+			public const int layoutMarkAsUnavailable = 2131296467;
 			
-			// aapt resource value: 0x7F0900D2
-			public const int layoutMarkAsUnavailable = 2131296466;
+			// aapt resource value: 0x7F09010D
+			public const int layoutNo = 2131296525;
 			
-			// aapt resource value: 0x7F09010C
-			public const int layoutNo = 2131296524;
-			
-			// aapt resource value: 0x7F0900F0
-			public const int layoutOfActiveOrderAcceptOrder = 2131296496;
+			// aapt resource value: 0x7F0900F1
+			public const int layoutOfActiveOrderAcceptOrder = 2131296497;
 			
 			// aapt resource value: 0x7F09005A
 			public const int layoutPickupInformation = 2131296346;
 			
-			// aapt resource value: 0x7F0900C6
-			public const int layoutPrice = 2131296454;
+			// aapt resource value: 0x7F0900C7
+			public const int layoutPrice = 2131296455;
 			
-			// aapt resource value: 0x7F0900BB
-			public const int layoutQuit = 2131296443;
+			// aapt resource value: 0x7F0900BC
+			public const int layoutQuit = 2131296444;
+			
+			// aapt resource value: 0x7F09007E
+			public const int layoutTakeBreak = 2131296382;
+			
+			// aapt resource value: 0x7F090082
+			public const int layoutWrapper = 2131296386;
+			
+			// aapt resource value: 0x7F09010A
+			public const int layoutYes = 2131296522;
+			
+			// aapt resource value: 0x7F0900F6
+			public const int linearLayoutLoaderHoover = 2131296502;
+			
+			// aapt resource value: 0x7F0900B2
+			public const int loader = 2131296434;
 			
 			// aapt resource value: 0x7F090081
-			public const int layoutWrapper = 2131296385;
+			public const int loaderHoover = 2131296385;
 			
-			// aapt resource value: 0x7F090109
-			public const int layoutYes = 2131296521;
+			// aapt resource value: 0x7F0900B8
+			public const int loaderHover = 2131296440;
 			
-			// aapt resource value: 0x7F0900F5
-			public const int linearLayoutLoaderHoover = 2131296501;
-			
-			// aapt resource value: 0x7F0900B1
-			public const int loader = 2131296433;
-			
-			// aapt resource value: 0x7F090080
-			public const int loaderHoover = 2131296384;
-			
-			// aapt resource value: 0x7F0900B7
-			public const int loaderHover = 2131296439;
-			
-			// aapt resource value: 0x7F090107
-			public const int photoViewProductImageEnlarged = 2131296519;
+			// aapt resource value: 0x7F090108
+			public const int photoViewProductImageEnlarged = 2131296520;
 			
 			// aapt resource value: 0x7F09006A
 			public const int pickupInformation = 2131296362;
 			
-			// aapt resource value: 0x7F09007F
-			public const int recyclerViewCurrentOrders = 2131296383;
+			// aapt resource value: 0x7F090080
+			public const int recyclerViewCurrentOrders = 2131296384;
 			
-			// aapt resource value: 0x7F0900B3
-			public const int recyclerViewPhotos = 2131296435;
+			// aapt resource value: 0x7F0900B4
+			public const int recyclerViewPhotos = 2131296436;
 			
-			// aapt resource value: 0x7F090104
-			public const int recyclerViewProducts = 2131296516;
+			// aapt resource value: 0x7F090105
+			public const int recyclerViewProducts = 2131296517;
 			
-			// aapt resource value: 0x7F0900F1
-			public const int relativeLayoutNext = 2131296497;
+			// aapt resource value: 0x7F0900F2
+			public const int relativeLayoutNext = 2131296498;
 			
 			// aapt resource value: 0x7F090000
 			public const int snackbar_text = 2131296256;
 			
-			// aapt resource value: 0x7F0900C1
-			public const int switchBuyPickup = 2131296449;
+			// aapt resource value: 0x7F0900C2
+			public const int switchBuyPickup = 2131296450;
 			
-			// aapt resource value: 0x7F0900E2
-			public const int switchWalletUpdate = 2131296482;
+			// aapt resource value: 0x7F0900E3
+			public const int switchWalletUpdate = 2131296483;
 			
-			// aapt resource value: 0x7F09009D
-			public const int tabLayout_custom_home_addresses = 2131296413;
-			
-			// aapt resource value: 0x7F09008E
-			public const int text_to_pay = 2131296398;
-			
-			// aapt resource value: 0x7F0900DA
-			public const int text_view_cancel = 2131296474;
-			
-			// aapt resource value: 0x7F0900DB
-			public const int text_view_ok = 2131296475;
+			// aapt resource value: 0x7F09009E
+			public const int tabLayout_custom_home_addresses = 2131296414;
 			
 			// aapt resource value: 0x7F09008F
-			public const int text_view_order_details_collect_amount = 2131296399;
+			public const int text_to_pay = 2131296399;
 			
-			// aapt resource value: 0x7F09009B
-			public const int text_view_order_details_customer_name_delivery = 2131296411;
+			// aapt resource value: 0x7F0900DB
+			public const int text_view_cancel = 2131296475;
 			
-			// aapt resource value: 0x7F090098
-			public const int text_view_order_details_customer_name_pickup = 2131296408;
-			
-			// aapt resource value: 0x7F09009C
-			public const int text_view_order_details_customer_number_delivery = 2131296412;
-			
-			// aapt resource value: 0x7F090099
-			public const int text_view_order_details_customer_number_pickup = 2131296409;
-			
-			// aapt resource value: 0x7F090092
-			public const int text_view_order_details_delivery_fee = 2131296402;
-			
-			// aapt resource value: 0x7F090089
-			public const int text_view_order_details_delivery_time = 2131296393;
-			
-			// aapt resource value: 0x7F09008A
-			public const int text_view_order_details_delivery_time_hurry = 2131296394;
-			
-			// aapt resource value: 0x7F090096
-			public const int text_view_order_details_driver_instructions = 2131296406;
-			
-			// aapt resource value: 0x7F090088
-			public const int text_view_order_details_galnenix_order_number = 2131296392;
-			
-			// aapt resource value: 0x7F090084
-			public const int text_view_order_details_order_number = 2131296388;
-			
-			// aapt resource value: 0x7F090083
-			public const int text_view_order_details_order_type = 2131296387;
-			
-			// aapt resource value: 0x7F090091
-			public const int text_view_order_details_service_fee = 2131296401;
-			
-			// aapt resource value: 0x7F090085
-			public const int text_view_order_details_status = 2131296389;
+			// aapt resource value: 0x7F0900DC
+			public const int text_view_ok = 2131296476;
 			
 			// aapt resource value: 0x7F090090
-			public const int text_view_order_details_subtotal = 2131296400;
+			public const int text_view_order_details_collect_amount = 2131296400;
+			
+			// aapt resource value: 0x7F09009C
+			public const int text_view_order_details_customer_name_delivery = 2131296412;
+			
+			// aapt resource value: 0x7F090099
+			public const int text_view_order_details_customer_name_pickup = 2131296409;
+			
+			// aapt resource value: 0x7F09009D
+			public const int text_view_order_details_customer_number_delivery = 2131296413;
+			
+			// aapt resource value: 0x7F09009A
+			public const int text_view_order_details_customer_number_pickup = 2131296410;
 			
 			// aapt resource value: 0x7F090093
-			public const int text_view_order_details_total = 2131296403;
+			public const int text_view_order_details_delivery_fee = 2131296403;
+			
+			// aapt resource value: 0x7F09008A
+			public const int text_view_order_details_delivery_time = 2131296394;
+			
+			// aapt resource value: 0x7F09008B
+			public const int text_view_order_details_delivery_time_hurry = 2131296395;
+			
+			// aapt resource value: 0x7F090097
+			public const int text_view_order_details_driver_instructions = 2131296407;
+			
+			// aapt resource value: 0x7F090089
+			public const int text_view_order_details_galnenix_order_number = 2131296393;
+			
+			// aapt resource value: 0x7F090085
+			public const int text_view_order_details_order_number = 2131296389;
+			
+			// aapt resource value: 0x7F090084
+			public const int text_view_order_details_order_type = 2131296388;
+			
+			// aapt resource value: 0x7F090092
+			public const int text_view_order_details_service_fee = 2131296402;
+			
+			// aapt resource value: 0x7F090086
+			public const int text_view_order_details_status = 2131296390;
+			
+			// aapt resource value: 0x7F090091
+			public const int text_view_order_details_subtotal = 2131296401;
 			
 			// aapt resource value: 0x7F090094
-			public const int text_view_order_details_type_of_payment = 2131296404;
+			public const int text_view_order_details_total = 2131296404;
 			
-			// aapt resource value: 0x7F0900BD
-			public const int textView_version = 2131296445;
+			// aapt resource value: 0x7F090095
+			public const int text_view_order_details_type_of_payment = 2131296405;
 			
-			// aapt resource value: 0x7F0900D8
-			public const int textViewAddProduct = 2131296472;
+			// aapt resource value: 0x7F0900BE
+			public const int textView_version = 2131296446;
+			
+			// aapt resource value: 0x7F0900D9
+			public const int textViewAddProduct = 2131296473;
 			
 			// aapt resource value: 0x7F090077
 			public const int textViewAddressVerifiedStatus = 2131296375;
 			
-			// aapt resource value: 0x7F0900D4
-			public const int textViewCount = 2131296468;
+			// aapt resource value: 0x7F0900D5
+			public const int textViewCount = 2131296469;
 			
-			// aapt resource value: 0x7F0900C9
-			public const int textViewCurrency = 2131296457;
+			// aapt resource value: 0x7F0900CA
+			public const int textViewCurrency = 2131296458;
 			
 			// aapt resource value: 0x7F090079
 			public const int textViewDriverName = 2131296377;
@@ -537,80 +540,80 @@ namespace Miretra.Android.Driver
 			// aapt resource value: 0x7F09007A
 			public const int textViewDriverNumber = 2131296378;
 			
-			// aapt resource value: 0x7F09010D
-			public const int textViewNoSelected = 2131296525;
-			
 			// aapt resource value: 0x7F09010E
-			public const int textViewNoUnselected = 2131296526;
+			public const int textViewNoSelected = 2131296526;
 			
-			// aapt resource value: 0x7F0900C0
-			public const int textViewPageTitle = 2131296448;
+			// aapt resource value: 0x7F09010F
+			public const int textViewNoUnselected = 2131296527;
 			
-			// aapt resource value: 0x7F0900D5
-			public const int textViewPrice = 2131296469;
-			
-			// aapt resource value: 0x7F0900D1
-			public const int textViewProductStatus = 2131296465;
+			// aapt resource value: 0x7F0900C1
+			public const int textViewPageTitle = 2131296449;
 			
 			// aapt resource value: 0x7F0900D6
-			public const int textViewTotalPrice = 2131296470;
+			public const int textViewPrice = 2131296470;
+			
+			// aapt resource value: 0x7F0900D2
+			public const int textViewProductStatus = 2131296466;
+			
+			// aapt resource value: 0x7F0900D7
+			public const int textViewTotalPrice = 2131296471;
 			
 			// aapt resource value: 0x7F09007C
 			public const int textViewWalletAmount = 2131296380;
 			
-			// aapt resource value: 0x7F09010A
-			public const int textViewYesSelected = 2131296522;
-			
 			// aapt resource value: 0x7F09010B
-			public const int textViewYesUnselected = 2131296523;
+			public const int textViewYesSelected = 2131296523;
 			
-			// aapt resource value: 0x7F0900BF
-			public const int toolbar = 2131296447;
+			// aapt resource value: 0x7F09010C
+			public const int textViewYesUnselected = 2131296524;
 			
-			// aapt resource value: 0x7F0900F7
-			public const int tvProductCategoryCheckedCount = 2131296503;
-			
-			// aapt resource value: 0x7F0900F6
-			public const int tvProductCategoryName = 2131296502;
-			
-			// aapt resource value: 0x7F0900FC
-			public const int tvProductDescription = 2131296508;
-			
-			// aapt resource value: 0x7F0900FB
-			public const int tvProductName = 2131296507;
-			
-			// aapt resource value: 0x7F0900FF
-			public const int tvProductPrice = 2131296511;
-			
-			// aapt resource value: 0x7F0900FE
-			public const int tvProductQuantity = 2131296510;
-			
-			// aapt resource value: 0x7F0900FD
-			public const int tvProductSpecialNotes = 2131296509;
-			
-			// aapt resource value: 0x7F09008B
-			public const int view_order_details_progress_bar_background = 2131296395;
-			
-			// aapt resource value: 0x7F09008C
-			public const int view_order_details_progress_bar_filling = 2131296396;
-			
-			// aapt resource value: 0x7F0900B8
-			public const int viewDot1 = 2131296440;
-			
-			// aapt resource value: 0x7F0900B9
-			public const int viewDot2 = 2131296441;
-			
-			// aapt resource value: 0x7F0900BA
-			public const int viewDot3 = 2131296442;
-			
-			// aapt resource value: 0x7F09009E
-			public const int viewPager_custom_home_addresses = 2131296414;
+			// aapt resource value: 0x7F0900C0
+			public const int toolbar = 2131296448;
 			
 			// aapt resource value: 0x7F0900F8
-			public const int wrapperProduct = 2131296504;
+			public const int tvProductCategoryCheckedCount = 2131296504;
+			
+			// aapt resource value: 0x7F0900F7
+			public const int tvProductCategoryName = 2131296503;
+			
+			// aapt resource value: 0x7F0900FD
+			public const int tvProductDescription = 2131296509;
+			
+			// aapt resource value: 0x7F0900FC
+			public const int tvProductName = 2131296508;
 			
 			// aapt resource value: 0x7F090100
-			public const int wrapperViewActions = 2131296512;
+			public const int tvProductPrice = 2131296512;
+			
+			// aapt resource value: 0x7F0900FF
+			public const int tvProductQuantity = 2131296511;
+			
+			// aapt resource value: 0x7F0900FE
+			public const int tvProductSpecialNotes = 2131296510;
+			
+			// aapt resource value: 0x7F09008C
+			public const int view_order_details_progress_bar_background = 2131296396;
+			
+			// aapt resource value: 0x7F09008D
+			public const int view_order_details_progress_bar_filling = 2131296397;
+			
+			// aapt resource value: 0x7F0900B9
+			public const int viewDot1 = 2131296441;
+			
+			// aapt resource value: 0x7F0900BA
+			public const int viewDot2 = 2131296442;
+			
+			// aapt resource value: 0x7F0900BB
+			public const int viewDot3 = 2131296443;
+			
+			// aapt resource value: 0x7F09009F
+			public const int viewPager_custom_home_addresses = 2131296415;
+			
+			// aapt resource value: 0x7F0900F9
+			public const int wrapperProduct = 2131296505;
+			
+			// aapt resource value: 0x7F090101
+			public const int wrapperViewActions = 2131296513;
 			
 			private Id()
 			{

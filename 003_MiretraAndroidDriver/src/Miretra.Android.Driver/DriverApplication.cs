@@ -45,6 +45,7 @@ namespace Miretra.Android.Driver
             NavigationAdapter.Pages[PageName.AddOrderPhoto] = typeof(PhotosActivity);
             NavigationAdapter.Pages[PageName.CustomProduct] = typeof(CustomProductActivity);
             NavigationAdapter.Pages[PageName.ShiftAwaitingPage] = typeof(ShiftAwaitingActivity);
+            NavigationAdapter.Pages[PageName.Break] = typeof(BreakActivity);
             NavigationAdapter.Pages[PageName.LocationPermissionsRequired] = typeof(LocationPermissionRequiredActivity);
             NavigationAdapter.Pages[PageName.LocationPermission] = typeof(LocationPermissionActivity);
 

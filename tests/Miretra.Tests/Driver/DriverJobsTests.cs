@@ -268,6 +268,21 @@ namespace Miretra.Tests.Drivers
         }
 
         [Fact]
+        public async Task ABreakIsRefusedWhileOrdersAreAssigned()
+        {
+            await _app.LogIn();
+            var main = _app.Get<MainVm>();
+            main.OnNavigatedTo(NavigationCase.Forward);
+            await DriverApp.WaitUntil(() => main.ActiveOrders?.Count == 2);
+
+            main.TakeBreakCommand.Execute(null);
+
+            await DriverApp.WaitUntil(() => _app.Dialogs.Titles.Contains(AppResources.Main_BreakNotAvailableNow));
+            Assert.Equal(new[] { AppResources.Main_CompleteTheOrderFirst }, _app.Dialogs.Messages);
+            Assert.DoesNotContain(PageName.Break, _app.Navigation.Opened);
+        }
+
+        [Fact]
         public async Task EndingABreakLogsTheDriverInAgain()
         {
             var before = await _app.LogIn();

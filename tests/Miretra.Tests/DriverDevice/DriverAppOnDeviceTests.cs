@@ -166,6 +166,13 @@ namespace Miretra.Tests.DriverDevice
             Assign("ord-1002", "drv-2");
             _device.Run("push {\"type\":\"ORDER_CANCELLED\"} An order went to another driver");
             Until(() => _device.Find("cardViewNoActiveOrders").Visibility == ViewStates.Visible);
+            // with no order left, a break is taken from the orders screen and ended
+            Tap("layoutTakeBreak");
+            Tap(AppResources.Yes);
+            Shows<BreakActivity>();
+            Tap("layoutBreak");
+            Tap(AppResources.Yes);
+            Shows<MainActivity>();
             Tap("layoutLogout");
             Tap(AppResources.Yes);
             Shows<LoginActivity>();

@@ -247,6 +247,12 @@ namespace Miretra.Android.Driver.Activities
 
         LinearLayout _layoutLogout;
 
+        // break
+        public LinearLayout LayoutTakeBreak => _layoutTakeBreak ??
+    (_layoutTakeBreak = FindViewById<LinearLayout>(Resource.Id.layoutTakeBreak));
+
+        LinearLayout _layoutTakeBreak;
+
         public CardView CardViewDriverWallet => _cardViewDriverWallet ??
     (_cardViewDriverWallet = FindViewById<CardView>(Resource.Id.cardViewDriverWallet));
 
@@ -343,6 +349,8 @@ namespace Miretra.Android.Driver.Activities
                 Vm.LogoutDriverCommand.Execute(null);
             }
             );
+
+            LayoutTakeBreak.SetOnClickAction(v => Vm.TakeBreakCommand.Execute(null));
 
             CardViewDriverWallet.SetOnClickAction(v =>
             {

@@ -32,6 +32,7 @@ namespace Miretra.Models.Enums
         Ready,
         MainMenuChoice,
         ShiftAwaitingPage,
+        Break,
 
         // ordering
         Categories,

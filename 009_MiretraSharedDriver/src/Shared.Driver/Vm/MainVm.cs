@@ -202,6 +202,25 @@ namespace Miretra.Shared.Driver.Vm
             }
         });
 
+        public RelayCommand TakeBreakCommand => new RelayCommand(async () =>
+        {
+            if (ActiveOrders == null)
+            {
+                return;
+            }
+
+            if (_currentOrder != null || ActiveOrders.Count > 0)
+            {
+                await _dialogAdapter.Show(AppResources.Main_BreakNotAvailableNow, AppResources.Main_CompleteTheOrderFirst, AppResources.Ok);
+                return;
+            }
+
+            if (await _dialogAdapter.Show(null, AppResources.Main_Dialog_TakeBreakQuestion, AppResources.Yes, AppResources.Cancel))
+            {
+                _navigationAdapter.Navigate(PageName.Break);
+            }
+        });
+
         public RelayCommand<Order> AcceptOrderCommand => new RelayCommand<Order>(async (order) =>
         {
             if (CurrentOrder == null)

@@ -50,7 +50,15 @@ namespace Miretra.Tests.CustomerApp
             Content = new RemoteConfig
             {
                 Categories = new List<Category> { new Category { Id = categoryId } },
-                KuwaitCityLocation = new List<double> { 47.97, 29.37 }
+                KuwaitCityLocation = new List<double> { 47.97, 29.37 },
+                MiretraSupportPhone = "96522000000",
+                CustomOrderCategoryName = "custom",
+                CustomOrderCloseMessageEN = "closed-en",
+                CustomOrderCloseMessageAR = "closed-ar",
+                CustomOrderInactiveTitleEN = "inactive-title-en",
+                CustomOrderInactiveTitleAR = "inactive-title-ar",
+                CustomOrderInactiveMessageEN = "inactive-en",
+                CustomOrderInactiveMessageAR = "inactive-ar"
             }
         };
 
@@ -88,6 +96,9 @@ namespace Miretra.Tests.CustomerApp
             Assert.Equal("food", Assert.Single(variables.Categories).Id);
             Assert.Equal(29.37, variables.KuwaitCityLocation.Lat);
             Assert.Equal(47.97, variables.KuwaitCityLocation.Lon);
+            Assert.Equal(new[] { "96522000000", "custom", "closed-en", "closed-ar", "inactive-title-en", "inactive-title-ar", "inactive-en", "inactive-ar" },
+                new[] { variables.MiretraSupportPhone, variables.CustomOrderCategoryName, variables.CustomOrderCloseMessageEN, variables.CustomOrderCloseMessageAR,
+                    variables.CustomOrderInactiveTitleEN, variables.CustomOrderInactiveTitleAR, variables.CustomOrderInactiveMessageEN, variables.CustomOrderInactiveMessageAR });
         }
 
         [Fact]

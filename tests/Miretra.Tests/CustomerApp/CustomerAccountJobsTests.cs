@@ -448,6 +448,7 @@ namespace Miretra.Tests.CustomerApp
                 await Opened(PageName.Summary);
                 Assert.Equal("Office", _app.Orders.Order.From.Name);
                 Assert.Equal("miretra", _app.Orders.Order.Vendor.Id);
+                Assert.Equal((string)MiretraApi.CustomerOrders.Vendor(Store, "miretra")["category"], _app.Orders.Order.CategoryId);
 
                 var checkout = await _app.Checkout();
                 Assert.True(checkout.OrderValid, string.Join("; ", _app.Dialogs.Messages));
@@ -467,6 +468,7 @@ namespace Miretra.Tests.CustomerApp
             var main = _app.Get<MainVm>();
             main.OnNavigatedTo();
             Assert.Equal(new[] { "Groceries", "Pharmacy" }, main.Categories.Select(c => c.Name));
+            Assert.Equal("96522000000", main.SupportPhone);
             Assert.True(main.LoggedIn);
             Assert.Contains("Sara Customer", _app.Device.PushTags);
 

@@ -65,6 +65,14 @@ namespace Miretra.Shared.Customer.Classes
                 _appVariables.PaymentGateways = config.PaymentGateways;
                 _appVariables.Introduction = config.Introduction;
                 _appVariables.MandatoryVersion = config.MandatoryVersion;
+                _appVariables.MiretraSupportPhone = config.MiretraSupportPhone;
+                _appVariables.CustomOrderCategoryName = config.CustomOrderCategoryName;
+                _appVariables.CustomOrderCloseMessageEN = config.CustomOrderCloseMessageEN;
+                _appVariables.CustomOrderCloseMessageAR = config.CustomOrderCloseMessageAR;
+                _appVariables.CustomOrderInactiveTitleEN = config.CustomOrderInactiveTitleEN;
+                _appVariables.CustomOrderInactiveTitleAR = config.CustomOrderInactiveTitleAR;
+                _appVariables.CustomOrderInactiveMessageEN = config.CustomOrderInactiveMessageEN;
+                _appVariables.CustomOrderInactiveMessageAR = config.CustomOrderInactiveMessageAR;
                 if (config.KuwaitCityLocation != null)
                 {
                     _appVariables.KuwaitCityLocation = config.KuwaitCityLocationLatLon;

@@ -71,6 +71,9 @@ namespace Miretra.Tests.CustomerApp
             await CustomerApp.Until(() => details.PaymentType == PaymentMethod.TapCreditCard);
             Assert.True(details.ShowButtonPay);
             Assert.Equal((int)PaymentMethod.TapCreditCard, (int)Store.Orders.Find("ord-1002")["paymentType"]);
+
+            details.CustomerCareCommand.Execute(null);
+            Assert.Equal("ord-1002", _app.Get<CustomerCareVm>().ExposedOrder.Id);
         }
 
         [Fact]
@@ -332,9 +335,14 @@ namespace Miretra.Tests.CustomerApp
         }
 
         [Fact]
-        public async Task ACustomerCareRequestIsSent()
+        public async Task ACustomerCareRequestIsSentFromAnOrdersStatusPage()
         {
             await _app.LogIn();
+            var status = _app.Get<OrderStatusVm>();
+            status.ExposedOrder = new Order { Id = "ord-1002" };
+            await status.OnNewPageNavigatedTo();
+            status.GoToCustomerCareCommand.Execute(null);
+            await Opened(PageName.Help);
             var care = _app.Get<CustomerCareVm>();
             care.OnNavigatedTo();
             Assert.False(care.InputsValid);
@@ -347,6 +355,7 @@ namespace Miretra.Tests.CustomerApp
             var request = Store.SupportRequests.Single();
             Assert.Equal(AppResources.CustomerCare_LateOrder, (string)request["topic"]);
             Assert.Equal(CustomerApp.UserId, (string)request["userId"]);
+            Assert.Equal("ord-1002", (string)request["orderId"]);
         }
 
         private async Task<VendorsVm> Vendors()

@@ -571,6 +571,7 @@ namespace Miretra.Shared.Customer.Vm
             {
                 CancelTasks();
                 await _hubsConnectionsHelper.CloseHubConnection(hubConnection);
+                SimpleIoc.Default.GetInstance<CustomerCareVm>().ExposedOrder = _order;
                 _navigationAdapter.Navigate(PageName.Help);
             });
         }

@@ -131,6 +131,7 @@ namespace Miretra.Shared.Customer.Vm
 
         public RelayCommand CustomerCareCommand => new RelayCommand(() =>
         {
+            SimpleIoc.Default.GetInstance<CustomerCareVm>().ExposedOrder = _order;
             _navigationAdapter.Navigate(PageName.SupportEmailView);
         });
 

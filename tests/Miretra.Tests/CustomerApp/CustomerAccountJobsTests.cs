@@ -71,6 +71,9 @@ namespace Miretra.Tests.CustomerApp
             await CustomerApp.Until(() => details.PaymentType == PaymentMethod.TapCreditCard);
             Assert.True(details.ShowButtonPay);
             Assert.Equal((int)PaymentMethod.TapCreditCard, (int)Store.Orders.Find("ord-1002")["paymentType"]);
+
+            details.CustomerCareCommand.Execute(null);
+            Assert.Equal("ord-1002", _app.Get<CustomerCareVm>().ExposedOrder.Id);
         }
 
         [Fact]
@@ -332,9 +335,14 @@ namespace Miretra.Tests.CustomerApp
         }
 
         [Fact]
-        public async Task ACustomerCareRequestIsSent()
+        public async Task ACustomerCareRequestIsSentFromAnOrdersStatusPage()
         {
             await _app.LogIn();
+            var status = _app.Get<OrderStatusVm>();
+            status.ExposedOrder = new Order { Id = "ord-1002" };
+            await status.OnNewPageNavigatedTo();
+            status.GoToCustomerCareCommand.Execute(null);
+            await Opened(PageName.Help);
             var care = _app.Get<CustomerCareVm>();
             care.OnNavigatedTo();
             Assert.False(care.InputsValid);
@@ -347,6 +355,7 @@ namespace Miretra.Tests.CustomerApp
             var request = Store.SupportRequests.Single();
             Assert.Equal(AppResources.CustomerCare_LateOrder, (string)request["topic"]);
             Assert.Equal(CustomerApp.UserId, (string)request["userId"]);
+            Assert.Equal("ord-1002", (string)request["orderId"]);
         }
 
         private async Task<VendorsVm> Vendors()
@@ -448,6 +457,7 @@ namespace Miretra.Tests.CustomerApp
                 await Opened(PageName.Summary);
                 Assert.Equal("Office", _app.Orders.Order.From.Name);
                 Assert.Equal("miretra", _app.Orders.Order.Vendor.Id);
+                Assert.Equal((string)MiretraApi.CustomerOrders.Vendor(Store, "miretra")["category"], _app.Orders.Order.CategoryId);
 
                 var checkout = await _app.Checkout();
                 Assert.True(checkout.OrderValid, string.Join("; ", _app.Dialogs.Messages));
@@ -467,6 +477,7 @@ namespace Miretra.Tests.CustomerApp
             var main = _app.Get<MainVm>();
             main.OnNavigatedTo();
             Assert.Equal(new[] { "Groceries", "Pharmacy" }, main.Categories.Select(c => c.Name));
+            Assert.Equal("96522000000", main.SupportPhone);
             Assert.True(main.LoggedIn);
             Assert.Contains("Sara Customer", _app.Device.PushTags);
 

@@ -263,7 +263,7 @@ namespace MiretraApi
                 var orders = store.Orders.OfUser(id).OrderByDescending(o => (DateTime)o["createdAt"]).ToList();
                 var offset = int.TryParse(Query(context, "offset"), out var o) ? o : 0;
                 var limit = int.TryParse(Query(context, "limit"), out var l) ? l : 15;
-                return Http.Json(new { items = orders.Skip(offset).Take(limit), itemsCount = orders.Count });
+                return Http.Json(new { items = orders.Skip(offset).Take(limit).Select(Orders.ForCustomer), itemsCount = orders.Count });
             }));
 
             app.MapGet("users/{id}/orders/{orderId}", (HttpContext context, string id, string orderId) =>
@@ -414,18 +414,14 @@ namespace MiretraApi
         }
 
         /// <summary>
-        /// An order as its customer sees it: with the ways it may be paid, and while a driver brings it, the route to follow.
+        /// An order as its customer sees it: in the customer's statuses, with the ways it may be paid and, from its placement,
+        /// its route (its vendor to its address) on which the driver is followed.
         /// </summary>
         private static JObject OrderView(HttpContext context, Store store, JObject order)
         {
             order["availablePaymentMethods"] = new JArray(CustomerOrders.PaymentMethods(store).Cast<int>());
-            var status = Orders.StatusOf(order);
-            if (order["driverId"]?.Type == JTokenType.String && status >= OrderStatus.order_accepted_driver_on_road && status <= OrderStatus.order_delivered)
-            {
-                order["customerDeliveryRoute"] = Http.BaseUrl(context) + "users/" + order["userId"] + "/orders/" + order["id"] + "/route-map";
-            }
-
-            return order;
+            order["customerDeliveryRoute"] = Http.BaseUrl(context) + "users/" + order["userId"] + "/orders/" + order["id"] + "/route-map";
+            return Orders.ForCustomer(order);
         }
 
         public static string PaymentUrl(HttpContext context, string orderId) => Http.BaseUrl(context) + "payments/" + orderId;

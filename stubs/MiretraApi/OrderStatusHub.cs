@@ -2,7 +2,7 @@
 // to hear about its orders. GET hubs/{hubName} (CustomerRoutes) hands out the hub's address and an access token for the
 // hub name "customer_<userId>"; a connection with that token joins the group of that name, one without a known token is
 // closed. Every order change (Orders.Changed) goes to the group of the order's customer as "updateOrderStatus" with
-// {orderId, status}; every position a driver reports (Store.PositionChanged) goes to the customers of the driver's
+// {orderId, status} (the status as the customer app reads it, Orders.ForCustomer); every position a driver reports (Store.PositionChanged) goes to the customers of the driver's
 // orders as "updateDriverLocation" with {orderId, location: {lat, lng}}.
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -45,7 +45,7 @@ namespace MiretraApi
         public static void Forward(IHubContext<OrderStatusHub> hub, Store store)
         {
             store.Orders.Changed += order => hub.Clients.Group("customer_" + (string)order["userId"]).SendAsync("updateOrderStatus",
-                new Dictionary<string, string> { ["orderId"] = (string)order["id"], ["status"] = (string)order["status"] });
+                new Dictionary<string, string> { ["orderId"] = (string)order["id"], ["status"] = Orders.ForCustomer((string)order["status"]) });
             store.PositionChanged += (accountId, lat, lng) =>
             {
                 foreach (var order in store.Orders.AssignedTo(accountId))

@@ -107,6 +107,26 @@ namespace MiretraApi
         }
 
         /// <summary>
+        /// A status as the customer app reads it: the driver's steps under the customer statuses that mean them (on the
+        /// way to or at the pickup AssignedtoDriver, picked up and on the way to the customer WithDriver, at the customer
+        /// Delivered, that is out for delivery); any other status as it is. The driver's routes keep the driver's statuses.
+        /// </summary>
+        public static string ForCustomer(string status)
+        {
+            var value = Enum.TryParse(status, out OrderStatus parsed) ? parsed : OrderStatus.none;
+            return value >= OrderStatus.order_accepted_on_road && value <= OrderStatus.issue_at_pickup ? nameof(OrderStatus.AssignedtoDriver)
+                : value == OrderStatus.order_picked_up || value == OrderStatus.order_at_destination ? nameof(OrderStatus.WithDriver)
+                : value == OrderStatus.order_delivered ? nameof(OrderStatus.Delivered)
+                : status;
+        }
+
+        public static JObject ForCustomer(JObject order)
+        {
+            order["status"] = ForCustomer((string)order["status"]);
+            return order;
+        }
+
+        /// <summary>
         /// Sets the status as sent and keeps the one it replaces in prevStatus.
         /// </summary>
         public static void SetStatus(JObject order, string status)

@@ -119,9 +119,7 @@ namespace Miretra.Tests.CustomerApp
             Assert.Equal(OrderStatus.DriverAccepted, status.Status);
             Assert.NotNull(status.CustomerDeliveryRoute);
 
-            using var driver = new HttpClient { BaseAddress = _app.Api.BaseAddress };
-            var login = await driver.PostAsJsonAsync("driver/login", new { login = "96560000001", password = "driver-pass" });
-            driver.DefaultRequestHeaders.Add("session", (await login.Content.ReadFromJsonAsync<Dictionary<string, object>>())["session"].ToString());
+            using var driver = await _app.Driver();
             (await driver.PostAsJsonAsync("driver/users/drv-1/position", new { lat = 29.37, lng = 47.98 })).EnsureSuccessStatusCode();
             await CustomerApp.Until(() => status.DriverMapPosition != null);
             Assert.Equal(Tuple.Create(29.37, 47.98), status.DriverMapPosition);

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Json;
 using System.Threading.Tasks;
 using GalaSoft.MvvmLight.Ioc;
 using Miretra.IAdapters;
@@ -76,6 +78,17 @@ namespace Miretra.Tests.CustomerApp
             login.Password = password;
             login.LoginCommand.Execute("push-1");
             await Until(() => Vars.User.LoggedIn);
+        }
+
+        /// <summary>
+        /// The stand-in as the seeded driver's app reaches it, logged in.
+        /// </summary>
+        public async Task<HttpClient> Driver()
+        {
+            var driver = new HttpClient { BaseAddress = Api.BaseAddress };
+            var login = await driver.PostAsJsonAsync("driver/login", new { login = DriverApp.Phone, password = DriverApp.Password });
+            driver.DefaultRequestHeaders.Add("session", (await login.Content.ReadFromJsonAsync<Dictionary<string, object>>())["session"].ToString());
+            return driver;
         }
 
         /// <summary>

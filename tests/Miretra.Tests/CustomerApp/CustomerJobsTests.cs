@@ -292,15 +292,31 @@ namespace Miretra.Tests.CustomerApp
             await status.OnNewPageNavigatedTo();
             Assert.Equal(OrderStatus.ReadyToBeSentToRecipient, status.Status);
             Assert.Equal(2, status.Step);
+            var steps = new List<(OrderStatus, int)>();
+            status.PropertyChanged += (sender, args) => { if (args.PropertyName == nameof(status.Step)) steps.Add((status.Status, status.Step)); };
 
-            // the driver app sees the order and accepts it
-            using var driver = new HttpClient { BaseAddress = _app.Api.BaseAddress };
-            var login = await driver.PostAsJsonAsync("driver/login", new { login = "96560000001", password = "driver-pass" });
-            driver.DefaultRequestHeaders.Add("session", (await login.Content.ReadFromJsonAsync<Dictionary<string, object>>())["session"].ToString());
+            // the driver app sees the order and carries it; the page, opened before, follows it in the customer's statuses
+            using var driver = await _app.Driver();
             Assert.Contains("ord-1003", await driver.GetStringAsync("driver/users/drv-1/orders"));
-            (await driver.PutAsJsonAsync("driver/orders/ord-1003/status", new { status = "SendingToTheRecipient", flags = 0 })).EnsureSuccessStatusCode();
+            async Task Driver(string step, double lat = 0, double lng = 0)
+            {
+                (await driver.PutAsJsonAsync("driver/orders/ord-1003/status", new { status = step, flags = 0 })).EnsureSuccessStatusCode();
+                if (lat != 0)
+                {
+                    (await driver.PostAsJsonAsync("driver/users/drv-1/position", new { lat, lng })).EnsureSuccessStatusCode();
+                    await CustomerApp.Until(() => Equals(status.DriverMapPosition, Tuple.Create(lat, lng)));
+                }
+            }
 
-            await CustomerApp.Until(() => status.Status == OrderStatus.SendingToTheRecipient && status.Step == 3);
+            await Driver("SendingToTheRecipient", 29.37, 47.98);
+            await Driver("ARRIVED_PICKUP");
+            await Driver("PICKED_UP");
+            await Driver("GOING_TO_DESTINATION", 29.35, 48.03);
+            await Driver("ARRIVED_DESTINATION");
+            await Driver("DELIVERED");
+            await CustomerApp.Until(() => steps.Count == 6);
+            Assert.Equal(new[] { (OrderStatus.AssignedtoDriver, 3), (OrderStatus.AssignedtoDriver, 3), (OrderStatus.WithDriver, 3), (OrderStatus.WithDriver, 3),
+                (OrderStatus.Delivered, 4), (OrderStatus.finished, -1) }, steps);
             status.GoBackCommand.Execute(null);
         }
     }

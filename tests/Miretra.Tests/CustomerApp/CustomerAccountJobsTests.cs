@@ -11,6 +11,7 @@ using Miretra.Models;
 using Miretra.Models.Customer;
 using Miretra.Models.Enums;
 using Miretra.Shared.Customer.Vm;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -368,10 +369,12 @@ namespace Miretra.Tests.CustomerApp
         [Fact]
         public async Task AScheduledDeliveryRefusesADateInThePastAndATimeTheVendorIsClosed()
         {
-            MiretraApi.CustomerOrders.Vendor(Store, "vendor-bakery")["openingHours"] =
-                new JArray(Enumerable.Range(0, 7).Select(_ => new JObject { ["from"] = "08:00:00", ["to"] = "20:00:00" }));
-            var vendors = await Vendors();
-            vendors.ScheduleDeliveryCommand.Execute(vendors.Vendors.Single(v => v.Id == "vendor-bakery"));
+            await _app.LogIn();
+            await _app.NewOrder("1COPrZ3X9c4XdWNs");
+            _app.Orders.AddCategory(new Category { Id = "Pharmacy", Name = "Pharmacy" });
+            var vendors = _app.Get<VendorsVm>();
+            await vendors.OnNavigatedTo();
+            vendors.ScheduleDeliveryCommand.Execute(vendors.Vendors.Single(v => v.Name == "City Pharmacy")); // open from 16:00 on Fridays
             Assert.Equal(PageName.ChooseTime, _app.Navigation.Backstack.Last());
 
             var schedule = _app.Get<ScheduleDeliveryVm>();
@@ -380,16 +383,18 @@ namespace Miretra.Tests.CustomerApp
             Assert.Null(schedule.SelectedDate);
             Assert.Equal(AppResources.ScheduleDelivery_DateFromPast, _app.Dialogs.Messages.Last());
 
-            var tomorrow = DateTime.Today.AddDays(1);
-            schedule.SelectedDate = tomorrow;
-            schedule.SelectedTime = tomorrow.AddHours(21);
+            DateTime Next(DayOfWeek day) => DateTime.Today.AddDays(1 + ((int)day - (int)DateTime.Today.AddDays(1).DayOfWeek + 7) % 7);
+            schedule.SelectedDate = Next(DayOfWeek.Friday);
+            schedule.SelectedTime = Next(DayOfWeek.Friday).AddHours(10);
             Assert.Null(schedule.SelectedTime);
-            Assert.StartsWith(AppResources.ScheduleDelivery_VendorOpenedFrom + " 08:00", _app.Dialogs.Messages.Last());
-            schedule.SelectedTime = tomorrow.AddHours(12);
+            Assert.StartsWith(AppResources.ScheduleDelivery_VendorOpenedFrom + " 16:00", _app.Dialogs.Messages.Last());
+            var wednesday = Next(DayOfWeek.Wednesday);
+            schedule.SelectedDate = wednesday;
+            schedule.SelectedTime = wednesday.AddHours(12);
             Assert.True(schedule.DateTimeValid);
             schedule.NextCommand.Execute(null);
             Assert.Equal(PageName.Checkout, _app.Navigation.Backstack.Last());
-            Assert.Equal(tomorrow.AddHours(12), _app.Orders.Order.ScheduleDeliveryAt.Value.DateTime);
+            Assert.Equal(wednesday.AddHours(12), _app.Orders.Order.ScheduleDeliveryAt.Value.DateTime);
         }
 
         [Fact]
@@ -460,6 +465,18 @@ namespace Miretra.Tests.CustomerApp
                 var checkout = await _app.Checkout();
                 Assert.True(checkout.OrderValid, string.Join("; ", _app.Dialogs.Messages));
                 Assert.Equal(8m, checkout.Total);
+
+                // placed, it opens on its status page and the driver's app lists it
+                checkout.ProcessOrderCommand.Execute(null);
+                await CustomerApp.Until(() => checkout.OrderSuccess);
+                checkout.GoToOrderStatusCommand.Execute(null);
+                var status = _app.Get<OrderStatusVm>();
+                await status.OnNewPageNavigatedTo();
+                Assert.Equal(2, status.Step);
+                status.GoBackCommand.Execute(null);
+                using var driver = await _app.Driver();
+                var listed = JsonConvert.DeserializeObject<List<Miretra.Models.Driver.Order>>(await driver.GetStringAsync("driver/users/drv-1/orders"));
+                Assert.Equal(Miretra.Models.Driver.Enum.OrderType.CustomBuy, listed.Single(o => o.Id == "ord-1003").OrderType);
             }
             finally
             {

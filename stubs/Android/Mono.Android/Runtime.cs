@@ -1,7 +1,9 @@
 // Stand-in for Xamarin.Android's JNI runtime (Android.Runtime, Java.Interop) and the Java classes the apps use
 // (Java.Lang, Java.IO, Java.Net, Java.Util, Org.Json). There is no Java VM here: objects live in .NET only,
-// every JNI call does nothing and returns zero, a null handle or false.
+// every JNI call does nothing and returns zero, a null handle or false, but a call of a Java method that a
+// stand-in implements (registered by class, name and signature), which it answers.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -62,20 +64,48 @@ namespace Android.Runtime
 
     public static unsafe class JNIEnv
     {
-        public static IntPtr FindClass(string classname) => IntPtr.Zero;
-        public static IntPtr FindClass(string classname, ref IntPtr cachedJniClassHandle) => cachedJniClassHandle;
+        // class handles and method IDs: 1 + the index of "class" or "class.name(signature)" in Names
+        private static readonly List<string> Names = new List<string>();
+        private static readonly ConcurrentDictionary<string, Func<IntPtr, bool>> BooleanMethods = new ConcurrentDictionary<string, Func<IntPtr, bool>>();
+
+        // A stand-in's own answer to a Java method of no arguments that returns a boolean.
+        internal static void ImplementJavaMethod(string classname, string name, string signature, Func<IntPtr, bool> method) =>
+            BooleanMethods[classname + "." + name + signature] = method;
+
+        private static IntPtr Id(string name)
+        {
+            lock (Names)
+            {
+                if (!Names.Contains(name))
+                    Names.Add(name);
+                return new IntPtr(Names.IndexOf(name) + 1);
+            }
+        }
+
+        private static string Name(IntPtr id)
+        {
+            lock (Names)
+                return id == IntPtr.Zero ? null : Names[(int)id - 1];
+        }
+
+        private static bool CallBoolean(IntPtr jobject, IntPtr jmethod) =>
+            BooleanMethods.TryGetValue(Name(jmethod) ?? string.Empty, out var method) && method(jobject);
+
+        public static IntPtr FindClass(string classname) => Id(classname);
+        public static IntPtr FindClass(string classname, ref IntPtr cachedJniClassHandle) =>
+            cachedJniClassHandle != IntPtr.Zero ? cachedJniClassHandle : cachedJniClassHandle = FindClass(classname);
         public static IntPtr GetObjectClass(IntPtr jobject) => IntPtr.Zero;
         public static IntPtr NewGlobalRef(IntPtr jobject) => IntPtr.Zero;
         public static void DeleteLocalRef(IntPtr jobject) { }
         public static void DeleteGlobalRef(IntPtr jobject) { }
         public static bool IsInstanceOf(IntPtr obj, IntPtr clazz) => false;
         public static string GetClassNameFromInstance(IntPtr jobject) => string.Empty;
-        public static IntPtr GetMethodID(IntPtr kls, string name, string signature) => IntPtr.Zero;
+        public static IntPtr GetMethodID(IntPtr kls, string name, string signature) => Id(Name(kls) + "." + name + signature);
         public static void CallVoidMethod(IntPtr jobject, IntPtr jmethod) { }
         public static void CallVoidMethod(IntPtr jobject, IntPtr jmethod, JValue* parms) { }
-        public static bool CallBooleanMethod(IntPtr jobject, IntPtr jmethod) => false;
+        public static bool CallBooleanMethod(IntPtr jobject, IntPtr jmethod) => CallBoolean(jobject, jmethod);
         public static bool CallBooleanMethod(IntPtr jobject, IntPtr jmethod, JValue* parms) => false;
-        public static bool CallNonvirtualBooleanMethod(IntPtr jobject, IntPtr jclass, IntPtr jmethod) => false;
+        public static bool CallNonvirtualBooleanMethod(IntPtr jobject, IntPtr jclass, IntPtr jmethod) => CallBoolean(jobject, jmethod);
         public static bool CallNonvirtualBooleanMethod(IntPtr jobject, IntPtr jclass, IntPtr jmethod, JValue* parms) => false;
         public static void CallNonvirtualVoidMethod(IntPtr jobject, IntPtr jclass, IntPtr jmethod, JValue* parms) { }
         public static IntPtr CallObjectMethod(IntPtr jobject, IntPtr jmethod) => IntPtr.Zero;

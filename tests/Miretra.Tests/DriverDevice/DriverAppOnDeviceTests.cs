@@ -148,6 +148,7 @@ namespace Miretra.Tests.DriverDevice
             var output = _device.Run("push {\"type\":\"ORDER_ASSIGNED\"} A new order");
             Until(() => Text("activeOrderTitle[2]") == "Assigned order: 1002");
             Until(() => (output += _device.TakeOutput()).Contains("sound: new_order_sound"));
+            Until(() => _device.Snackbars.Contains("A new order"));
 
             var main = _device.CurrentActivity;
             _device.Run("swipe");

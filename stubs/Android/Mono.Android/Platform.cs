@@ -381,6 +381,7 @@ namespace Android.StandIn
                     return;
                 }
                 Pending = request;
+                activity.PerformPause(); // the system's permission dialog is in front of the asking activity
                 Log("permission asked: " + string.Join(", ", permissions) + " (answer with grant or deny)");
             });
         }
@@ -394,6 +395,8 @@ namespace Android.StandIn
             var results = request.Permissions.Select(p => grant ? Permission.Granted : Permission.Denied).ToArray();
             Log("permission " + (grant ? "granted: " : "denied: ") + string.Join(", ", request.Permissions));
             request.Activity.OnRequestPermissionsResult(request.RequestCode, request.Permissions, results);
+            if (External == null)
+                Top?.PerformResume();
         }
 
         // ---- location: the device's position, handed to the listeners on the UI thread

@@ -77,6 +77,14 @@ namespace Miretra.Tests.DriverDevice
             Until(() => Text("text_view_order_details_order_number") == "1001");
             Assert.Equal(OrderStatus.SendingToTheRecipient, Status());
 
+            // the first call to the customer asks for the phone permission; granted, the customer is called (far away: asked first)
+            Tap("layout_order_details_customer_delivery");
+            Retry("grant", "granted");
+            Tap(AppResources.Yes);
+            Until(() => _device.Screen().Contains("in front: another app, android.intent.action.CALL tel:96550000001"));
+            _device.Run("back");
+            Assert.DoesNotContain("dialog:", _device.Screen());
+
             // the checklist: both products checked before arriving at the pickup
             Tap("card_view_order_details_complete_checklist");
             Shows<ProductsActivity>();

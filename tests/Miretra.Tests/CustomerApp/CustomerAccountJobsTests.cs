@@ -402,6 +402,7 @@ namespace Miretra.Tests.CustomerApp
         {
             var vendors = await Vendors();
             Assert.Equal(2, vendors.Vendors.Count);
+            await CustomerApp.Until(() => _app.Vars.VendorKeywords.Count == 3); // downloaded in the background
             vendors.GoToFiltersCommand.Execute(null);
             var filters = _app.Get<FilterVendorsVm>();
             filters.OnNavigatedTo();

@@ -2,8 +2,9 @@
 // to hear about its orders. GET hubs/{hubName} (CustomerRoutes) hands out the hub's address and an access token for the
 // hub name "customer_<userId>"; a connection with that token joins the group of that name, one without a known token is
 // closed. Every order change (Orders.Changed) goes to the group of the order's customer as "updateOrderStatus" with
-// {orderId, status} (the status as the customer app reads it, Orders.ForCustomer); every position a driver reports (Store.PositionChanged) goes to the customers of the driver's
-// orders as "updateDriverLocation" with {orderId, location: {lat, lng}}.
+// {orderId, status}, the status as the customer app reads it (Orders.ForCustomer); every position a driver reports
+// (Store.PositionChanged) goes to the customers of the driver's orders as "updateDriverLocation" with
+// {orderId, location: {lat, lng}}.
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.SignalR;

@@ -12,7 +12,7 @@ namespace Miretra.Models.Driver.Enum
         FromPartner = Vendor,
         PickupOnly = CustomPickp,
         Buy = CustomBuy,
-        Basic = Vendor, // its products under their own categories
+        Basic = Vendor, // a vendor order's products under their own categories
         Groceries = CustomBuy, // the orders list's icons: a custom buy is shopping,
         Laundry = CustomPickp, // a custom pickup is collected and brought, as laundry is
 

@@ -298,7 +298,7 @@ namespace Miretra.Tests.CustomerApp
             // the driver app sees the order and carries it; the page, opened before, follows it in the customer's statuses
             using var driver = await _app.Driver();
             Assert.Contains("ord-1003", await driver.GetStringAsync("driver/users/drv-1/orders"));
-            async Task Driver(string step, double lat = 0, double lng = 0)
+            async Task DriverStep(string step, double lat = 0, double lng = 0)
             {
                 (await driver.PutAsJsonAsync("driver/orders/ord-1003/status", new { status = step, flags = 0 })).EnsureSuccessStatusCode();
                 if (lat != 0)
@@ -308,12 +308,12 @@ namespace Miretra.Tests.CustomerApp
                 }
             }
 
-            await Driver("SendingToTheRecipient", 29.37, 47.98);
-            await Driver("ARRIVED_PICKUP");
-            await Driver("PICKED_UP");
-            await Driver("GOING_TO_DESTINATION", 29.35, 48.03);
-            await Driver("ARRIVED_DESTINATION");
-            await Driver("DELIVERED");
+            await DriverStep("SendingToTheRecipient", 29.37, 47.98);
+            await DriverStep("ARRIVED_PICKUP");
+            await DriverStep("PICKED_UP");
+            await DriverStep("GOING_TO_DESTINATION", 29.35, 48.03);
+            await DriverStep("ARRIVED_DESTINATION");
+            await DriverStep("DELIVERED");
             await CustomerApp.Until(() => steps.Count == 6);
             Assert.Equal(new[] { (OrderStatus.AssignedtoDriver, 3), (OrderStatus.AssignedtoDriver, 3), (OrderStatus.WithDriver, 3), (OrderStatus.WithDriver, 3),
                 (OrderStatus.Delivered, 4), (OrderStatus.finished, -1) }, steps);

@@ -92,6 +92,7 @@ namespace Miretra.Tests.Models
 
             Assert.Equal(ExtraInstructions.AvoidRingingDoorBell, location.ExtraInstructionsEnum);
             Assert.Equal("+96550001234", location.Contact);
+            Assert.Equal(" ", new Customer.Location { Contact = " " }.Contact);
             Assert.Equal("Avoid Ringing Door Bell", new Driver.Location { ExtraInstructions = "Avoid_Ringing_Door_Bell" }.ExtraInstructionsReadable);
             Assert.Null(new Driver.Location().ExtraInstructionsReadable);
         }

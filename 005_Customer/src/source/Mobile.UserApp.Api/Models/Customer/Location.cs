@@ -24,7 +24,7 @@ namespace Miretra.Models.Customer
         {
             get
             {
-                if (string.IsNullOrEmpty(base.Contact))
+                if (string.IsNullOrWhiteSpace(base.Contact))
                     return base.Contact;
                 base.Contact = base.Contact.Replace(" ", "");
                 if (base.Contact.First() != '+')

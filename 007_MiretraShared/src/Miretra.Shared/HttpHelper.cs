@@ -114,10 +114,10 @@ namespace Miretra.Shared.Classes
             }
             catch (HttpRequestException ex)
             {
-                if (ex.Message.Contains("An error occurred while sending the request") &&
+                if (ex.Message.Contains("An error occurred while sending the request") && ex.InnerException != null &&
                                    (ex.InnerException.Message.Contains("Error: NameResolutionFailure") ||
-                                    ex.InnerException.Message.Contains("Error: ConnectFailure (Network is unreachable)")) ||
-                                    ex.InnerException.Message.Contains("Error: ConnectFailure (Network subsystem is down)"))
+                                    ex.InnerException.Message.Contains("Error: ConnectFailure (Network is unreachable)") ||
+                                    ex.InnerException.Message.Contains("Error: ConnectFailure (Network subsystem is down)")))
                 {
                     apiResponse = new ApiResponse<T>() { Success = false, FailureReason = RequestFailureReason.NoInternet };
                 }

@@ -104,11 +104,16 @@ namespace Miretra.Tests.Shared
             var refused = await helper.CheckForFailures<object>(Task.FromException<HttpResponseMessage>(
                 new HttpRequestException("Connection refused", new Exception("Connection refused"))));
             var wrongJson = await helper.CheckForFailures<List<int>>(Answer(HttpStatusCode.OK, "{\"a\":1}"));
+            var noInner = await helper.CheckForFailures<object>(Task.FromException<HttpResponseMessage>(new HttpRequestException("Connection refused")));
+            var sendingNoInner = await helper.CheckForFailures<object>(Task.FromException<HttpResponseMessage>(
+                new HttpRequestException("An error occurred while sending the request")));
 
             Assert.Equal(RequestFailureReason.LocallyCached, timeout.FailureReason);
             Assert.Equal(RequestFailureReason.NoInternet, offline.FailureReason);
             Assert.Equal(RequestFailureReason.LocallyCached, refused.FailureReason);
             Assert.Equal(RequestFailureReason.UnexpectedResponse, wrongJson.FailureReason);
+            Assert.Equal(RequestFailureReason.LocallyCached, noInner.FailureReason);
+            Assert.Equal(RequestFailureReason.LocallyCached, sendingNoInner.FailureReason);
             Assert.Equal(ResponseCode.NetworkProblem, refused.Code);
         }
 

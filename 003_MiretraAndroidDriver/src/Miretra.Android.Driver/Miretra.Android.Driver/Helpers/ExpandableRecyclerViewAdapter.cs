@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Net;
 using Android.Content;
 using Android.Graphics;
 using Android.Support.V7.Widget;
@@ -116,23 +115,7 @@ namespace Miretra.Android.Driver.Helpers
 			        ImageLoader.Instance.DisplayImage(product.ImageUrl, ivProduct, displayOptions);
 					
 			        ivEmpty.Visibility = ViewStates.Gone;
-			        ivProduct.SetOnClickAction(view =>
-			        {
-				        Bitmap bitmap = null;
-				        using (var webClient = new WebClient())
-				        {
-					        var imageBytes = webClient.DownloadData(product.ImageUrl);
-					        if (imageBytes != null && imageBytes.Length > 0) {
-						        bitmap = BitmapFactory.DecodeByteArray(imageBytes, 0, imageBytes.Length);
-					        }
-				        }
-				        
-				        if (bitmap != null)
-				        {
-					        activity.LayoutEnlargedImageBackground.Visibility = ViewStates.Visible;
-					        activity.PhotoViewProductImageEnlarged.SetImageBitmap(bitmap);
-				        }
-			        });
+			        ivProduct.SetOnClickAction(view => ImageLoader.Instance.DisplayImage(product.ImageUrl, activity.PhotoViewProductImageEnlarged, new EnlargedImageListener(activity)));
 		        }
 		        
 		        eHolder.TextViewProductName.Text = product.Name;
@@ -210,6 +193,33 @@ namespace Miretra.Android.Driver.Helpers
             }
 
             return null;
+        }
+
+        internal class EnlargedImageListener : Object, Com.Nostra13.Universalimageloader.Core.Listener.IImageLoadingListener
+        {
+            readonly ProductsActivity activity;
+
+            public EnlargedImageListener(ProductsActivity activity)
+            {
+                this.activity = activity;
+            }
+
+            public void OnLoadingCancelled(string p0, View p1)
+            {
+            }
+
+            public void OnLoadingComplete(string p0, View p1, Bitmap p2)
+            {
+                activity.LayoutEnlargedImageBackground.Visibility = ViewStates.Visible;
+            }
+
+            public void OnLoadingFailed(string p0, View p1, FailReason p2)
+            {
+            }
+
+            public void OnLoadingStarted(string p0, View p1)
+            {
+            }
         }
     }
 

@@ -206,6 +206,38 @@ namespace Miretra.Tests.DriverDevice
             Assert.Empty(_device.Crashes);
         }
 
+        [Fact]
+        public void AtACustomBuyThePickupIsCalledOnceAllowedAndAProductImageIsEnlargedOnlyWhenItLoads()
+        {
+            var image = _api.BaseAddress + "images/" + _api.Store.AddImage(File.ReadAllBytes(PhotoFile), "image/png");
+            _api.Store.Orders.Change("ord-1001", o =>
+            {
+                o["flags"] = 2; // a custom buy: the pickup can be called
+                o["cart"][0]["products"][0]["imageUrl"] = _api.BaseAddress + "images/gone";
+                o["cart"][0]["products"][1]["imageUrl"] = image;
+            });
+            Start();
+            LogIn();
+            Tap("layoutOfActiveOrderAcceptOrder[1]");
+            Tap(AppResources.Yes);
+            Shows<OrderDetailsActivity>();
+            Tap("layout_order_details_customer_pickup");
+            Retry("grant", "granted");
+            Until(() => _device.Screen().Contains("in front: another app, android.intent.action.CALL tel:96522000001"));
+            _device.Run("back");
+
+            // a product image that does not load is not enlarged, one that loads is
+            Tap("card_view_order_details_complete_checklist");
+            Shows<ProductsActivity>();
+            Tap("ivProductImage[1]");
+            _device.Run("wait 300");
+            Assert.Equal(ViewStates.Gone, _device.Find("layoutEnlargedImageBackground").Visibility);
+            Tap("ivProductImage[2]");
+            Until(() => _device.Find("layoutEnlargedImageBackground").Visibility == ViewStates.Visible);
+            Assert.Contains("photoViewProductImageEnlarged PhotoView image bitmap " + image, _device.Screen());
+            Assert.Empty(_device.Crashes);
+        }
+
         // A new start of the app in this process: what Android would not keep between starts is reset.
         private string Start()
         {

@@ -60,6 +60,7 @@ namespace Miretra.Android.Driver.Activities
 
         private bool addressTabChanged;
         private bool callPermissionRequested;
+        private bool pickupCallPermissionRequested;
 
         protected override void OnCreated(Bundle savedInstanceState)
         {
@@ -86,14 +87,14 @@ namespace Miretra.Android.Driver.Activities
         {
             if (callPermissionRequested && ContextCompat.CheckSelfPermission(this, Manifest.Permission.CallPhone) == Permission.Granted)
             {
-                Vm.CallToCustomerDeliveryCommand.Execute(null);
+                (pickupCallPermissionRequested ? Vm.CallToCustomerPickupCommand : Vm.CallToCustomerDeliveryCommand).Execute(null);
             }
             else
             {
                 Vm.OnNavigatedTo(navigationCase);
             }
 
-            callPermissionRequested = false;
+            callPermissionRequested = pickupCallPermissionRequested = false;
         }
 
         protected override void BeforeDestroy()
@@ -284,7 +285,7 @@ namespace Miretra.Android.Driver.Activities
                 else
                 {
                     var permissionsLocation = new[] { Manifest.Permission.CallPhone };
-                    callPermissionRequested = true;
+                    callPermissionRequested = pickupCallPermissionRequested = true;
                     RunOnUiThread(() => ActivityCompat.RequestPermissions(this, permissionsLocation, 99));
                 }
             });

@@ -1,7 +1,8 @@
 // Stand-in for the Android support libraries' bindings (Xamarin.Android.Support v4, v7 AppCompat, CardView,
 // RecyclerView, Design): AppCompatActivity, the AppCompat widgets, a RecyclerView that asks its Adapter for the
-// item count and creates and binds the holders in a layout pass on the UI thread, a ViewPager that creates its
-// fragments' views and shows one page, TabLayout tabs that switch pages, the compat helpers, and Snackbar.
+// item count and creates and binds the holders of a screenful of items in a layout pass on the UI thread, a
+// ViewPager that creates its fragments' views and shows one page, TabLayout tabs that switch pages, the compat
+// helpers, and Snackbar.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -113,14 +114,20 @@ namespace Android.Support.V7.Widget
         }
     }
 
+    // Lays out the items a screen holds (ScreenItems, from the first one or the one scrolled to). A holder keeps its
+    // item when an item is inserted or removed before it: only its AdapterPosition moves, it is not bound again.
     [Register("android/support/v7/widget/RecyclerView", DoNotGenerateAcw = true)]
     public class RecyclerView : ViewGroup
     {
+        internal const int ScreenItems = 10;
+
         private readonly List<ViewHolder> _holders = new List<ViewHolder>();
         private readonly List<ItemDecoration> _decorations = new List<ItemDecoration>();
         private Adapter _adapter;
         private LayoutManager _layoutManager;
         private bool _layoutRequested;
+        private bool _dataSetChanged;
+        private int _first;
 
         public RecyclerView(Context context) : base(context)
         {
@@ -145,6 +152,7 @@ namespace Android.Support.V7.Widget
             adapter?.Views.Add(this);
             _holders.Clear();
             RemoveAllViews();
+            _first = 0;
             RequestLayout();
         }
 
@@ -158,6 +166,8 @@ namespace Android.Support.V7.Widget
 
         public void SmoothScrollToPosition(int position)
         {
+            _first = position < _first ? position : position >= _first + ScreenItems ? position - ScreenItems + 1 : _first;
+            RequestLayout();
         }
 
         public int GetChildAdapterPosition(View child) => _holders.FirstOrDefault(h => h.ItemView == child)?.AdapterPosition ?? -1;
@@ -170,31 +180,61 @@ namespace Android.Support.V7.Widget
             Post(LayOut);
         }
 
-        // The layout pass: a holder per item, taken from the earlier ones of its view type or created, then bound.
+        // An item inserted (by 1) or removed (by -1) at a position: the holders after it move, the removed one goes.
+        private void ItemsMoved(int position, int by)
+        {
+            if (!_dataSetChanged)
+                foreach (var holder in _holders)
+                    if (by < 0 && holder.AdapterPosition == position)
+                        holder.AdapterPosition = -1;
+                    else if (holder.AdapterPosition >= position)
+                        holder.AdapterPosition += by;
+            RequestLayout();
+        }
+
+        private void DataSetChanged()
+        {
+            _dataSetChanged = true;
+            RequestLayout();
+        }
+
+        // The layout pass: a holder per item on the screen, the one laid out there before when it still shows an
+        // item of that view type (not bound again), else one of that view type that is no longer needed, or a new one,
+        // then bound. After a data set change every holder is bound again.
         private void LayOut()
         {
             _layoutRequested = false;
             if (_adapter == null || _layoutManager == null)
                 return;
-            var recycled = _holders.ToList();
+            var count = _adapter.ItemCount;
+            _first = Math.Max(0, Math.Min(_first, count - ScreenItems));
+            var positions = Enumerable.Range(_first, Math.Max(0, Math.Min(count - _first, ScreenItems))).ToList();
+            var viewTypes = positions.ToDictionary(p => p, p => _adapter.GetItemViewType(p));
+            var kept = _dataSetChanged ? new List<ViewHolder>()
+                : _holders.Where(h => viewTypes.TryGetValue(h.AdapterPosition, out var type) && type == h.ItemViewType).ToList();
+            var recycled = _holders.Except(kept).ToList();
+            _dataSetChanged = false;
             _holders.Clear();
             RemoveAllViews();
-            var count = _adapter.ItemCount;
-            for (var position = 0; position < count; position++)
+            foreach (var position in positions)
             {
-                var viewType = _adapter.GetItemViewType(position);
-                var holder = recycled.FirstOrDefault(h => h.ItemViewType == viewType);
-                if (holder != null)
-                    recycled.Remove(holder);
-                else
+                var viewType = viewTypes[position];
+                var holder = kept.FirstOrDefault(h => h.AdapterPosition == position);
+                if (holder == null)
                 {
-                    holder = _adapter.OnCreateViewHolder(this, viewType);
-                    holder.ItemViewType = viewType;
+                    holder = recycled.FirstOrDefault(h => h.ItemViewType == viewType);
+                    if (holder != null)
+                        recycled.Remove(holder);
+                    else
+                    {
+                        holder = _adapter.OnCreateViewHolder(this, viewType);
+                        holder.ItemViewType = viewType;
+                    }
+                    holder.AdapterPosition = position;
+                    _adapter.OnBindViewHolder(holder, position);
                 }
-                holder.AdapterPosition = position;
                 _holders.Add(holder);
                 AddView(holder.ItemView);
-                _adapter.OnBindViewHolder(holder, position);
                 foreach (var decoration in _decorations)
                     decoration.GetItemOffsets(new Rect(), holder.ItemView, this, new State());
             }
@@ -214,16 +254,22 @@ namespace Android.Support.V7.Widget
 
             public virtual long GetItemId(int position) => -1;
 
-            public void NotifyDataSetChanged() => Changed();
-
-            public void NotifyItemInserted(int position) => Changed();
-
-            public void NotifyItemRemoved(int position) => Changed();
-
-            private void Changed()
+            public void NotifyDataSetChanged()
             {
                 foreach (var view in Views.ToList())
-                    view.RequestLayout();
+                    view.DataSetChanged();
+            }
+
+            public void NotifyItemInserted(int position)
+            {
+                foreach (var view in Views.ToList())
+                    view.ItemsMoved(position, 1);
+            }
+
+            public void NotifyItemRemoved(int position)
+            {
+                foreach (var view in Views.ToList())
+                    view.ItemsMoved(position, -1);
             }
         }
 

@@ -238,6 +238,36 @@ namespace Miretra.Tests.DriverDevice
             Assert.Empty(_device.Crashes);
         }
 
+        [Fact]
+        public void PhotosRemovedFromAListLongerThanTheScreenLeaveTheOthersShown()
+        {
+            var png = File.ReadAllBytes(PhotoFile);
+            var urls = Enumerable.Range(0, 9).Select(i => _api.BaseAddress + "images/" + _api.Store.AddImage(png, "image/png")).ToList();
+            _api.Store.Orders.Change("ord-1001", o =>
+            {
+                o["status"] = OrderStatus.ARRIVED_PICKUP.ToString();
+                o["images"] = new JArray(urls.Select(url => new JObject { ["url"] = url }));
+            });
+            Start();
+            LogIn();
+            Tap("layoutOfActiveOrderAcceptOrder[1]");
+            Shows<OrderDetailsActivity>();
+            Tap("card_view_order_details_edit_order_photos");
+            Shows<PhotosActivity>();
+            Until(() => Photos().SequenceEqual(urls)); // 9 photos, the add button and 2 spaces: the first 10 fit on the screen
+
+            Tap("imageViewRemove[1]");
+            urls.RemoveAt(0);
+            Until(() => Photos().SequenceEqual(urls));
+            Tap("imageViewRemove[2]"); // its view moved up a place, not bound again
+            urls.RemoveAt(1);
+            Until(() => Photos().SequenceEqual(urls));
+            Tap("cardViewSaveOrderPhotos");
+            Shows<OrderDetailsActivity>();
+            Assert.Equal(urls, Order()["images"].Select(i => (string)i["url"]));
+            Assert.Empty(_device.Crashes);
+        }
+
         // A new start of the app in this process: what Android would not keep between starts is reset.
         private string Start()
         {
@@ -290,6 +320,9 @@ namespace Miretra.Tests.DriverDevice
                 Thread.Sleep(50);
             }
         }
+
+        private string[] Photos() => _device.Screen().Split('\n').Where(l => l.Contains("ivProductPhoto"))
+            .Select(l => l.Contains("image bitmap ") ? l.Split("image bitmap ")[1].Split(' ')[0] : null).ToArray();
 
         private JObject Order() => _api.Store.Orders.Find("ord-1001");
 

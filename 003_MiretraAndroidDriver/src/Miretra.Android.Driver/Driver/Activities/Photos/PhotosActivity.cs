@@ -23,6 +23,7 @@ namespace Miretra.Android.Driver.Activities
 	public class PhotosActivity : MvvMActivity
 	{
 		public int _lastRemovedPosition;
+		private int _photosCount;
 
 		private RecyclerView _recyclerViewPhotos;
 		private AppCompatImageView _imageViewExpandedProduct;
@@ -92,7 +93,7 @@ namespace Miretra.Android.Driver.Activities
 				else
 				{
 					var adapter = RecyclerViewPhotos.GetAdapter ();
-					var count = RecyclerViewPhotos.ChildCount - 3;
+					var count = _photosCount;
 
 					if (count < Vm.Photos.Count)
 					{
@@ -109,6 +110,8 @@ namespace Miretra.Android.Driver.Activities
 
 					RecyclerViewPhotos.SmoothScrollToPosition (Vm.Photos.Count);
 				}
+
+				_photosCount = Vm.Photos.Count;
 			}));
 
 			Bindings.Add (this.SetBinding (() => Vm.PhotosCollectionChanged).WhenSourceChanges (() =>
@@ -201,7 +204,7 @@ namespace Miretra.Android.Driver.Activities
 
 			viewHolder.FindCachedViewById<AppCompatImageView> (Resource.Id.imageViewRemove).SetOnClickAction (v =>
 			{
-				_activity._lastRemovedPosition = position;
+				_activity._lastRemovedPosition = viewHolder.AdapterPosition;
 				_activity.Vm.RemovePhotoCommand.Execute (url);
 			});
 		}

@@ -136,7 +136,10 @@ namespace Miretra.Android.Driver.Activities
             if (grantResults.ToArray().All(p => p == global::Android.Content.PM.Permission.Granted))
                 PermissionsImplementation.Current.OnRequestPermissionsResult(requestCode, permissions, grantResults);
             else
+            {
+                PermissionsImplementation.Current.OnRequestPermissionsResult(requestCode, permissions, grantResults);
                 Vm.PermissionsMissingCommand.Execute(permissions);
+            }
         }
 
         private void InitializeBindings()

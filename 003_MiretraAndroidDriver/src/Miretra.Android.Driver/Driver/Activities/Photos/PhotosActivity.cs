@@ -69,6 +69,7 @@ namespace Miretra.Android.Driver.Activities
 			}
 			else
 			{
+				PermissionsImplementation.Current.OnRequestPermissionsResult (requestCode, permissions, grantResults);
 				Vm.PermissionsMissingCommand.Execute (permissions);
 			}
 		}

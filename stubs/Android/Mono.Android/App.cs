@@ -738,6 +738,17 @@ namespace Android.Media
             return name == null ? null : new MediaPlayer { _sound = name };
         }
 
-        public void Start() => Platform.Log("sound: " + _sound);
+        // the sound is played at once; its end is told on the UI thread
+        public event EventHandler Completion;
+
+        public void Start()
+        {
+            Platform.Log("sound: " + _sound);
+            Platform.Ui.Enqueue(() => Completion?.Invoke(this, EventArgs.Empty));
+        }
+
+        public void Release()
+        {
+        }
     }
 }

@@ -58,9 +58,10 @@ namespace Miretra.Android.Driver.Helpers
 		        var activity = (global::Android.Support.V7.App.AppCompatActivity)NavigationAdapter.Context;
 		        var soundName = driverAssignedNotification ? "new_order_sound" : "notification_sound";
 		        var player = global::Android.Media.MediaPlayer.Create(activity, activity.Resources.GetIdentifier(soundName , "raw", activity.PackageName));
+		        player.Completion += (sender, e) => player.Release();
 		        player.Start();
 		        
-		        if (isForegroud)
+		        if (isForegroud) activity.RunOnUiThread(() =>
 		        {
 			        //show toast
 			        var snackBar = global::Android.Support.Design.Widget.Snackbar.Make(activity.FindViewById(global::Android.Resource.Id.Content), alternativeMessage, 3000);
@@ -71,7 +72,7 @@ namespace Miretra.Android.Driver.Helpers
 			        textView.SetTextColor(global::Android.Graphics.Color.White);
 			        textView.Gravity = GravityFlags.CenterHorizontal;
 			        snackBar.Show();
-		        }
+		        });
 	        });
 	        
 			SimpleIoc.Default.GetInstance<IOrdersRefreshProvider>().ForceUpdate();

@@ -152,7 +152,7 @@ namespace Miretra.Android.Driver.Activities
             Bindings.Add(this.SetBinding(() => Vm.OrderType)
                 .WhenSourceChanges(() =>
                 {
-                    if (Vm.OrderType == OrderType.scm)
+                    if (Vm.OrderType == OrderType.scm || Vm.OrderStatus != OrderStatus.Loading)
                         CardViewAddProduct.Visibility = global::Android.Views.ViewStates.Gone;
                     else
                         CardViewAddProduct.Visibility = global::Android.Views.ViewStates.Visible;

@@ -55,6 +55,7 @@ namespace Miretra.Android.Driver.Activities {
 			var input = Assets.Open("splash_animation.gif");
 
 			byte[] data;
+			using (input)
 			using (var stream = new MemoryStream()) {
 				input.CopyTo(stream);
 				data = stream.ToArray();

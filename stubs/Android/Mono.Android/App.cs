@@ -580,6 +580,11 @@ namespace Android.Content.Res
 
         public DisplayMetrics DisplayMetrics { get; } = new DisplayMetrics();
 
+        // the configuration the app's resources are read in (its locale: their language)
+        public Configuration Configuration { get; private set; } = new Configuration { Locale = Java.Util.Locale.Default };
+
+        public void UpdateConfiguration(Configuration config, DisplayMetrics metrics) => Configuration = config;
+
         public int GetInteger(int id)
         {
             if (id == Android.Resource.Integer.ConfigShortAnimTime)
@@ -597,6 +602,13 @@ namespace Android.Content.Res
             {
             }
         }
+    }
+
+    public class Configuration : Java.Lang.Object
+    {
+        public Java.Util.Locale Locale { get; set; }
+
+        public void SetLocale(Java.Util.Locale loc) => Locale = loc;
     }
 }
 

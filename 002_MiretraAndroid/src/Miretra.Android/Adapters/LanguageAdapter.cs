@@ -1,3 +1,4 @@
+using Android.App;
 using Java.Util;
 using Miretra.IAdapters;
 using Miretra.Models.Enums;
@@ -5,7 +6,8 @@ using Miretra.Models.Enums;
 namespace Miretra.Android.Adapters
 {
     /// <summary>
-    /// The language of the device's locale: Arabic for "ar", English otherwise.
+    /// The language of the device's locale: Arabic for "ar", English otherwise. A language picked in the app becomes
+    /// the default locale and the one the app's resources are read in.
     /// </summary>
     public class LanguageAdapter : ILanguageAdapter
     {
@@ -14,6 +16,9 @@ namespace Miretra.Android.Adapters
         public void ChangeLanguage(Language language)
         {
             Locale.Default = new Locale(language == Language.Ar ? "ar" : "en");
+            var resources = Application.Context.Resources;
+            resources.Configuration.SetLocale(Locale.Default);
+            resources.UpdateConfiguration(resources.Configuration, resources.DisplayMetrics);
         }
     }
 }

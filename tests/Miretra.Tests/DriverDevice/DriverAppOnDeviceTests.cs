@@ -234,7 +234,7 @@ namespace Miretra.Tests.DriverDevice
             Assert.Equal(ViewStates.Gone, _device.Find("layoutEnlargedImageBackground").Visibility);
             Tap("ivProductImage[2]");
             Until(() => _device.Find("layoutEnlargedImageBackground").Visibility == ViewStates.Visible);
-            Assert.Contains("photoViewProductImageEnlarged PhotoView image bitmap " + image, _device.Screen());
+            Assert.Contains("photoViewProductImageEnlarged PhotoView image bitmap " + File.ReadAllBytes(PhotoFile).Length + " bytes", _device.Screen());
             Assert.Empty(_device.Crashes);
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Net;
 using Android.Content;
 using Android.Graphics;
 using Android.Support.V7.Widget;
@@ -115,7 +116,24 @@ namespace Miretra.Android.Driver.Helpers
 			        ImageLoader.Instance.DisplayImage(product.ImageUrl, ivProduct, displayOptions);
 					
 			        ivEmpty.Visibility = ViewStates.Gone;
-			        ivProduct.SetOnClickAction(view => ImageLoader.Instance.DisplayImage(product.ImageUrl, activity.PhotoViewProductImageEnlarged, new EnlargedImageListener(activity)));
+			        ivProduct.SetOnClickAction(async view =>
+			        {
+				        Bitmap bitmap = null;
+				        using (var webClient = new WebClient())
+				        {
+					        byte[] imageBytes = null;
+					        try { imageBytes = await webClient.DownloadDataTaskAsync(product.ImageUrl); } catch (WebException) { }
+					        if (imageBytes != null && imageBytes.Length > 0) {
+						        bitmap = BitmapFactory.DecodeByteArray(imageBytes, 0, imageBytes.Length);
+					        }
+				        }
+				        
+				        if (bitmap != null)
+				        {
+					        activity.LayoutEnlargedImageBackground.Visibility = ViewStates.Visible;
+					        activity.PhotoViewProductImageEnlarged.SetImageBitmap(bitmap);
+				        }
+			        });
 		        }
 		        
 		        eHolder.TextViewProductName.Text = product.Name;
@@ -193,33 +211,6 @@ namespace Miretra.Android.Driver.Helpers
             }
 
             return null;
-        }
-
-        internal class EnlargedImageListener : Object, Com.Nostra13.Universalimageloader.Core.Listener.IImageLoadingListener
-        {
-            readonly ProductsActivity activity;
-
-            public EnlargedImageListener(ProductsActivity activity)
-            {
-                this.activity = activity;
-            }
-
-            public void OnLoadingCancelled(string p0, View p1)
-            {
-            }
-
-            public void OnLoadingComplete(string p0, View p1, Bitmap p2)
-            {
-                activity.LayoutEnlargedImageBackground.Visibility = ViewStates.Visible;
-            }
-
-            public void OnLoadingFailed(string p0, View p1, FailReason p2)
-            {
-            }
-
-            public void OnLoadingStarted(string p0, View p1)
-            {
-            }
         }
     }
 

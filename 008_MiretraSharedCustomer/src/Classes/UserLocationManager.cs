@@ -45,6 +45,7 @@ namespace Miretra.Shared.Customer.Classes
             _locationAdapter.LocationEstablished -= OnLocationEstablished;
             _locationAdapter.LocationEstablished += OnLocationEstablished;
             _locationAdapter.StopAfterEstablished = true;
+            LocationGot = false;
             _locationAdapter.StartSearchingForLocation();
         }
 

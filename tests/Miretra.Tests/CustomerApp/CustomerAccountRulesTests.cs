@@ -54,6 +54,12 @@ namespace Miretra.Tests.CustomerApp
             Assert.True(main.IsLocationFound);
             Assert.Equal("Arabian Gulf St, Sharq", main.UserAddress.Address);
             Assert.Equal("Sharq", _app.Vars.User.CurrentAddress.DetailedAddress.AreaModel.Id);
+
+            // left and opened again, the home screen shows the next address found
+            main.OnNavigatedFrom();
+            main.OnNavigatedTo();
+            _app.Location.MoveTo(29.3424, 48.0762);
+            await CustomerApp.Until(() => main.UserAddress.Address == "Arabian Gulf St, Salmiya");
         }
 
         [Fact]

@@ -63,6 +63,24 @@ namespace Miretra.Tests.CustomerApp
         }
 
         [Fact]
+        public async Task ASpecialOfferIsOrderedToTheAreaTheHomeScreenShows()
+        {
+            await _app.StartUp();
+            await _app.LogIn();
+            var main = _app.Get<MainVm>();
+            main.OnNavigatedTo();
+            main.ChangeDeliveryAddressCommand.Execute(null);
+            var areas = _app.Get<AreasVm>();
+            await areas.OnNavigatedTo();
+            areas.SelectAreaCommand.Execute(areas.Districts.SelectMany(d => d.Areas).Single(a => a.Id == "Salmiya"));
+            main.OnNavigatedTo();
+            await CustomerApp.Until(() => main.SpecialOffers?.Count == 1);
+
+            main.SelectSpecialOfferCommand.Execute(main.SpecialOffers.Single());
+            Assert.Equal("Salmiya", _app.Orders.Order.To?.DetailedAddress.AreaModel.Id);
+        }
+
+        [Fact]
         public async Task AnAddressWhoseStreetIsNotFoundIsPlacedAtItsAreasCentreWithoutAnError()
         {
             await _app.StartUp();

@@ -386,7 +386,7 @@ namespace Miretra.Shared.Customer.Vm
         public RelayCommand<SpecialOffer> SelectSpecialOfferCommand => new RelayCommand<SpecialOffer>(offer =>
         {
             _orderCreator.Create();
-            _orderCreator.AddDeliveryAddress(_appVariables.User?.CurrentAddress);
+            _orderCreator.AddDeliveryAddress(UserAddress);
             _orderCreator.AddVendor(offer.Vendor);
 
             if (offer.Type == SpecialOfferType.AddProduct)

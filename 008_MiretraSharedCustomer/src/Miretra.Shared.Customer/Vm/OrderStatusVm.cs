@@ -234,6 +234,7 @@ namespace Miretra.Shared.Customer.Vm
             }
             else if (response.FailureReason == RequestFailureReason.Timeout)
             {
+                _started = false;
                 await GetOrderDetails();
             }
             else

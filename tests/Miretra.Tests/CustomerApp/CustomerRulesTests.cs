@@ -218,5 +218,22 @@ namespace Miretra.Tests.CustomerApp
             Assert.Contains(AppResources.OrderStatus_OrderClosedTitle, _app.Dialogs.Titles);
             Assert.Equal("Closed", _app.Vars.User.OrderList.Single(o => o.Id == "ord-1003").Status);
         }
+
+        [Fact]
+        public async Task AnOrderWithoutPreparationTimeShowsItsDeliveryEstimateOnItsStatusPage()
+        {
+            _app.Api.Store.Orders.Change("ord-1002", o => o.Remove("estimatedPreparationTime"));
+            await _app.LogIn();
+            var status = _app.Get<OrderStatusVm>();
+            var estimates = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            status.PropertyChanged += (sender, args) => { if (args.PropertyName == nameof(status.EstimatedTime) && status.EstimatedTime != null) estimates.Enqueue(status.EstimatedTime); };
+            status.ExposedOrder = new Order { Id = "ord-1002" };
+            await status.OnNewPageNavigatedTo();
+
+            // shown with the order's details, then by the refresh in the background
+            await CustomerApp.Until(() => estimates.Count == 2);
+            Assert.Single(estimates.Distinct());
+            status.GoBackCommand.Execute(null);
+        }
     }
 }

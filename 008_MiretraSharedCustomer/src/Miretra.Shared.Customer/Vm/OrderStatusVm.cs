@@ -354,7 +354,7 @@ namespace Miretra.Shared.Customer.Vm
             {
                 if (_order.CustomerEstimatedDeliveryTime.HasValue)
                 {
-                    var minutes = _order.CustomerEstimatedDeliveryTime.Value + _order.EstimatedPreparationTime.Value;
+                    var minutes = _order.CustomerEstimatedDeliveryTime.Value + _order.EstimatedPreparationTime.GetValueOrDefault();
                     if (minutes != 0)
                     {
                         if (Step < 3)
@@ -410,7 +410,7 @@ namespace Miretra.Shared.Customer.Vm
                 {
                     if (_order.CustomerEstimatedDeliveryTime.HasValue)
                     {
-                        var minutes = _order.CustomerEstimatedDeliveryTime.Value + _order.EstimatedPreparationTime.Value;
+                        var minutes = _order.CustomerEstimatedDeliveryTime.Value + _order.EstimatedPreparationTime.GetValueOrDefault();
                         if (minutes != 0)
                         {
                             if (Step < 3)

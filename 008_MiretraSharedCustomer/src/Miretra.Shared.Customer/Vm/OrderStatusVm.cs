@@ -136,6 +136,7 @@ namespace Miretra.Shared.Customer.Vm
         {
             _started = false;
             _startedRefreshExpectedDeliveryTime = false;
+            _ctsRefreshExpectedDeliveryTime?.Cancel();
         }
 
         public TimeSpan LoopDelayGetDriverPosition => TimeSpan.FromSeconds(3);

@@ -81,6 +81,17 @@ namespace Miretra.Tests.CustomerApp
         }
 
         [Fact]
+        public async Task AnAddressWithoutDetailsOpensTheAddressPageToBeCompleted()
+        {
+            await _app.NewOrder("vendor-grocery", null);
+            var specify = _app.Get<SpecifyAddressVm>();
+            specify.ExposedAddress = new Location { LocationPoint = new LocationPoint { LatLon = new LatLon(29.3897, 47.9983) } };
+            specify.OnNavigatedTo();
+            Assert.Null(specify.Area);
+            Assert.False(specify.AddressValid);
+        }
+
+        [Fact]
         public async Task AnAddressWhoseStreetIsNotFoundIsPlacedAtItsAreasCentreWithoutAnError()
         {
             await _app.StartUp();

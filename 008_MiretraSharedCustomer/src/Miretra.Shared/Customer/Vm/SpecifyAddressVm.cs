@@ -131,7 +131,7 @@ namespace Miretra.Shared.Customer.Vm
         {
             AddressName = address.Name;
             Area = address.DetailedAddress?.AreaModel;
-            Area.NameLangAr = address.DetailedAddress?.AreaLangAr;
+            if (Area != null) Area.NameLangAr = address.DetailedAddress?.AreaLangAr;
             Block = address.DetailedAddress?.Block;
             Street = address.DetailedAddress?.Street;
             BuildingNumberOrName = address.DetailedAddress?.StreetNumber;

@@ -91,17 +91,19 @@ namespace Miretra.Tests.CustomerApp
             Assert.False(specify.AddressValid);
         }
 
-        [Fact]
-        public async Task AnAddressWhoseStreetIsNotFoundIsPlacedAtItsAreasCentreWithoutAnError()
+        [Theory]
+        [InlineData("Sharq", 29.382)]
+        [InlineData("Jabriya", 29.3897)] // an area not among the cached areas: the address keeps its point
+        public async Task AnAddressWhoseStreetIsNotFoundIsPlacedAtItsAreasCentreWithoutAnError(string areaId, double lat)
         {
             await _app.StartUp();
             await _app.LogIn();
             await _app.NewOrder("vendor-grocery", null);
-            var sharq = _app.Vars.Areas["all"].Single(a => a.Id == "Sharq");
+            var area = _app.Vars.Areas["all"].SingleOrDefault(a => a.Id == areaId) ?? new Area { Id = areaId, Name = areaId };
             var specify = _app.Get<SpecifyAddressVm>();
             specify.ExposedAddress = new Location
             {
-                DetailedAddress = new AddressDetails { AreaModel = sharq },
+                DetailedAddress = new AddressDetails { AreaModel = area },
                 LocationPoint = new LocationPoint { LatLon = new LatLon(29.3897, 47.9983) }
             };
             specify.OnNavigatedTo();
@@ -114,7 +116,7 @@ namespace Miretra.Tests.CustomerApp
 
             await CustomerApp.Until(() => _app.Navigation.Backs == 1, 1.5);
             Assert.Empty(_app.Dialogs.Titles);
-            Assert.Equal(29.382, specify.ExposedAddress.LocationPoint.LatLon.Lat);
+            Assert.Equal(lat, specify.ExposedAddress.LocationPoint.LatLon.Lat);
         }
     }
 }

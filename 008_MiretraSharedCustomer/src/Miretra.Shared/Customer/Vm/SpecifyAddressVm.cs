@@ -314,8 +314,9 @@ namespace Miretra.Shared.Customer.Vm
                 {
                     if (locationResponse.Code == HttpStatusCode.NotFound)
                     {
-                        var responseArea = _areasCache.GetCachedAreas().Where(x => x.Id == editedExposedAddress.DetailedAddress.AreaId)?.FirstOrDefault();
-                        editedExposedAddress.LocationPoint = new LocationPoint { LatLon = responseArea.LocationPoint.LatLon };
+                        var responseArea = _areasCache.GetCachedAreas()?.Where(x => x.Id == editedExposedAddress.DetailedAddress.AreaId)?.FirstOrDefault();
+                        if (responseArea != null)
+                            editedExposedAddress.LocationPoint = new LocationPoint { LatLon = responseArea.LocationPoint.LatLon };
                     }
                 }
                 else

@@ -331,7 +331,7 @@ namespace Miretra.Shared.Customer.Vm
                     }
                     else
                     {
-                        orderCreator.Order.From = PickupLocation;
+                        orderCreator.Order.From = PickupLocation ?? orderCreator.Order.From;
                         orderCreator.Order.From.Name = orderCreator.Order.Vendor?.Name;
                     }
 

@@ -188,6 +188,24 @@ namespace Miretra.Tests.CustomerApp
         }
 
         [Fact]
+        public async Task AReorderedCustomOrderOpensTheCheckoutWithASavedAddressWithoutDetails()
+        {
+            var store = _app.Api.Store;
+            store.ChangeAccount(store.Account(CustomerApp.UserId), a => ((JArray)a["savedLocations"]).Add(new JObject { ["id"] = "addr-gym", ["name"] = "Gym" }));
+            store.Orders.Change("ord-1001", o => o["flags"] = (int)OrderFlags.CustomOrder);
+            await _app.StartUp();
+            await _app.LogIn();
+            var details = _app.Get<OrderDetailsVm>();
+            details.ExposedOrder = new Order { Id = "ord-1001" };
+            await details.OnNavigatedTo();
+            details.ReorderCommand.Execute(null);
+            await CustomerApp.Until(() => _app.Navigation.Backstack.LastOrDefault() == PageName.ReviewView);
+
+            var checkout = await _app.Checkout();
+            Assert.False(checkout.SavedAddresses.Single(a => a.Name == "Gym").DetailedAddress.Available);
+        }
+
+        [Fact]
         public async Task AnOrderRefusedWhenPlacedShowsTheReasonAndGoesBack()
         {
             var checkout = await ValidOrder();

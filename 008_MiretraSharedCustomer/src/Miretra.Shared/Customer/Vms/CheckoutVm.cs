@@ -544,7 +544,10 @@ namespace Miretra.Shared.Customer.Vm
                 {
                     foreach (var location in savedLocations)
                     {
-                        location.DetailedAddress.Available = true;
+                        if (location.DetailedAddress != null)
+                            location.DetailedAddress.Available = true;
+                        else
+                            location.DetailedAddress = new AddressDetails{Available = false};
                     }
                 }
                 else

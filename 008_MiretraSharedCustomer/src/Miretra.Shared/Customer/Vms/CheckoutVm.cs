@@ -198,7 +198,7 @@ namespace Miretra.Shared.Customer.Vm
                         orderCreator.Order.From.Address = orderCreator.Order.Vendor?.Locations
                             ?.FirstOrDefault()?.Address;
                         orderCreator.Order.From.Name = orderCreator.Order.Vendor?.Name;
-                        orderCreator.Order.From.LocationPoint = orderCreator.Order.Vendor?.Locations?.First().LocationPoint;
+                        orderCreator.Order.From.LocationPoint = orderCreator.Order.Vendor?.Locations?.FirstOrDefault()?.LocationPoint;
                     }
                 }
                 var response = await apiManager.ValidateOrder(orderCreator.Order, true);
@@ -326,7 +326,7 @@ namespace Miretra.Shared.Customer.Vm
                             orderCreator.Order.From.Address = orderCreator.Order.Vendor?.Locations
                                 ?.FirstOrDefault()?.Address;
                             orderCreator.Order.From.Name = orderCreator.Order.Vendor?.Name;
-                            orderCreator.Order.From.LocationPoint = orderCreator.Order.Vendor?.Locations?.First().LocationPoint;
+                            orderCreator.Order.From.LocationPoint = orderCreator.Order.Vendor?.Locations?.FirstOrDefault()?.LocationPoint;
                         }
                     }
                     else

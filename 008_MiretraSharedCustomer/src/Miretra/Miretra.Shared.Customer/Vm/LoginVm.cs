@@ -165,7 +165,7 @@ namespace Miretra.Shared.Customer.Vm
                     _navigationAdapter.PopTopFromBackstack();
                 }
 
-                if (_navigationAdapter.Backstack.Contains(PageName.MainMenuChoice))
+                if (_navigationAdapter.Backstack != null && _navigationAdapter.Backstack.Contains(PageName.MainMenuChoice))
                 {
                     _navigationAdapter.GoBack();
                 }

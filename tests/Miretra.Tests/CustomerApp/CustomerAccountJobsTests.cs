@@ -63,7 +63,10 @@ namespace Miretra.Tests.CustomerApp
             await status.OnNewPageNavigatedTo();
             status.GoToDetailsCommand.Execute(null);
             await CustomerApp.Until(() => _app.Navigation.Backstack.Last() == PageName.OrderDetails);
+            var changed = new List<string>();
+            details.PropertyChanged += (sender, args) => changed.Add(args.PropertyName);
             await details.OnNavigatedTo();
+            Assert.Superset(new HashSet<string> { "Total", "Subtotal", "DeliveryFee", "ServiceFee", "VendorName", "PaymentMethods" }, changed.ToHashSet());
             Assert.Equal(PaymentMethod.Cash, details.PaymentType);
             Assert.True(details.ShowButtonChange);
             Assert.Equal(new[] { PaymentMethod.Cash, PaymentMethod.TapKnet, PaymentMethod.TapCreditCard }, details.PaymentMethods.Keys);

@@ -112,12 +112,18 @@ namespace Miretra.Shared.Customer.Vm
             GetPaymentMethods(_order.AvailablePaymentMethods);
 
             RaisePropertyChanged(() => OrderNumber);
+            RaisePropertyChanged(() => VendorName);
             RaisePropertyChanged(() => CreateDate);
             RaisePropertyChanged(() => DeliveryAddress);
             RaisePropertyChanged(() => FromAddress);
             RaisePropertyChanged(() => DeliveryAddressBuildingType);
             RaisePropertyChanged(() => HistoryStatus);
             RaisePropertyChanged(() => Products);
+            RaisePropertyChanged(() => Total);
+            RaisePropertyChanged(() => Subtotal);
+            RaisePropertyChanged(() => DeliveryFee);
+            RaisePropertyChanged(() => ServiceFee);
+            RaisePropertyChanged(() => PaymentMethods);
             
             RaisePropertyChanged(() => ShowButtonPay);
             RaisePropertyChanged(() => ShowButtonChange);

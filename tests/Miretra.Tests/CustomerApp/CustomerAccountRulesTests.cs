@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using Miretra.IAdapters;
 using Miretra.Models;
 using Miretra.Models.Customer;
 using Miretra.Models.Enums;
@@ -78,6 +79,16 @@ namespace Miretra.Tests.CustomerApp
 
             main.SelectSpecialOfferCommand.Execute(main.SpecialOffers.Single());
             Assert.Equal("Salmiya", _app.Orders.Order.To?.DetailedAddress.AreaModel.Id);
+        }
+
+        [Fact]
+        public async Task TheMapPinOpenedWithoutAnAddressShowsTheAddressFoundAtThePin()
+        {
+            await _app.StartUp();
+            var pin = _app.Get<MapPinVm>();
+            pin.OnNavigatedTo(NavigationCase.Forward);
+            await CustomerApp.Until(() => pin.InputAddress == "Fahad Al Salem St, Sharq");
+            Assert.Equal("Sharq", pin.GeoCodedAddress.DetailedAddress.AreaModel.Id);
         }
 
         [Fact]

@@ -253,12 +253,12 @@ namespace Miretra.Shared.Customer.Vm
         }
         private void GeoCodeResultChanged(object sender, Location e)
         {
-            e.Id = GeoCodedAddress.Id;
+            e.Id = GeoCodedAddress?.Id;
             if (string.IsNullOrEmpty(e.Info))
-                e.Info = GeoCodedAddress.Info;
+                e.Info = GeoCodedAddress?.Info;
 
             if (string.IsNullOrEmpty(e.Contact))
-                e.Contact = GeoCodedAddress.Contact;
+                e.Contact = GeoCodedAddress?.Contact;
 
             GeoCodedAddress = e;
             InputAddress = e.Address;

@@ -92,6 +92,19 @@ namespace Miretra.Tests.CustomerApp
         }
 
         [Fact]
+        public async Task SearchResultsArePickedOnTheMapPinBeforeTheAddressAtThePinIsFound()
+        {
+            await _app.StartUp();
+            var found = (await _app.Get<Miretra.Shared.Customer.Interfaces.IApiManager>().GetSearchLocations("kuwait tow", null)).Content.Single();
+            var pin = _app.Get<MapPinVm>();
+            pin.OnNavigatedTo(NavigationCase.Forward);
+            pin.ClearSearchSesultsCommand.Execute(null);
+            pin.SelectFromSearchResultsCommand.Execute(found);
+            Assert.Equal("Kuwait Towers", pin.GeoCodedAddress.Address);
+            Assert.Equal("Sharq", pin.Area.Id);
+        }
+
+        [Fact]
         public async Task AnAddressWithoutDetailsOpensTheAddressPageToBeCompleted()
         {
             await _app.NewOrder("vendor-grocery", null);

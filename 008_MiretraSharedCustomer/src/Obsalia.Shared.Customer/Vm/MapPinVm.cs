@@ -380,12 +380,12 @@ namespace Miretra.Shared.Customer.Vm
                         }
                     };
 
-                    newLocation.Id = GeoCodedAddress.Id;
+                    newLocation.Id = GeoCodedAddress?.Id;
                     if (string.IsNullOrEmpty(newLocation.Info))
-                        newLocation.Info = GeoCodedAddress.Info;
+                        newLocation.Info = GeoCodedAddress?.Info;
 
                     if (string.IsNullOrEmpty(newLocation.Contact))
-                        newLocation.Contact = GeoCodedAddress.Contact;
+                        newLocation.Contact = GeoCodedAddress?.Contact;
 
                     GeoCodedAddress = newLocation;
                     PinLatLon = new LatLon(location.LocationPoint.LatLon.Lat, location.LocationPoint.LatLon.Lon);
@@ -465,7 +465,7 @@ namespace Miretra.Shared.Customer.Vm
                 SearchResults = null;
                 GetResultsFromGoogle = false;
                 RaisePropertyChanged(() => SearchResults);
-                InputAddress = GeoCodedAddress.Address;
+                InputAddress = GeoCodedAddress?.Address;
                 RaisePropertyChanged(() => InputAddress);
             });
         public RelayCommand GoBackCommand => new RelayCommand(() =>

@@ -102,6 +102,11 @@ namespace Miretra.Tests.CustomerApp
             pin.SelectFromSearchResultsCommand.Execute(found);
             Assert.Equal("Kuwait Towers", pin.GeoCodedAddress.Address);
             Assert.Equal("Sharq", pin.Area.Id);
+
+            // a result without detailed address (LocationResultChanged allows for one)
+            pin.SelectFromSearchResultsCommand.Execute(new VendorLocation { Name = "Marina Mall", LocationPoint = new LocationPoint { LatLon = new LatLon(29.3424, 48.0762) } });
+            Assert.Equal("Marina Mall", pin.GeoCodedAddress.Address);
+            Assert.Equal("Salmiya", pin.Area.Id);
         }
 
         [Fact]

@@ -367,9 +367,9 @@ namespace Miretra.Shared.Customer.Vm
                         LocationPoint = location.LocationPoint,
                         DetailedAddress = new AddressDetails()
                         {
-                            AreaModel = location.DetailedAddress.AreaModel,
-                            District = location.DetailedAddress.District,
-                            DistrictLangAr = location.DetailedAddress.DistrictLangAr,
+                            AreaModel = location.DetailedAddress?.AreaModel ?? new Area(),
+                            District = location.DetailedAddress?.District,
+                            DistrictLangAr = location.DetailedAddress?.DistrictLangAr,
                             Avenue = location.DetailedAddress?.Avenue,
                             Block = location.DetailedAddress?.Block,
                             BuildingType = location.DetailedAddress?.BuildingType,

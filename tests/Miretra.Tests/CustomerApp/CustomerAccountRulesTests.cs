@@ -110,6 +110,27 @@ namespace Miretra.Tests.CustomerApp
         }
 
         [Fact]
+        public async Task APickupAddressStaysOneWhenTheAddressPageIsOpenedAgainFromTheMapPin()
+        {
+            await _app.StartUp();
+            await _app.LogIn();
+            await _app.NewOrder("vendor-grocery", null);
+            var pin = _app.Get<MapPinVm>();
+            pin.ExposedAddress = _app.Vars.User.SavedLocations.First(l => l.Name == "Office");
+            pin.ExposedAddressType = SpecifyAddressVm.AddressType.Pickup;
+            pin.ExposedPageMode = MapPinVm.PageMode.SelectPartnerOrSpecifyFullAddress;
+            pin.OnNavigatedTo(NavigationCase.Forward);
+            var specify = _app.Get<SpecifyAddressVm>();
+            for (var i = 0; i < 2; i++)
+            {
+                pin.UpdateLocationCommand.Execute(null);
+                specify.OnNavigatedTo();
+                Assert.True(specify.IsPickupAddress);
+                pin.OnNavigatedTo(NavigationCase.GoingBack);
+            }
+        }
+
+        [Fact]
         public async Task AnAddressWithoutDetailsOpensTheAddressPageToBeCompleted()
         {
             await _app.NewOrder("vendor-grocery", null);

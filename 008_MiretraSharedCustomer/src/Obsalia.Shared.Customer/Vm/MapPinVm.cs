@@ -45,6 +45,7 @@ namespace Miretra.Shared.Customer.Vm
         private bool _skipMapButtonVisibility;
         private bool _pinValid;
         private PageMode _pageMode;
+        private SpecifyAddressVm.AddressType _addressType;
         private bool _loaderVisibility;
         private Location _exposedAddress;
         public Location ExposedAddress
@@ -149,6 +150,7 @@ namespace Miretra.Shared.Customer.Vm
             if (navigationCase == NavigationCase.GoingForwards)
             {
                 _pageMode = ExposedPageMode;
+                _addressType = ExposedAddressType;
                 SkipMapButtonVisibility = _pageMode != PageMode.EditPinOnly;
 
                 _geoCodeManager.ClearCache();
@@ -478,7 +480,7 @@ namespace Miretra.Shared.Customer.Vm
         public RelayCommand SkipMapCommand =>
             new RelayCommand(() =>
             {
-                SimpleIoc.Default.GetInstance<SpecifyAddressVm>().ExposedAddressType = ExposedAddressType;
+                SimpleIoc.Default.GetInstance<SpecifyAddressVm>().ExposedAddressType = _addressType;
                 SimpleIoc.Default.GetInstance<SpecifyAddressVm>().ExposedAddress = _exposedAddress;
                 _navigationAdapter.Navigate(PageName.SpecifyAddress);
             });
@@ -495,7 +497,7 @@ namespace Miretra.Shared.Customer.Vm
                 _navigationAdapter.GoBack();
                 return;
             }
-            SimpleIoc.Default.GetInstance<SpecifyAddressVm>().ExposedAddressType = ExposedAddressType;
+            SimpleIoc.Default.GetInstance<SpecifyAddressVm>().ExposedAddressType = _addressType;
             SimpleIoc.Default.GetInstance<SpecifyAddressVm>().ExposedAddress = GeoCodedAddress;
             _navigationAdapter.Navigate(PageName.SpecifyAddress);
         });

@@ -131,6 +131,29 @@ namespace Miretra.Tests.CustomerApp
         }
 
         [Fact]
+        public async Task ASavedAddressWithoutAreaBecomesValidWhenItsAreaIsChosen()
+        {
+            _app.Api.Store.ChangeAccount(_app.Api.Store.Account(CustomerApp.UserId), a => ((JArray)a["savedLocations"]).Add(JObject.Parse(
+                "{'id': 'addr-gym', 'name': 'Gym', 'info': 'Sara', 'contact': '96550000001', 'detailedAddress': {'street': 'Arabian Gulf St', 'streetNumber': '7', 'buildingType': 'House'}, 'locationPoint': {'type': 'Point', 'coordinates': [48.0762, 29.3424]}}")));
+            await _app.StartUp();
+            await _app.LogIn();
+            var edit = _app.Get<EditUserAddressVm>();
+            edit.ExposedAddress = _app.Vars.User.SavedLocations.Single(l => l.Name == "Gym");
+            edit.OnNavigatedTo();
+            Assert.False(edit.AddressValid);
+
+            edit.ChangeAreaManuallyCommand.Execute(null);
+            var areas = _app.Get<AreasVm>();
+            await areas.OnNavigatedTo();
+            areas.SelectAreaCommand.Execute(areas.Districts.SelectMany(d => d.Areas).Single(a => a.Id == "Salmiya"));
+            var changed = new System.Collections.Generic.List<string>();
+            edit.PropertyChanged += (sender, args) => changed.Add(args.PropertyName);
+            edit.OnBackNavigatedTo();
+            Assert.True(edit.AddressValid);
+            Assert.Contains(nameof(edit.AddressValid), changed);
+        }
+
+        [Fact]
         public async Task AnAddressWithoutDetailsOpensTheAddressPageToBeCompleted()
         {
             await _app.NewOrder("vendor-grocery", null);

@@ -76,6 +76,7 @@ namespace Miretra.Shared.Customer.Vm
             }
 
             RaisePropertyChanged(() => Area);
+            RaisePropertyChanged(() => AddressValid);
         }
 
         private void InitProperites(Location exposedAddress)

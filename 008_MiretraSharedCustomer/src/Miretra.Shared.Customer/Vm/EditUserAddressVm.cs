@@ -55,6 +55,7 @@ namespace Miretra.Shared.Customer.Vm
         {
             var exposedAddress = ExposedAddress;
             EditMode = exposedAddress != null;
+            _addressFromMapPin = false;
 
             InitProperites(exposedAddress);
         }

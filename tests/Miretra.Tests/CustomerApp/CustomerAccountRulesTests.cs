@@ -21,6 +21,16 @@ namespace Miretra.Tests.CustomerApp
 
         public void Dispose() => _app.Dispose();
 
+        /// <summary>
+        /// Picks the area on the areas page, which hands it back to the page that opened it.
+        /// </summary>
+        private async Task ChooseArea(string id)
+        {
+            var areas = _app.Get<AreasVm>();
+            await areas.OnNavigatedTo();
+            areas.SelectAreaCommand.Execute(areas.Districts.SelectMany(d => d.Areas).Single(a => a.Id == id));
+        }
+
         [Fact]
         public async Task APromoCodeUsedUpByAnOrderGivesWayToTheNextKeptCode()
         {
@@ -71,9 +81,7 @@ namespace Miretra.Tests.CustomerApp
             var main = _app.Get<MainVm>();
             main.OnNavigatedTo();
             main.ChangeDeliveryAddressCommand.Execute(null);
-            var areas = _app.Get<AreasVm>();
-            await areas.OnNavigatedTo();
-            areas.SelectAreaCommand.Execute(areas.Districts.SelectMany(d => d.Areas).Single(a => a.Id == "Salmiya"));
+            await ChooseArea("Salmiya");
             main.OnNavigatedTo();
             await CustomerApp.Until(() => main.SpecialOffers?.Count == 1);
 
@@ -143,9 +151,7 @@ namespace Miretra.Tests.CustomerApp
             Assert.False(edit.AddressValid);
 
             edit.ChangeAreaManuallyCommand.Execute(null);
-            var areas = _app.Get<AreasVm>();
-            await areas.OnNavigatedTo();
-            areas.SelectAreaCommand.Execute(areas.Districts.SelectMany(d => d.Areas).Single(a => a.Id == "Salmiya"));
+            await ChooseArea("Salmiya");
             var changed = new System.Collections.Generic.List<string>();
             edit.PropertyChanged += (sender, args) => changed.Add(args.PropertyName);
             edit.OnBackNavigatedTo();

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using Miretra.IAdapters;
 using Miretra.Models;
 using Miretra.Models.Customer;
 using Miretra.Models.Enums;
@@ -19,6 +20,16 @@ namespace Miretra.Tests.CustomerApp
         private readonly CustomerApp _app = new CustomerApp();
 
         public void Dispose() => _app.Dispose();
+
+        /// <summary>
+        /// Picks the area on the areas page, which hands it back to the page that opened it.
+        /// </summary>
+        private async Task ChooseArea(string id)
+        {
+            var areas = _app.Get<AreasVm>();
+            await areas.OnNavigatedTo();
+            areas.SelectAreaCommand.Execute(areas.Districts.SelectMany(d => d.Areas).Single(a => a.Id == id));
+        }
 
         [Fact]
         public async Task APromoCodeUsedUpByAnOrderGivesWayToTheNextKeptCode()
@@ -54,19 +65,124 @@ namespace Miretra.Tests.CustomerApp
             Assert.True(main.IsLocationFound);
             Assert.Equal("Arabian Gulf St, Sharq", main.UserAddress.Address);
             Assert.Equal("Sharq", _app.Vars.User.CurrentAddress.DetailedAddress.AreaModel.Id);
+
+            // left and opened again, the home screen shows the next address found
+            main.OnNavigatedFrom();
+            main.OnNavigatedTo();
+            _app.Location.MoveTo(29.3424, 48.0762);
+            await CustomerApp.Until(() => main.UserAddress.Address == "Arabian Gulf St, Salmiya");
         }
 
         [Fact]
-        public async Task AnAddressWhoseStreetIsNotFoundIsPlacedAtItsAreasCentreWithoutAnError()
+        public async Task ASpecialOfferIsOrderedToTheAreaTheHomeScreenShows()
+        {
+            await _app.StartUp();
+            await _app.LogIn();
+            var main = _app.Get<MainVm>();
+            main.OnNavigatedTo();
+            main.ChangeDeliveryAddressCommand.Execute(null);
+            await ChooseArea("Salmiya");
+            main.OnNavigatedTo();
+            await CustomerApp.Until(() => main.SpecialOffers?.Count == 1);
+
+            main.SelectSpecialOfferCommand.Execute(main.SpecialOffers.Single());
+            Assert.Equal("Salmiya", _app.Orders.Order.To?.DetailedAddress.AreaModel.Id);
+        }
+
+        [Fact]
+        public async Task TheMapPinOpenedWithoutAnAddressShowsTheAddressFoundAtThePin()
+        {
+            await _app.StartUp();
+            var pin = _app.Get<MapPinVm>();
+            pin.OnNavigatedTo(NavigationCase.Forward);
+            await CustomerApp.Until(() => pin.InputAddress == "Fahad Al Salem St, Sharq");
+            Assert.Equal("Sharq", pin.GeoCodedAddress.DetailedAddress.AreaModel.Id);
+        }
+
+        [Fact]
+        public async Task SearchResultsArePickedOnTheMapPinBeforeTheAddressAtThePinIsFound()
+        {
+            await _app.StartUp();
+            var found = (await _app.Get<Miretra.Shared.Customer.Interfaces.IApiManager>().GetSearchLocations("kuwait tow", null)).Content.Single();
+            var pin = _app.Get<MapPinVm>();
+            pin.OnNavigatedTo(NavigationCase.Forward);
+            pin.ClearSearchSesultsCommand.Execute(null);
+            pin.SelectFromSearchResultsCommand.Execute(found);
+            Assert.Equal("Kuwait Towers", pin.GeoCodedAddress.Address);
+            Assert.Equal("Sharq", pin.Area.Id);
+
+            // a result without detailed address (LocationResultChanged allows for one)
+            pin.SelectFromSearchResultsCommand.Execute(new VendorLocation { Name = "Marina Mall", LocationPoint = new LocationPoint { LatLon = new LatLon(29.3424, 48.0762) } });
+            Assert.Equal("Marina Mall", pin.GeoCodedAddress.Address);
+            Assert.Equal("Salmiya", pin.Area.Id);
+        }
+
+        [Fact]
+        public async Task APickupAddressStaysOneWhenTheAddressPageIsOpenedAgainFromTheMapPin()
         {
             await _app.StartUp();
             await _app.LogIn();
             await _app.NewOrder("vendor-grocery", null);
-            var sharq = _app.Vars.Areas["all"].Single(a => a.Id == "Sharq");
+            var pin = _app.Get<MapPinVm>();
+            pin.ExposedAddress = _app.Vars.User.SavedLocations.First(l => l.Name == "Office");
+            pin.ExposedAddressType = SpecifyAddressVm.AddressType.Pickup;
+            pin.ExposedPageMode = MapPinVm.PageMode.SelectPartnerOrSpecifyFullAddress;
+            pin.OnNavigatedTo(NavigationCase.Forward);
+            var specify = _app.Get<SpecifyAddressVm>();
+            for (var i = 0; i < 2; i++)
+            {
+                pin.UpdateLocationCommand.Execute(null);
+                specify.OnNavigatedTo();
+                Assert.True(specify.IsPickupAddress);
+                pin.OnNavigatedTo(NavigationCase.GoingBack);
+            }
+        }
+
+        [Fact]
+        public async Task ASavedAddressWithoutAreaBecomesValidWhenItsAreaIsChosen()
+        {
+            _app.Api.Store.ChangeAccount(_app.Api.Store.Account(CustomerApp.UserId), a => ((JArray)a["savedLocations"]).Add(JObject.Parse(
+                "{'id': 'addr-gym', 'name': 'Gym', 'info': 'Sara', 'contact': '96550000001', 'detailedAddress': {'street': 'Arabian Gulf St', 'streetNumber': '7', 'buildingType': 'House'}, 'locationPoint': {'type': 'Point', 'coordinates': [48.0762, 29.3424]}}")));
+            await _app.StartUp();
+            await _app.LogIn();
+            var edit = _app.Get<EditUserAddressVm>();
+            edit.ExposedAddress = _app.Vars.User.SavedLocations.Single(l => l.Name == "Gym");
+            edit.OnNavigatedTo();
+            Assert.False(edit.AddressValid);
+
+            edit.ChangeAreaManuallyCommand.Execute(null);
+            await ChooseArea("Salmiya");
+            var changed = new System.Collections.Generic.List<string>();
+            edit.PropertyChanged += (sender, args) => changed.Add(args.PropertyName);
+            edit.OnBackNavigatedTo();
+            Assert.True(edit.AddressValid);
+            Assert.Contains(nameof(edit.AddressValid), changed);
+        }
+
+        [Fact]
+        public async Task AnAddressWithoutDetailsOpensTheAddressPageToBeCompleted()
+        {
+            await _app.NewOrder("vendor-grocery", null);
+            var specify = _app.Get<SpecifyAddressVm>();
+            specify.ExposedAddress = new Location { LocationPoint = new LocationPoint { LatLon = new LatLon(29.3897, 47.9983) } };
+            specify.OnNavigatedTo();
+            Assert.Null(specify.Area);
+            Assert.False(specify.AddressValid);
+        }
+
+        [Theory]
+        [InlineData("Sharq", 29.382)]
+        [InlineData("Jabriya", 29.3897)] // an area not among the cached areas: the address keeps its point
+        public async Task AnAddressWhoseStreetIsNotFoundIsPlacedAtItsAreasCentreWithoutAnError(string areaId, double lat)
+        {
+            await _app.StartUp();
+            await _app.LogIn();
+            await _app.NewOrder("vendor-grocery", null);
+            var area = _app.Vars.Areas["all"].SingleOrDefault(a => a.Id == areaId) ?? new Area { Id = areaId, Name = areaId };
             var specify = _app.Get<SpecifyAddressVm>();
             specify.ExposedAddress = new Location
             {
-                DetailedAddress = new AddressDetails { AreaModel = sharq },
+                DetailedAddress = new AddressDetails { AreaModel = area },
                 LocationPoint = new LocationPoint { LatLon = new LatLon(29.3897, 47.9983) }
             };
             specify.OnNavigatedTo();
@@ -79,7 +195,7 @@ namespace Miretra.Tests.CustomerApp
 
             await CustomerApp.Until(() => _app.Navigation.Backs == 1, 1.5);
             Assert.Empty(_app.Dialogs.Titles);
-            Assert.Equal(29.382, specify.ExposedAddress.LocationPoint.LatLon.Lat);
+            Assert.Equal(lat, specify.ExposedAddress.LocationPoint.LatLon.Lat);
         }
     }
 }

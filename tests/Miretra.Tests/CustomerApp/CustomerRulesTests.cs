@@ -188,6 +188,24 @@ namespace Miretra.Tests.CustomerApp
         }
 
         [Fact]
+        public async Task AReorderedCustomOrderOpensTheCheckoutWithASavedAddressWithoutDetails()
+        {
+            var store = _app.Api.Store;
+            store.ChangeAccount(store.Account(CustomerApp.UserId), a => ((JArray)a["savedLocations"]).Add(new JObject { ["id"] = "addr-gym", ["name"] = "Gym" }));
+            store.Orders.Change("ord-1001", o => o["flags"] = (int)OrderFlags.CustomOrder);
+            await _app.StartUp();
+            await _app.LogIn();
+            var details = _app.Get<OrderDetailsVm>();
+            details.ExposedOrder = new Order { Id = "ord-1001" };
+            await details.OnNavigatedTo();
+            details.ReorderCommand.Execute(null);
+            await CustomerApp.Until(() => _app.Navigation.Backstack.LastOrDefault() == PageName.ReviewView);
+
+            var checkout = await _app.Checkout();
+            Assert.False(checkout.SavedAddresses.Single(a => a.Name == "Gym").DetailedAddress.Available);
+        }
+
+        [Fact]
         public async Task AnOrderRefusedWhenPlacedShowsTheReasonAndGoesBack()
         {
             var checkout = await ValidOrder();
@@ -217,6 +235,23 @@ namespace Miretra.Tests.CustomerApp
             await CustomerApp.Until(() => _app.Navigation.Backs == 1);
             Assert.Contains(AppResources.OrderStatus_OrderClosedTitle, _app.Dialogs.Titles);
             Assert.Equal("Closed", _app.Vars.User.OrderList.Single(o => o.Id == "ord-1003").Status);
+        }
+
+        [Fact]
+        public async Task AnOrderWithoutPreparationTimeShowsItsDeliveryEstimateOnItsStatusPage()
+        {
+            _app.Api.Store.Orders.Change("ord-1002", o => o.Remove("estimatedPreparationTime"));
+            await _app.LogIn();
+            var status = _app.Get<OrderStatusVm>();
+            var estimates = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            status.PropertyChanged += (sender, args) => { if (args.PropertyName == nameof(status.EstimatedTime) && status.EstimatedTime != null) estimates.Enqueue(status.EstimatedTime); };
+            status.ExposedOrder = new Order { Id = "ord-1002" };
+            await status.OnNewPageNavigatedTo();
+
+            // shown with the order's details, then by the refresh in the background
+            await CustomerApp.Until(() => estimates.Count == 2);
+            Assert.Single(estimates.Distinct());
+            status.GoBackCommand.Execute(null);
         }
     }
 }

@@ -55,6 +55,7 @@ namespace Miretra.Shared.Customer.Vm
         {
             var exposedAddress = ExposedAddress;
             EditMode = exposedAddress != null;
+            _addressFromMapPin = false;
 
             InitProperites(exposedAddress);
         }
@@ -76,6 +77,7 @@ namespace Miretra.Shared.Customer.Vm
             }
 
             RaisePropertyChanged(() => Area);
+            RaisePropertyChanged(() => AddressValid);
         }
 
         private void InitProperites(Location exposedAddress)

@@ -136,6 +136,7 @@ namespace Miretra.Shared.Customer.Vm
         {
             _started = false;
             _startedRefreshExpectedDeliveryTime = false;
+            _ctsRefreshExpectedDeliveryTime?.Cancel();
         }
 
         public TimeSpan LoopDelayGetDriverPosition => TimeSpan.FromSeconds(3);
@@ -234,6 +235,7 @@ namespace Miretra.Shared.Customer.Vm
             }
             else if (response.FailureReason == RequestFailureReason.Timeout)
             {
+                _started = false;
                 await GetOrderDetails();
             }
             else
@@ -353,7 +355,7 @@ namespace Miretra.Shared.Customer.Vm
             {
                 if (_order.CustomerEstimatedDeliveryTime.HasValue)
                 {
-                    var minutes = _order.CustomerEstimatedDeliveryTime.Value + _order.EstimatedPreparationTime.Value;
+                    var minutes = _order.CustomerEstimatedDeliveryTime.Value + _order.EstimatedPreparationTime.GetValueOrDefault();
                     if (minutes != 0)
                     {
                         if (Step < 3)
@@ -409,7 +411,7 @@ namespace Miretra.Shared.Customer.Vm
                 {
                     if (_order.CustomerEstimatedDeliveryTime.HasValue)
                     {
-                        var minutes = _order.CustomerEstimatedDeliveryTime.Value + _order.EstimatedPreparationTime.Value;
+                        var minutes = _order.CustomerEstimatedDeliveryTime.Value + _order.EstimatedPreparationTime.GetValueOrDefault();
                         if (minutes != 0)
                         {
                             if (Step < 3)

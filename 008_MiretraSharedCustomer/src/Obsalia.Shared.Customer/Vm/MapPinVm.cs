@@ -45,6 +45,7 @@ namespace Miretra.Shared.Customer.Vm
         private bool _skipMapButtonVisibility;
         private bool _pinValid;
         private PageMode _pageMode;
+        private SpecifyAddressVm.AddressType _addressType;
         private bool _loaderVisibility;
         private Location _exposedAddress;
         public Location ExposedAddress
@@ -149,6 +150,7 @@ namespace Miretra.Shared.Customer.Vm
             if (navigationCase == NavigationCase.GoingForwards)
             {
                 _pageMode = ExposedPageMode;
+                _addressType = ExposedAddressType;
                 SkipMapButtonVisibility = _pageMode != PageMode.EditPinOnly;
 
                 _geoCodeManager.ClearCache();
@@ -253,12 +255,12 @@ namespace Miretra.Shared.Customer.Vm
         }
         private void GeoCodeResultChanged(object sender, Location e)
         {
-            e.Id = GeoCodedAddress.Id;
+            e.Id = GeoCodedAddress?.Id;
             if (string.IsNullOrEmpty(e.Info))
-                e.Info = GeoCodedAddress.Info;
+                e.Info = GeoCodedAddress?.Info;
 
             if (string.IsNullOrEmpty(e.Contact))
-                e.Contact = GeoCodedAddress.Contact;
+                e.Contact = GeoCodedAddress?.Contact;
 
             GeoCodedAddress = e;
             InputAddress = e.Address;
@@ -367,9 +369,9 @@ namespace Miretra.Shared.Customer.Vm
                         LocationPoint = location.LocationPoint,
                         DetailedAddress = new AddressDetails()
                         {
-                            AreaModel = location.DetailedAddress.AreaModel,
-                            District = location.DetailedAddress.District,
-                            DistrictLangAr = location.DetailedAddress.DistrictLangAr,
+                            AreaModel = location.DetailedAddress?.AreaModel ?? new Area(),
+                            District = location.DetailedAddress?.District,
+                            DistrictLangAr = location.DetailedAddress?.DistrictLangAr,
                             Avenue = location.DetailedAddress?.Avenue,
                             Block = location.DetailedAddress?.Block,
                             BuildingType = location.DetailedAddress?.BuildingType,
@@ -380,12 +382,12 @@ namespace Miretra.Shared.Customer.Vm
                         }
                     };
 
-                    newLocation.Id = GeoCodedAddress.Id;
+                    newLocation.Id = GeoCodedAddress?.Id;
                     if (string.IsNullOrEmpty(newLocation.Info))
-                        newLocation.Info = GeoCodedAddress.Info;
+                        newLocation.Info = GeoCodedAddress?.Info;
 
                     if (string.IsNullOrEmpty(newLocation.Contact))
-                        newLocation.Contact = GeoCodedAddress.Contact;
+                        newLocation.Contact = GeoCodedAddress?.Contact;
 
                     GeoCodedAddress = newLocation;
                     PinLatLon = new LatLon(location.LocationPoint.LatLon.Lat, location.LocationPoint.LatLon.Lon);
@@ -465,7 +467,7 @@ namespace Miretra.Shared.Customer.Vm
                 SearchResults = null;
                 GetResultsFromGoogle = false;
                 RaisePropertyChanged(() => SearchResults);
-                InputAddress = GeoCodedAddress.Address;
+                InputAddress = GeoCodedAddress?.Address;
                 RaisePropertyChanged(() => InputAddress);
             });
         public RelayCommand GoBackCommand => new RelayCommand(() =>
@@ -478,7 +480,7 @@ namespace Miretra.Shared.Customer.Vm
         public RelayCommand SkipMapCommand =>
             new RelayCommand(() =>
             {
-                SimpleIoc.Default.GetInstance<SpecifyAddressVm>().ExposedAddressType = ExposedAddressType;
+                SimpleIoc.Default.GetInstance<SpecifyAddressVm>().ExposedAddressType = _addressType;
                 SimpleIoc.Default.GetInstance<SpecifyAddressVm>().ExposedAddress = _exposedAddress;
                 _navigationAdapter.Navigate(PageName.SpecifyAddress);
             });
@@ -495,7 +497,7 @@ namespace Miretra.Shared.Customer.Vm
                 _navigationAdapter.GoBack();
                 return;
             }
-            SimpleIoc.Default.GetInstance<SpecifyAddressVm>().ExposedAddressType = ExposedAddressType;
+            SimpleIoc.Default.GetInstance<SpecifyAddressVm>().ExposedAddressType = _addressType;
             SimpleIoc.Default.GetInstance<SpecifyAddressVm>().ExposedAddress = GeoCodedAddress;
             _navigationAdapter.Navigate(PageName.SpecifyAddress);
         });

@@ -198,7 +198,7 @@ namespace Miretra.Shared.Customer.Vm
                         orderCreator.Order.From.Address = orderCreator.Order.Vendor?.Locations
                             ?.FirstOrDefault()?.Address;
                         orderCreator.Order.From.Name = orderCreator.Order.Vendor?.Name;
-                        orderCreator.Order.From.LocationPoint = orderCreator.Order.Vendor?.Locations?.First().LocationPoint;
+                        orderCreator.Order.From.LocationPoint = orderCreator.Order.Vendor?.Locations?.FirstOrDefault()?.LocationPoint;
                     }
                 }
                 var response = await apiManager.ValidateOrder(orderCreator.Order, true);
@@ -326,12 +326,12 @@ namespace Miretra.Shared.Customer.Vm
                             orderCreator.Order.From.Address = orderCreator.Order.Vendor?.Locations
                                 ?.FirstOrDefault()?.Address;
                             orderCreator.Order.From.Name = orderCreator.Order.Vendor?.Name;
-                            orderCreator.Order.From.LocationPoint = orderCreator.Order.Vendor?.Locations?.First().LocationPoint;
+                            orderCreator.Order.From.LocationPoint = orderCreator.Order.Vendor?.Locations?.FirstOrDefault()?.LocationPoint;
                         }
                     }
                     else
                     {
-                        orderCreator.Order.From = PickupLocation;
+                        orderCreator.Order.From = PickupLocation ?? orderCreator.Order.From;
                         orderCreator.Order.From.Name = orderCreator.Order.Vendor?.Name;
                     }
 
@@ -544,7 +544,10 @@ namespace Miretra.Shared.Customer.Vm
                 {
                     foreach (var location in savedLocations)
                     {
-                        location.DetailedAddress.Available = true;
+                        if (location.DetailedAddress != null)
+                            location.DetailedAddress.Available = true;
+                        else
+                            location.DetailedAddress = new AddressDetails{Available = false};
                     }
                 }
                 else

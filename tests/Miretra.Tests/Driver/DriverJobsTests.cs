@@ -10,6 +10,7 @@ using Miretra.Models.Enums;
 using Miretra.Shared.Driver;
 using Miretra.Shared.Driver.Interfaces;
 using Miretra.Shared.Driver.Vm;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Miretra.Tests.Drivers
@@ -226,6 +227,32 @@ namespace Miretra.Tests.Drivers
             Assert.Equal(0.75m, (decimal)added["price"]);
             Assert.Equal(2m, (decimal)added["quantity"]);
             Assert.Equal(custom.ProductImageUrl, (string)added["imageUrl"]);
+        }
+
+        [Fact]
+        public async Task AProductAddedToAnEmptyCartCannotBeEditedButIsSaved()
+        {
+            await _app.LogIn();
+            _app.Api.Store.Orders.Change("ord-1001", o => o["cart"] = new JArray());
+            await _app.CurrentOrder("ord-1001", OrderStatus.ARRIVED_PICKUP);
+            var products = _app.Get<ProductsVm>();
+            products.OnNavigatedTo(NavigationCase.Forward);
+            Assert.Empty(products.Products);
+
+            products.AddNewProductCommand.Execute(null);
+            var custom = _app.Get<CustomProductVm>();
+            custom.OnNavigatedTo();
+            custom.ProductName = "Ice 2 kg";
+            custom.ProductPrice = "0.75";
+            custom.SaveProductCommand.Execute(null);
+            products.OnNavigatedTo(NavigationCase.BackTo);
+            products.EditProductCommand.Execute(products.Products[0]);
+            await DriverApp.WaitUntil(() => _app.Dialogs.Titles.Contains(AppResources.Products_Dialog_Title_CannotChangeProductDetails));
+            products.SaveCartCommand.Execute(null);
+
+            await DriverApp.WaitUntil(() => !products.IsProductsCollectionChanged);
+            var cart = _app.Api.Store.Orders.Find("ord-1001")["cart"][0]["products"];
+            Assert.Equal(new[] { "Ice 2 kg" }, cart.Select(p => (string)p["name"]));
         }
 
         [Fact]

@@ -234,7 +234,7 @@ namespace Miretra.Shared.Driver.Vm
                 return new RelayCommand<Product>(async (product) =>
                 {
                     if (ordersRefreshProvider.CurrentOrder.OrderType == OrderType.DELIVERY &&
-                        !ordersRefreshProvider.CurrentOrder.Cart.FirstOrDefault().IsCartEditable)
+                        !(ordersRefreshProvider.CurrentOrder.Cart?.FirstOrDefault()?.IsCartEditable ?? false))
                     {
                         await dialogAdapter.Show(
                             AppResources.Products_Dialog_Title_CannotChangeProductDetails,
@@ -256,6 +256,8 @@ namespace Miretra.Shared.Driver.Vm
             {
                 return new RelayCommand(async () =>
                 {
+                    if (!(ordersRefreshProvider.CurrentOrder.Cart?.Count > 0))
+                        ordersRefreshProvider.CurrentOrder.Cart = new System.Collections.Generic.List<Vendor> { new Vendor() };
                     ordersRefreshProvider.CurrentOrder.Cart.FirstOrDefault().Products = Products.ToList();
 
                     ShowLoader = true;

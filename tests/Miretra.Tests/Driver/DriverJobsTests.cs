@@ -202,6 +202,22 @@ namespace Miretra.Tests.Drivers
         }
 
         [Fact]
+        public async Task ProductsBackFromTheCustomProductPageGoBackWhenTheOrderIsGone()
+        {
+            await _app.LogIn();
+            await _app.CurrentOrder("ord-1001", OrderStatus.ARRIVED_PICKUP);
+            var products = _app.Get<ProductsVm>();
+            products.OnNavigatedTo(NavigationCase.Forward);
+            products.AddNewProductCommand.Execute(null);
+            products.OnNavigatedFrom(NavigationCase.Background);
+            products.OnNavigatedTo(NavigationCase.BackTo);
+
+            _app.SetServerStatus("ord-1001", OrderStatus.Canceled);
+
+            await _app.RefreshUntil(() => _app.Navigation.Backs > 0);
+        }
+
+        [Fact]
         public async Task ACustomProductWithAPhotoIsAddedToTheCart()
         {
             await _app.LogIn();

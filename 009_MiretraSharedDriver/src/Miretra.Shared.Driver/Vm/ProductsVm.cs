@@ -103,6 +103,7 @@ namespace Miretra.Shared.Driver.Vm
             if (navigationCase == NavigationCase.Forward)
             {
                 productToEdit = null;
+                IsProductsCollectionChanged = false;
                 Products = new ObservableCollection<Product>(
                     ordersRefreshProvider.CurrentOrder?.Cart?.FirstOrDefault()?.Products ?? new System.Collections.Generic.List<Product>());
 
@@ -111,9 +112,6 @@ namespace Miretra.Shared.Driver.Vm
                     product.Checked = checkedProductNames.Contains(product.Name);
 
                 RaisePropertyChanged(() => Products);
-
-                ordersRefreshProvider.OnNewData -= OnNewOrderData;
-                ordersRefreshProvider.OnNewData += OnNewOrderData;
 
                 Products.CollectionChanged -= Products_CollectionChanged;
                 Products.CollectionChanged += Products_CollectionChanged;
@@ -141,6 +139,9 @@ namespace Miretra.Shared.Driver.Vm
                     productToEdit = null;
                 }
             }
+
+            ordersRefreshProvider.OnNewData -= OnNewOrderData;
+            ordersRefreshProvider.OnNewData += OnNewOrderData;
 
             if (ordersRefreshProvider.CurrentOrder != null)
             {

@@ -292,6 +292,21 @@ namespace Miretra.Tests.Drivers
         }
 
         [Fact]
+        public async Task PhotosGoBackWhenTheOrderIsGone()
+        {
+            await _app.LogIn();
+            await _app.CurrentOrder("ord-1001", OrderStatus.ARRIVED_PICKUP);
+            var photos = _app.Get<PhotosVm>();
+            photos.OnNavigatedTo(NavigationCase.Forward);
+            _app.SetServerStatus("ord-1001", OrderStatus.Canceled);
+            await _app.RefreshUntil(() => _app.Refresh.CurrentOrder == null);
+
+            photos.GoBackCommand.Execute(null);
+
+            await DriverApp.WaitUntil(() => _app.Navigation.Backs == 1);
+        }
+
+        [Fact]
         public async Task TheWalletIsRechargedAndCharged()
         {
             await _app.LogIn();

@@ -97,7 +97,7 @@ namespace Miretra.Shared.Driver.Vm
                             return;
                     }
 
-                    if (ordersRefreshProvider.CurrentOrder.OrderPhotosMissing)
+                    if (ordersRefreshProvider.CurrentOrder?.OrderPhotosMissing ?? false)
                     {
                         await dialogAdapter.Show(
                             null,
@@ -184,8 +184,9 @@ namespace Miretra.Shared.Driver.Vm
                         return;
 
                     ShowLoader = true;
+                    using var stream = file.GetStream();
                     var response = await apiManager.UploadPhoto(
-                        file.GetStream(),
+                        stream,
                         showDefaultMessages: true);
                     ShowLoader = false;
 

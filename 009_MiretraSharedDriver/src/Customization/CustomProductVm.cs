@@ -63,7 +63,7 @@ namespace Miretra.Shared.Driver.Vm
         public void OnNavigatedTo ()
         {
             EditMode = _exposedProduct != null;
-            VendorHasCartEditable = ordersRefreshProvider.CurrentOrder.Cart.FirstOrDefault()?.IsCartEditable ?? false;
+            VendorHasCartEditable = ordersRefreshProvider.CurrentOrder.Cart?.FirstOrDefault()?.IsCartEditable ?? false;
             ProductName = _exposedProduct?.Name ?? string.Empty;
             ProductDescription = _exposedProduct?.Description ?? string.Empty;
 
@@ -252,7 +252,8 @@ namespace Miretra.Shared.Driver.Vm
                     return;
 
                 ShowLoader = true;
-                var result = await apiManager.UploadProductImage(file.GetStream());
+                using var stream = file.GetStream();
+                var result = await apiManager.UploadProductImage(stream);
                 ShowLoader = false;
 
                 if (result.Success)
@@ -292,7 +293,8 @@ namespace Miretra.Shared.Driver.Vm
                     return;
 
                 ShowLoader = true;
-                var result = await apiManager.UploadProductImage(file.GetStream());
+                using var stream = file.GetStream();
+                var result = await apiManager.UploadProductImage(stream);
 
                 ShowLoader = false;
                 if (result.Success)

@@ -1,6 +1,8 @@
 using System;
+using System.Diagnostics;
 using System.Linq;
 using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 using GalaSoft.MvvmLight.Command;
 using Miretra.IAdapters;
@@ -370,6 +372,36 @@ namespace Miretra.Tests.Drivers
             await DriverApp.WaitUntil(() => _app.Navigation.Backs == 1, 8);
             Assert.False(awaiting.AwaitingForShift);
             Assert.NotNull(_app.Api.Store.AccountBySession(_app.Vars.User.Session));
+        }
+
+        [Fact]
+        public async Task ShiftAwaitingLeftAndOpenedAgainWithinTheDelayKeepsOneLoginLoop()
+        {
+            await _app.LogIn();
+            using var http = new HttpClient { BaseAddress = _app.Api.BaseAddress };
+            await http.DeleteAsync("backoffice/drivers/drv-1/shift");
+            var logins = 0;
+            using var listener = new ActivityListener
+            {
+                ShouldListenTo = source => source.Name == "System.Net.Http",
+                Sample = (ref ActivityCreationOptions<ActivityContext> options) => ActivitySamplingResult.AllDataAndRecorded,
+                ActivityStopped = request =>
+                {
+                    if ((string)request.GetTagItem("url.full") == _app.Api.BaseAddress + "driver/login")
+                        Interlocked.Increment(ref logins);
+                }
+            };
+            ActivitySource.AddActivityListener(listener);
+            var awaiting = _app.Get<ShiftAwaitingVm>();
+
+            awaiting.OnNavigatedTo(NavigationCase.Forward);
+            await DriverApp.WaitUntil(() => logins == 1);
+            await Task.Delay(500);
+            awaiting.OnNavigatedFrom(NavigationCase.Back);
+            awaiting.OnNavigatedTo(NavigationCase.BackTo);
+            await Task.Delay(TimeSpan.FromSeconds(6.5));
+
+            Assert.Equal(3, logins);
         }
 
         [Fact]

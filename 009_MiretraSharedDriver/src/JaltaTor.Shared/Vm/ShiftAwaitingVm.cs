@@ -19,6 +19,7 @@ namespace Miretra.Shared.Driver.Vm
         readonly IOrdersRefreshProvider _ordersRefreshProvider;
         readonly IDispatcherAdapter _dispatcherAdapter;
         bool _loginLoopStarted = false;
+        int _loginLoop = 0;
         bool _awaitingForShift = false;
 
         public ShiftAwaitingVm(
@@ -53,11 +54,11 @@ namespace Miretra.Shared.Driver.Vm
             if (!_loginLoopStarted)
             {
                 AwaitingForShift = true;
+                _loginLoopStarted = true;
+                var loop = ++_loginLoop;
                 Task.Run(async () =>
                 {
-                    _loginLoopStarted = true;
-
-                    await LoopLoginRequest();
+                    await LoopLoginRequest(loop);
                 });
             }
         }
@@ -77,11 +78,11 @@ namespace Miretra.Shared.Driver.Vm
             }
         }
 
-        async Task LoopLoginRequest()
+        async Task LoopLoginRequest(int loop)
         {
             var response = await _apiManager.Login(null, _appVariables.User.Id, _appVariables.User.Password, _appVariables.User.PushDeviceId, false, true);
 
-            if (!_loginLoopStarted)
+            if (!_loginLoopStarted || loop != _loginLoop)
                 return;
             if (response.Success)
             {
@@ -102,8 +103,8 @@ namespace Miretra.Shared.Driver.Vm
             }
             await Task.Delay(TimeSpan.FromSeconds(5));
 
-            if (_loginLoopStarted)
-                LoopLoginRequest();
+            if (_loginLoopStarted && loop == _loginLoop)
+                LoopLoginRequest(loop);
         }
 
         public RelayCommand GoBackCommand => new RelayCommand(async () =>

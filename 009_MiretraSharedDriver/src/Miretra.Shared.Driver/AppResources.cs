@@ -506,7 +506,7 @@ namespace Miretra.Shared.Driver
 
         public static string Wallet_Change_Rejected
         {
-            get { return "Wallet balance changed correctly"; }
+            get { return "Wallet balance change rejected"; }
         }
 
         public static string OrderDetails_Hint_Accept_Order

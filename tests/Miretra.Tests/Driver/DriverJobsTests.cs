@@ -328,6 +328,22 @@ namespace Miretra.Tests.Drivers
         }
 
         [Fact]
+        public async Task AWalletChargeRejectedAtTheShiftsEndIsShownAsRejected()
+        {
+            await _app.LogIn();
+            using var http = new HttpClient { BaseAddress = _app.Api.BaseAddress };
+            await http.DeleteAsync("backoffice/drivers/drv-1/shift");
+            var main = _app.Get<MainVm>();
+
+            main.UpdateDriverWalletCommand.Execute(4m);
+
+            await DriverApp.WaitUntil(() => _app.Device.Popups.Count == 1 && !main.ShowLoader);
+            Assert.Equal(new[] { AppResources.Wallet_Change_Rejected }, _app.Device.Popups);
+            Assert.DoesNotContain(AppResources.Wallet_Change_Confirmation, _app.Device.Popups);
+            Assert.Equal(10m, (decimal)_app.Api.Store.Account(DriverApp.DriverId)["walletBalance"]);
+        }
+
+        [Fact]
         public async Task ABreakIsRefusedWhileOrdersAreAssigned()
         {
             await _app.LogIn();

@@ -57,7 +57,7 @@ namespace Miretra.Models.Driver
 
         public bool OrderPhotosMissing => (OrderType == OrderType.CustomBuy) && !(Images?.Count > 0);
         
-        public double OrderProgress => DriverExpectedAction == OrderDriverAction.None ? ((StatusEnum == OrderStatus.finished) ? DriverActions.Count-1 : 0) : ((double) (DriverActions.IndexOf(DriverExpectedAction)-1) / (DriverActions.Count-1));
+        public double OrderProgress => DriverExpectedAction == OrderDriverAction.None ? ((StatusEnum == OrderStatus.finished) ? 1 : 0) : ((double) (DriverActions.IndexOf(DriverExpectedAction)-1) / (DriverActions.Count-1));
 
         /// <summary>
         /// Expected driver actions based on ORDER STATUS

@@ -130,7 +130,7 @@ namespace Miretra.Shared.Driver.Vm
                     }
                     else if (result.RawContent != null && result.RawContent.Contains("Version of application is lower than mandatory version."))
                     {
-                        await dialogAdapter.Show(AppResources.Login_Dialog_NoyWorkingHoursTitle, AppResources.Login_Dialog_NoyWorkingHoursMessage, AppResources.Ok);
+                        await dialogAdapter.Show(AppResources.Login_Dialog_VersionDeprecatedTitle, AppResources.Login_Dialog_VersionDeprecatedMessage, AppResources.Ok);
                     }
                     else
                     {

@@ -243,6 +243,7 @@ namespace Miretra.Shared.Driver.Vm
                     if (!status.Success)
                     {
                         CurrentOrder.Status = currentStatus;
+                        CurrentOrder = _ordersRefreshProvider.CurrentOrder;
                         return;
                     }
 

@@ -24,6 +24,7 @@ namespace Miretra.Shared.Driver.Classes
         public Order CurrentOrder { get; private set; }
         public List<Order> ActiveOrders { get; private set; }
         public bool Started { get; private set; } = false;
+        private int startedLoop = 0;
         private readonly TimeSpan Interval = TimeSpan.FromSeconds(20);
 
         public OrdersRefreshProvider(IApiManager apiManager, IDriverAppVariables appVariables, IOrderStatusHelper orderStatusHelper)
@@ -38,7 +39,8 @@ namespace Miretra.Shared.Driver.Classes
             if (Started) throw new InvalidOperationException("Orders updates are already started.");
 
             Started = true;
-            Task.Run(async () => { await LoopRefreshOrders(); });
+            var loop = ++startedLoop;
+            Task.Run(async () => { await LoopRefreshOrders(loop); });
         }
 
         public void StopUpdates()
@@ -48,15 +50,15 @@ namespace Miretra.Shared.Driver.Classes
             CurrentOrder = null;
         }
 
-        private async Task LoopRefreshOrders()
+        private async Task LoopRefreshOrders(int loop)
         {
-            if (!Started) return;
+            if (!Started || loop != startedLoop) return;
 
             var apiResponse = await this.apiManager.GetAssignedOrders(this.appVariables.User.Id, false);
 
             if (apiResponse.RawContent.Contains("UserSessionNull") == true)
             {
-                LoopRefreshOrders();
+                LoopRefreshOrders(loop);
                 return;
             }
 
@@ -81,7 +83,7 @@ namespace Miretra.Shared.Driver.Classes
 
             await Task.Delay(Interval);
 
-            if (Started) LoopRefreshOrders();
+            if (Started) LoopRefreshOrders(loop);
         }
 
 		

@@ -80,13 +80,14 @@ namespace Miretra.Shared.Driver.Classes
                 if (RequestingArrivedPickup) return;
                 RequestingArrivedPickup = true;
                 OnRequestingArrivedPickupStatusChanged?.Invoke(this, true);
+                var order = _ordersRefreshProvider.CurrentOrder;
                 var currentStatus = _ordersRefreshProvider.CurrentOrder.Status;
                 _ordersRefreshProvider.CurrentOrder.Status = OrderStatus.DriverArrivedToStore.ToString();
                 var result = await _apiManager.UpdateOrderStatus(_ordersRefreshProvider.CurrentOrder,
                     _appVariables.User.Id, true);
                 if (!result.Success)
                 {
-                    _ordersRefreshProvider.CurrentOrder.Status = currentStatus;
+                    order.Status = currentStatus;
                 }
                 RequestingArrivedPickup = false;
                 OnRequestingArrivedPickupStatusChanged?.Invoke(this, false);
@@ -96,13 +97,14 @@ namespace Miretra.Shared.Driver.Classes
                 if (RequestingArrivedDestination) return;
                 RequestingArrivedDestination = true;
                 OnRequestingArrivedDesitinationStatusChanged?.Invoke(this, true);
+                var order = _ordersRefreshProvider.CurrentOrder;
                 var currentStatus = _ordersRefreshProvider.CurrentOrder.Status;
                 _ordersRefreshProvider.CurrentOrder.Status = OrderStatus.DriverArrivedToDestination.ToString();
                 var result = await _apiManager.UpdateOrderStatus(_ordersRefreshProvider.CurrentOrder,
                     _appVariables.User.Id, true);
                 if (!result.Success)
                 {
-                    _ordersRefreshProvider.CurrentOrder.Status = currentStatus;
+                    order.Status = currentStatus;
                 }
                 RequestingArrivedDestination = false;
                 OnRequestingArrivedDesitinationStatusChanged?.Invoke(this, false);

@@ -340,6 +340,8 @@ namespace Miretra.Shared.Driver.Vm
         {
             ordersRefreshProvider.OnNewData -= OnNewOrderData;
             geofenceProvider.OnDataChanged -= OnGeofenceDataChanged;
+            geofenceProvider.OnRequestingArrivedDesitinationStatusChanged -= OnRequestingArrivedDesitinationStatusChanged;
+            geofenceProvider.OnRequestingArrivedPickupStatusChanged -= OnRequestingArrivedPickupStatusChanged;
         }
 
         public Miretra.Models.Driver.Order CurrentOrder { get; set; }
@@ -476,7 +478,7 @@ namespace Miretra.Shared.Driver.Vm
             dispatcherAdapter.RunOnUiThread(() =>
             {
                 ShowLoader = duringRequest;
-                if (!duringRequest && ordersRefreshProvider.CurrentOrder.StatusEnum == OrderStatus.ARRIVED_DESTINATION)
+                if (!duringRequest && ordersRefreshProvider.CurrentOrder?.StatusEnum == OrderStatus.ARRIVED_DESTINATION)
                 {
                     CurrentOrder = ordersRefreshProvider.CurrentOrder;
                     RaisePropertyChanged(() => CurrentOrder);
@@ -492,7 +494,7 @@ namespace Miretra.Shared.Driver.Vm
                 ShowLoader = duringRequest;
                 if (!duringRequest)
                 {
-                    if (ordersRefreshProvider.CurrentOrder.StatusEnum == OrderStatus.ARRIVED_PICKUP || ordersRefreshProvider.CurrentOrder.PrevStatusEnum == OrderStatus.ARRIVED_PICKUP)
+                    if (ordersRefreshProvider.CurrentOrder?.StatusEnum == OrderStatus.ARRIVED_PICKUP || ordersRefreshProvider.CurrentOrder?.PrevStatusEnum == OrderStatus.ARRIVED_PICKUP)
                     {
                         CurrentOrder = ordersRefreshProvider.CurrentOrder;
                         RaisePropertyChanged(() => CurrentOrder);

@@ -56,7 +56,7 @@ namespace Miretra.Shared.Driver.Classes
 
             var apiResponse = await this.apiManager.GetAssignedOrders(this.appVariables.User.Id, false);
 
-            if (apiResponse.RawContent.Contains("UserSessionNull") == true)
+            if (apiResponse.RawContent?.Contains("UserSessionNull") == true)
             {
                 LoopRefreshOrders(loop);
                 return;

@@ -1,6 +1,8 @@
 using System;
+using System.Diagnostics;
 using System.Linq;
 using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 using GalaSoft.MvvmLight.Command;
 using Miretra.IAdapters;
@@ -10,6 +12,7 @@ using Miretra.Models.Enums;
 using Miretra.Shared.Driver;
 using Miretra.Shared.Driver.Interfaces;
 using Miretra.Shared.Driver.Vm;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Miretra.Tests.Drivers
@@ -201,6 +204,22 @@ namespace Miretra.Tests.Drivers
         }
 
         [Fact]
+        public async Task ProductsBackFromTheCustomProductPageGoBackWhenTheOrderIsGone()
+        {
+            await _app.LogIn();
+            await _app.CurrentOrder("ord-1001", OrderStatus.ARRIVED_PICKUP);
+            var products = _app.Get<ProductsVm>();
+            products.OnNavigatedTo(NavigationCase.Forward);
+            products.AddNewProductCommand.Execute(null);
+            products.OnNavigatedFrom(NavigationCase.Background);
+            products.OnNavigatedTo(NavigationCase.BackTo);
+
+            _app.SetServerStatus("ord-1001", OrderStatus.Canceled);
+
+            await _app.RefreshUntil(() => _app.Navigation.Backs > 0);
+        }
+
+        [Fact]
         public async Task ACustomProductWithAPhotoIsAddedToTheCart()
         {
             await _app.LogIn();
@@ -229,6 +248,32 @@ namespace Miretra.Tests.Drivers
         }
 
         [Fact]
+        public async Task AProductAddedToAnEmptyCartCannotBeEditedButIsSaved()
+        {
+            await _app.LogIn();
+            _app.Api.Store.Orders.Change("ord-1001", o => o["cart"] = new JArray());
+            await _app.CurrentOrder("ord-1001", OrderStatus.ARRIVED_PICKUP);
+            var products = _app.Get<ProductsVm>();
+            products.OnNavigatedTo(NavigationCase.Forward);
+            Assert.Empty(products.Products);
+
+            products.AddNewProductCommand.Execute(null);
+            var custom = _app.Get<CustomProductVm>();
+            custom.OnNavigatedTo();
+            custom.ProductName = "Ice 2 kg";
+            custom.ProductPrice = "0.75";
+            custom.SaveProductCommand.Execute(null);
+            products.OnNavigatedTo(NavigationCase.BackTo);
+            products.EditProductCommand.Execute(products.Products[0]);
+            await DriverApp.WaitUntil(() => _app.Dialogs.Titles.Contains(AppResources.Products_Dialog_Title_CannotChangeProductDetails));
+            products.SaveCartCommand.Execute(null);
+
+            await DriverApp.WaitUntil(() => !products.IsProductsCollectionChanged);
+            var cart = _app.Api.Store.Orders.Find("ord-1001")["cart"][0]["products"];
+            Assert.Equal(new[] { "Ice 2 kg" }, cart.Select(p => (string)p["name"]));
+        }
+
+        [Fact]
         public async Task OrderPhotosAreTakenUploadedAndSaved()
         {
             await _app.LogIn();
@@ -249,6 +294,21 @@ namespace Miretra.Tests.Drivers
         }
 
         [Fact]
+        public async Task PhotosGoBackWhenTheOrderIsGone()
+        {
+            await _app.LogIn();
+            await _app.CurrentOrder("ord-1001", OrderStatus.ARRIVED_PICKUP);
+            var photos = _app.Get<PhotosVm>();
+            photos.OnNavigatedTo(NavigationCase.Forward);
+            _app.SetServerStatus("ord-1001", OrderStatus.Canceled);
+            await _app.RefreshUntil(() => _app.Refresh.CurrentOrder == null);
+
+            photos.GoBackCommand.Execute(null);
+
+            await DriverApp.WaitUntil(() => _app.Navigation.Backs == 1);
+        }
+
+        [Fact]
         public async Task TheWalletIsRechargedAndCharged()
         {
             await _app.LogIn();
@@ -265,6 +325,22 @@ namespace Miretra.Tests.Drivers
             Assert.Equal(8.5m, (decimal)_app.Api.Store.Account(DriverApp.DriverId)["walletBalance"]);
             Assert.Equal(2, _app.Device.Popups.Count(p => p == AppResources.Wallet_Change_Confirmation));
             Assert.True(_app.Vars.User.LoggedIn);
+        }
+
+        [Fact]
+        public async Task AWalletChargeRejectedAtTheShiftsEndIsShownAsRejected()
+        {
+            await _app.LogIn();
+            using var http = new HttpClient { BaseAddress = _app.Api.BaseAddress };
+            await http.DeleteAsync("backoffice/drivers/drv-1/shift");
+            var main = _app.Get<MainVm>();
+
+            main.UpdateDriverWalletCommand.Execute(4m);
+
+            await DriverApp.WaitUntil(() => _app.Device.Popups.Count == 1 && !main.ShowLoader);
+            Assert.Equal(new[] { AppResources.Wallet_Change_Rejected }, _app.Device.Popups);
+            Assert.DoesNotContain(AppResources.Wallet_Change_Confirmation, _app.Device.Popups);
+            Assert.Equal(10m, (decimal)_app.Api.Store.Account(DriverApp.DriverId)["walletBalance"]);
         }
 
         [Fact]
@@ -312,6 +388,36 @@ namespace Miretra.Tests.Drivers
             await DriverApp.WaitUntil(() => _app.Navigation.Backs == 1, 8);
             Assert.False(awaiting.AwaitingForShift);
             Assert.NotNull(_app.Api.Store.AccountBySession(_app.Vars.User.Session));
+        }
+
+        [Fact]
+        public async Task ShiftAwaitingLeftAndOpenedAgainWithinTheDelayKeepsOneLoginLoop()
+        {
+            await _app.LogIn();
+            using var http = new HttpClient { BaseAddress = _app.Api.BaseAddress };
+            await http.DeleteAsync("backoffice/drivers/drv-1/shift");
+            var logins = 0;
+            using var listener = new ActivityListener
+            {
+                ShouldListenTo = source => source.Name == "System.Net.Http",
+                Sample = (ref ActivityCreationOptions<ActivityContext> options) => ActivitySamplingResult.AllDataAndRecorded,
+                ActivityStopped = request =>
+                {
+                    if ((string)request.GetTagItem("url.full") == _app.Api.BaseAddress + "driver/login")
+                        Interlocked.Increment(ref logins);
+                }
+            };
+            ActivitySource.AddActivityListener(listener);
+            var awaiting = _app.Get<ShiftAwaitingVm>();
+
+            awaiting.OnNavigatedTo(NavigationCase.Forward);
+            await DriverApp.WaitUntil(() => logins == 1);
+            await Task.Delay(500);
+            awaiting.OnNavigatedFrom(NavigationCase.Back);
+            awaiting.OnNavigatedTo(NavigationCase.BackTo);
+            await Task.Delay(TimeSpan.FromSeconds(6.5));
+
+            Assert.Equal(3, logins);
         }
 
         [Fact]

@@ -103,6 +103,7 @@ namespace Miretra.Shared.Driver.Vm
             if (navigationCase == NavigationCase.Forward)
             {
                 productToEdit = null;
+                IsProductsCollectionChanged = false;
                 Products = new ObservableCollection<Product>(
                     ordersRefreshProvider.CurrentOrder?.Cart?.FirstOrDefault()?.Products ?? new System.Collections.Generic.List<Product>());
 
@@ -111,9 +112,6 @@ namespace Miretra.Shared.Driver.Vm
                     product.Checked = checkedProductNames.Contains(product.Name);
 
                 RaisePropertyChanged(() => Products);
-
-                ordersRefreshProvider.OnNewData -= OnNewOrderData;
-                ordersRefreshProvider.OnNewData += OnNewOrderData;
 
                 Products.CollectionChanged -= Products_CollectionChanged;
                 Products.CollectionChanged += Products_CollectionChanged;
@@ -141,6 +139,9 @@ namespace Miretra.Shared.Driver.Vm
                     productToEdit = null;
                 }
             }
+
+            ordersRefreshProvider.OnNewData -= OnNewOrderData;
+            ordersRefreshProvider.OnNewData += OnNewOrderData;
 
             if (ordersRefreshProvider.CurrentOrder != null)
             {
@@ -234,7 +235,7 @@ namespace Miretra.Shared.Driver.Vm
                 return new RelayCommand<Product>(async (product) =>
                 {
                     if (ordersRefreshProvider.CurrentOrder.OrderType == OrderType.DELIVERY &&
-                        !ordersRefreshProvider.CurrentOrder.Cart.FirstOrDefault().IsCartEditable)
+                        !(ordersRefreshProvider.CurrentOrder.Cart?.FirstOrDefault()?.IsCartEditable ?? false))
                     {
                         await dialogAdapter.Show(
                             AppResources.Products_Dialog_Title_CannotChangeProductDetails,
@@ -256,6 +257,8 @@ namespace Miretra.Shared.Driver.Vm
             {
                 return new RelayCommand(async () =>
                 {
+                    if (!(ordersRefreshProvider.CurrentOrder.Cart?.Count > 0))
+                        ordersRefreshProvider.CurrentOrder.Cart = new System.Collections.Generic.List<Vendor> { new Vendor() };
                     ordersRefreshProvider.CurrentOrder.Cart.FirstOrDefault().Products = Products.ToList();
 
                     ShowLoader = true;

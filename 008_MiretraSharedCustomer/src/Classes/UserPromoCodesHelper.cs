@@ -63,7 +63,7 @@ namespace Miretra.Shared.Customer.Classes
                 var currentActive = _appVariables.User.AvailablePromoCodes.FirstOrDefault(c => c.DisplayType == PromoCodeType.Active);
                 if (add.DisplayType != PromoCodeType.Active)
                 {
-                    if (promoCodes != null && promoCodes.Count > 0 && currentActive != null)
+                    if (promoCodes != null && promoCodes.Count > 0 && currentActive != null && promoCodes.Any(c => c.DisplayType == PromoCodeType.Active))
                     {
                         promoCodes.First(c => c.DisplayType == PromoCodeType.Active).DisplayType = PromoCodeType.Used;
                         var check = promoCodes.FirstOrDefault(c => c.Code == currentActive?.Code);

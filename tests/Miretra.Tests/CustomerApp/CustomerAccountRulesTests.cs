@@ -43,6 +43,26 @@ namespace Miretra.Tests.CustomerApp
         }
 
         [Fact]
+        public async Task TheSavedUserLogsInAgainWhenTheCodesAreUsedUpElsewhereAfterAnOlderOneWasChosen()
+        {
+            var store = _app.Api.Store;
+            store.ChangeAccount(store.Account(CustomerApp.UserId), a => a["promoCodes"] = new JArray("FREEDEL", "WELCOME10"));
+            await _app.StartUp();
+            await _app.LogIn();
+            await CustomerApp.Until(() => _app.Navigation.Opened.Contains(PageName.MainMenuChoice));
+            var promos = _app.Get<PromoCodesVm>();
+            promos.OnNavigatedTo();
+            promos.SelectCodeCommand.Execute(promos.PromoCodes.Single(c => c.Code == "WELCOME10"));
+            store.ChangeAccount(store.Account(CustomerApp.UserId), a => a["promoUses"] = new JObject { ["FREEDEL"] = 3, ["WELCOME10"] = 1 });
+
+            var session = _app.Vars.User.Session;
+            _app.Restart();
+            _app.Get<SplashVm>().StartUp();
+            await CustomerApp.Until(() => _app.Vars.User.Session != session);
+            Assert.All(_app.Vars.User.AvailablePromoCodes, c => Assert.Equal(PromoCodeType.FullyUsed, c.DisplayType));
+        }
+
+        [Fact]
         public async Task AwayFromTheSavedPlacesTheHomeScreenShowsTheAddressFoundAtTheUsersPosition()
         {
             await _app.StartUp();

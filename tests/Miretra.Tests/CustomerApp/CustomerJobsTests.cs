@@ -223,6 +223,14 @@ namespace Miretra.Tests.CustomerApp
             Assert.Equal(2, cake.Quantity);
             Assert.Equal(new[] { "Large", "Candles" }, cake.Options.SelectMany(o => o.Suboptions).Select(s => s.Name));
             Assert.Equal(9.5m, products.Cart.TotalPrice);
+
+            // the same cake with other options is a line of its own
+            products.AddProductCommand.Execute(products.ProductsCategories[0].Products.Single());
+            details.OnNavigatedTo();
+            details.AddSuboptionCommand.Execute(Tuple.Create(size, size.Suboptions[0]));
+            details.AddProductCommand.Execute(null);
+            Assert.Equal(new[] { "Large, Candles", "Small" }, products.Cart.Products.Select(p => string.Join(", ", p.Options.SelectMany(o => o.Suboptions).Select(s => s.Name))));
+            Assert.Equal(12.5m, products.Cart.TotalPrice);
         }
 
         [Fact]

@@ -6,6 +6,7 @@ using Miretra.IAdapters;
 using Miretra.Models.Customer;
 using Miretra.Shared.Customer.Interfaces;
 using GalaSoft.MvvmLight.Command;
+using Newtonsoft.Json;
 
 namespace Miretra.Shared.Customer.Vm
 {
@@ -166,10 +167,10 @@ namespace Miretra.Shared.Customer.Vm
                 ProductCandidate.Options = null;
             }
 
-            if (_orderCreator.Order.Cart.FirstOrDefault().Products.Any(x => x.Id == ProductCandidate.Id))
+            if (_orderCreator.Order.Cart?.FirstOrDefault()?.Products.Any(x => x.Id == ProductCandidate.Id && JsonConvert.SerializeObject(x.Options) == JsonConvert.SerializeObject(ProductCandidate.Options)) == true)
 			{
                 var existingProduct = _orderCreator.Order.Cart?.FirstOrDefault().Products
-                                .FirstOrDefault(x => x.Id == ProductCandidate.Id);
+                                .FirstOrDefault(x => x.Id == ProductCandidate.Id && JsonConvert.SerializeObject(x.Options) == JsonConvert.SerializeObject(ProductCandidate.Options));
                 existingProduct.Quantity += ProductCandidate.Quantity;
 
             }

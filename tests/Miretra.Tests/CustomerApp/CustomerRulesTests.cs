@@ -124,6 +124,21 @@ namespace Miretra.Tests.CustomerApp
         }
 
         [Fact]
+        public async Task ASearchRepeatedForAnotherAreaWhileTheFirstRunsListsTheVendorsOfThatArea()
+        {
+            Location In(string area) => new Location { DetailedAddress = new AddressDetails { AreaModel = new Area { Id = area } } };
+            await _app.NewOrder("vendor-grocery", null);
+            _app.Orders.AddDeliveryAddress(In("Sharq"));
+            var vendors = _app.Get<VendorsVm>();
+            await vendors.OnNavigatedTo();
+            vendors.SearchPattern = "milk";
+            _app.Orders.AddDeliveryAddress(In("Salmiya"));
+            vendors.SearchPattern = "milk";
+            await CustomerApp.Until(() => !vendors.SearchingInProgress);
+            Assert.Empty(vendors.Vendors);
+        }
+
+        [Fact]
         public async Task AnAreaWithoutStreetAndNumberIsNoAddressToOrderTo()
         {
             await _app.LogIn();

@@ -37,23 +37,23 @@ namespace Miretra.Shared.Customer.Classes
                 SearchResultChanged?.Invoke(this, _cachedResults[pattern + categoryName + area]);
                 return;
             }
-            if(_patternsDuringSearch.Contains(pattern))
+            if(_patternsDuringSearch.Contains(pattern + categoryName + area))
             {
                 SearchInProgressStatusChanged?.Invoke(this, true);
-                _lastSearchRequestPattern = pattern;
+                _lastSearchRequestPattern = pattern + categoryName + area;
                 return;
             }
-            _lastSearchRequestPattern = pattern;
-            _patternsDuringSearch.Add(pattern);
+            _lastSearchRequestPattern = pattern + categoryName + area;
+            _patternsDuringSearch.Add(pattern + categoryName + area);
 
             SearchInProgressStatusChanged?.Invoke(this, true);
 
             Task.Run(async () =>
             {
                 await Task.Delay(TimeSpan.FromSeconds(1));
-                if(_lastSearchRequestPattern != pattern)
+                if(_lastSearchRequestPattern != pattern + categoryName + area)
                 {
-                    _patternsDuringSearch.Remove(pattern);
+                    _patternsDuringSearch.Remove(pattern + categoryName + area);
                     return;
                 }
 
@@ -63,9 +63,9 @@ namespace Miretra.Shared.Customer.Classes
                 {
                     _cachedResults.Add(pattern + categoryName + area, apiResponse.Content);
                 }
-                _patternsDuringSearch.Remove(pattern);
+                _patternsDuringSearch.Remove(pattern + categoryName + area);
 
-                if (_lastSearchRequestPattern == pattern)
+                if (_lastSearchRequestPattern == pattern + categoryName + area)
                 {
                     SearchInProgressStatusChanged?.Invoke(this, false);
 

@@ -189,6 +189,10 @@ namespace Miretra.Shared.Customer.Vm
                         _navigationAdapter.Navigate(PageName.ConfirmSms);
                     }
                 }
+                else
+                {
+                    LoaderVisible = false;
+                }
             });
     }
 }

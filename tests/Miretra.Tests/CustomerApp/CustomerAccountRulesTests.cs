@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using Miretra.LocalizedResources;
 using Miretra.Models;
 using Miretra.Models.Customer;
 using Miretra.Models.Enums;
@@ -60,6 +61,26 @@ namespace Miretra.Tests.CustomerApp
             _app.Get<SplashVm>().StartUp();
             await CustomerApp.Until(() => _app.Vars.User.Session != session);
             Assert.All(_app.Vars.User.AvailablePromoCodes, c => Assert.Equal(PromoCodeType.FullyUsed, c.DisplayType));
+        }
+
+        [Fact]
+        public async Task FailedRequestsKeepTheShownOrdersAndFreeTheProfileScreen()
+        {
+            await _app.LogIn();
+            var history = _app.Get<OrdersHistoryVm>();
+            await history.OnNavigatedTo();
+            var profile = _app.Get<EditUserProfileVm>();
+            profile.OnNavigatedTo();
+            profile.Name = "Sara K";
+            Environment.SetEnvironmentVariable("MIRETRA_API_URL", _app.Api.BaseAddress + "down/");
+
+            history.GetMoreOrdersCommand.Execute(null);
+            await CustomerApp.Until(() => _app.Dialogs.Titles.Contains(AppResources.Dialog_ServerCommunicationProblemTitle));
+            profile.UpdateProfileCommand.Execute(null);
+            await CustomerApp.Until(() => !profile.LoaderVisible);
+            Assert.Equal(2, _app.Dialogs.Titles.Count(t => t == AppResources.Dialog_ServerCommunicationProblemTitle));
+            Assert.Equal(new[] { "ord-1002", "ord-1001" }, history.HistoryOrders.Select(i => i.Order.Id));
+            Assert.True(history.UpcomingOrderVisibility);
         }
 
         [Fact]

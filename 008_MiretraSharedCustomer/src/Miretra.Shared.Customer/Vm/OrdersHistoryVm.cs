@@ -73,7 +73,7 @@ namespace Miretra.Shared.Customer.Vm
                 UpcomingOrderVisibility = _historyOrders.Any(i => i.HistoryStatus == OrderHistoryStatus.Pending ||
                 i.HistoryStatus == OrderHistoryStatus.InProgress);
             }
-            else
+            else if (_historyOrders == null || _historyOrders.Count == 0)
             {
                 HistoryOrders = new ObservableCollection<OrderHistoryItem>();
                 UpcomingOrderVisibility = false;
@@ -177,7 +177,7 @@ namespace Miretra.Shared.Customer.Vm
                          UpcomingOrderVisibility = _historyOrders.Any(i => i.HistoryStatus == OrderHistoryStatus.Pending ||
                          i.HistoryStatus == OrderHistoryStatus.InProgress);
                      }
-                     else
+                     else if (_historyOrders.Count == 0)
                      {
                          HistoryOrders = new ObservableCollection<OrderHistoryItem>();
                          UpcomingOrderVisibility = false;

@@ -139,6 +139,19 @@ namespace Miretra.Tests.CustomerApp
         }
 
         [Fact]
+        public async Task AProductOutsideTheSubcategoriesLeavesItsCategoryWithItsSubcategories()
+        {
+            var grocery = MiretraApi.CustomerOrders.Vendor(_app.Api.Store, "vendor-grocery");
+            grocery["categories"][0]["subcategories"] = new JArray(new JObject { ["name"] = "Fresh", ["active"] = true });
+            grocery["products"][0]["subcategory"] = "Fresh";
+            grocery["products"][1]["category"] = "Dairy";
+            await _app.NewOrder("vendor-grocery", null);
+            var products = _app.Get<ProductsVm>();
+            await products.OnNavigatedTo();
+            Assert.Equal("Milk 1 l", products.ProductsCategories.Single(c => c.Id == "Dairy").Subcategories.Single().Products.Single().Name);
+        }
+
+        [Fact]
         public async Task AnAreaWithoutStreetAndNumberIsNoAddressToOrderTo()
         {
             await _app.LogIn();

@@ -169,7 +169,7 @@ namespace Miretra.Shared.Customer.Vm
 
                                     _productsSubcategory.Products.Add(product);
                                 }
-                                else if (_productsCategory.Products.Count == 0)
+                                else if (_productsCategory.Subcategories.Count == 0)
                                     _categories.Remove(_productsCategory);
                             }
                             else

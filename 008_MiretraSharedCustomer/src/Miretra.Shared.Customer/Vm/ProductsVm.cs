@@ -217,7 +217,7 @@ namespace Miretra.Shared.Customer.Vm
                             ProductsCategories =
                                 _categories
                                  .FirstOrDefault(c => c.Subcategories.Any(s => s.Id.ToLower() == exposedStartupCategoryId.ToLower()))
-                                 ?.Subcategories;
+                                 ?.Subcategories ?? _categories;
                         }
 
                         StartupCategory = ProductsCategories?.FirstOrDefault(c => c.Id.ToLower() == exposedStartupCategoryId.ToLower());
@@ -232,7 +232,7 @@ namespace Miretra.Shared.Customer.Vm
             }
             else
             {
-                ProductsCategories = new List<ProductsCategory>();
+                ProductsCategories = _categories = new List<ProductsCategory>();
                 _plainProducts = null;
             }
 

@@ -84,6 +84,40 @@ namespace Miretra.Tests.CustomerApp
         }
 
         [Fact]
+        public async Task AFreeCustomOrderFromANamedPlaceGoesToItsSummaryAgainUnchangedAndWithoutDeliveryAreasServesAll()
+        {
+            await _app.StartUp();
+            await _app.LogIn();
+            MiretraApi.CustomerOrders.Vendor(_app.Api.Store, "miretra")["locations"][0]["delivery"].Parent.Remove();
+            _app.Vars.CustomOrderTutorialWatched = true;
+            var custom = _app.Get<CustomOrderVm>();
+            custom.OnNavigatedTo();
+            custom.SelectPickupAddressCommand.Execute(null);
+            custom.SelectSavedAddressCommand.Execute(custom.SavedAddresses.Single(a => a.Name == "Office"));
+            await CustomerApp.Until(() => custom.CurrentStep == 2);
+            custom.AddProductCommand.Execute(null);
+            var product = _app.Get<CustomProductVm>();
+            product.OnNavigatedTo();
+            product.ProductName = "Parcel";
+            product.BuyItem = false;
+            product.AddProductCommand.Execute(null);
+            custom.OnBackNavigatedTo();
+            await CustomerApp.Until(() => custom.CurrentStep == 3);
+            custom.SelectDeliveryAddressCommand.Execute(null);
+            custom.SelectSavedAddressCommand.Execute(custom.SavedAddresses.Single(a => a.Name == "Home"));
+
+            custom.GoToSummaryCommand.Execute(null);
+            await CustomerApp.Until(() => _app.Navigation.Opened.Contains(PageName.Summary));
+            var address = _app.Orders.Order.From.Address;
+            custom.OnBackNavigatedTo();
+            custom.GoToSummaryCommand.Execute(null);
+            await CustomerApp.Until(() => _app.Navigation.Opened.Count(p => p == PageName.Summary) == 2);
+            Assert.Equal("Office", _app.Orders.Order.Vendor.Name);
+            Assert.Equal(address, _app.Orders.Order.From.Address);
+            Assert.Single(custom.Products);
+        }
+
+        [Fact]
         public async Task AwayFromTheSavedPlacesTheHomeScreenShowsTheAddressFoundAtTheUsersPosition()
         {
             await _app.StartUp();

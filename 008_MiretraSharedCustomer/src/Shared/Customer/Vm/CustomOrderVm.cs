@@ -548,7 +548,7 @@ namespace Miretra.Shared.Customer.Vm
                                 return;
                             }
 
-                            if(apiResponseVendor.Content.DeliverAreas.FirstOrDefault(a => PickupLocation?.DetailedAddress?.AreaModel?.Id == a.Id) == null)
+                            if(apiResponseVendor.Content.DeliverAreas != null && apiResponseVendor.Content.DeliverAreas.FirstOrDefault(a => PickupLocation?.DetailedAddress?.AreaModel?.Id == a.Id) == null)
                             {
                                 await _dialogAdapter.Show(AppResources.CustomOrder_NoCustomOrderHeader, AppResources.CustomOrder_PickupAreaNotSupportedContent, AppResources.Ok);
                                 return;
@@ -580,6 +580,7 @@ namespace Miretra.Shared.Customer.Vm
                         {
                             _orderCreator.Order.Vendor.Name = string.IsNullOrWhiteSpace(PickupLocation.Name) ? PickupLocation.DetailedAddress.Street + " " + PickupLocation.DetailedAddress.StreetNumber : PickupLocation.Name;
                             _orderCreator.Order.Vendor.NameLangAr = string.IsNullOrWhiteSpace(PickupLocation.Name) ? PickupLocation.DetailedAddress.Street + " " + PickupLocation.DetailedAddress.StreetNumber : PickupLocation.Name;
+                            PickupLocation.Address = PickupLocation?.DetailedAddress?.AreaModel?.Id;
 
                         }
                         else

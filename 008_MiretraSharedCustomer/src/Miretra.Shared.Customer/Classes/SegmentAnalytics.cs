@@ -112,7 +112,7 @@ namespace Miretra.Shared.Customer.Classes
                     case PageName.ProductPage:
                         Analytics.Client.Track(_appVariables.User?.Id
                             , "VendorView"
-                            , new Segment.Model.Properties { { "category", _marketPlaceCategory }, { "label", _orderCreator.Order?.Vendor?.Name } }, DefaultOptions);
+                            , new Segment.Model.Properties { { "category", _marketPlaceCategory }, { "label", vendorName } }, DefaultOptions);
                         break;
                     case PageName.ShoppingCart:
                         Analytics.Client.Track(_appVariables.User?.Id
@@ -290,7 +290,7 @@ namespace Miretra.Shared.Customer.Classes
         }
         public void TrackShareButton(string referralCode, bool IsOpenedFromNotification = false)
         {
-            Analytics.Client.Track(_appVariables.User?.Id, "ShareButton", new Segment.Model.Properties { { "category", "Share & Earn" }, { "label", referralCode } });
+            Analytics.Client.Track(_appVariables.User?.Id, "ShareButton", new Segment.Model.Properties { { "category", "Share & Earn" }, { "label", referralCode } }, DefaultOptions);
         }
         private Properties VendorOrderAttributes(Order order)
         {

@@ -66,7 +66,7 @@ namespace Miretra.Shared.Customer.Vm
                     _orderCreator.Order?.To?.LocationPoint?.LatLon, searchResult.AveragePreparationTime);
             }
 
-            _searchResults = searchResults.OrderBy(s => s.IsClosed).ThenBy(s => s.Keywords?.Contains("Featured Offers")).ThenBy(s => s.EstimatedTime).ToList();
+            _searchResults = searchResults.OrderBy(s => s.IsClosed).ThenByDescending(s => s.Keywords?.Contains("Featured Offers")).ThenBy(s => s.EstimatedTime).ToList();
 
             _dispatcherAdapter.RunOnUiThread(() =>
             {
@@ -156,7 +156,7 @@ namespace Miretra.Shared.Customer.Vm
                         _orderCreator.Order?.To?.LocationPoint?.LatLon, vendor.AveragePreparationTime);
                 }    
 
-                _initialVendorList = vendorsResponse.Content.OrderBy(s => s.IsClosed).ThenBy(s => s.Keywords?.Contains("Featured Offers")).ThenBy(s => s.EstimatedTime).ToList();
+                _initialVendorList = vendorsResponse.Content.OrderBy(s => s.IsClosed).ThenByDescending(s => s.Keywords?.Contains("Featured Offers")).ThenBy(s => s.EstimatedTime).ToList();
             }
 
             RaisePropertyChanged(() => Vendors);

@@ -225,7 +225,8 @@ namespace Miretra.Shared.Customer.Vm
                     }
 
                     ShowLoader = true;
-                    var response = await _apiManager.UploadProductImage(file.GetStream());
+                    using var stream = file.GetStream();
+                    var response = await _apiManager.UploadProductImage(stream);
                     ShowLoader = false;
 
                     if (response.Success)
@@ -274,7 +275,8 @@ namespace Miretra.Shared.Customer.Vm
                     }
 
                     ShowLoader = true;
-                    var response = await _apiManager.UploadProductImage(file.GetStream());
+                    using var stream = file.GetStream();
+                    var response = await _apiManager.UploadProductImage(stream);
                     ShowLoader = false;
 
                     if (response.Success)

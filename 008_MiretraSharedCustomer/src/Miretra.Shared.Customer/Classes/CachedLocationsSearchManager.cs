@@ -80,6 +80,7 @@ namespace Miretra.Shared.Customer.Classes
 
                     if (apiResponse.Success)
                     {
+                        _cachedResults.Remove(locationSearchPattern);
                         _cachedResults.Add(locationSearchPattern, apiResponse.Content);
                     }
                     _patternsDuringSearch.Remove(locationSearchPattern);

@@ -118,6 +118,15 @@ namespace Miretra.Tests.CustomerApp
         }
 
         [Fact]
+        public async Task TheCustomOrderOpensWhenItsVendorWasNotDownloadedAtTheStart()
+        {
+            await _app.LogIn();
+            var custom = _app.Get<CustomOrderVm>();
+            custom.OnNavigatedTo();
+            Assert.All(custom.SavedAddresses, a => Assert.True(a.DetailedAddress.Available));
+        }
+
+        [Fact]
         public async Task AwayFromTheSavedPlacesTheHomeScreenShowsTheAddressFoundAtTheUsersPosition()
         {
             await _app.StartUp();

@@ -110,7 +110,7 @@ namespace Miretra.Shared.Customer.Vm
                 {
                     if (item.DetailedAddress != null)
                     {
-                        item.DetailedAddress.Available = _specialVendorsCache.Get(CachedVendor.Miretra).DeliverAreas == null || _specialVendorsCache.Get(CachedVendor.Miretra).DeliverAreas.Any(deliveryArea => deliveryArea?.Id == item.DetailedAddress.AreaModel?.Id);
+                        item.DetailedAddress.Available = _specialVendorsCache.Get(CachedVendor.Miretra)?.DeliverAreas == null || _specialVendorsCache.Get(CachedVendor.Miretra).DeliverAreas.Any(deliveryArea => deliveryArea?.Id == item.DetailedAddress.AreaModel?.Id);
                     }
                     else
                     {

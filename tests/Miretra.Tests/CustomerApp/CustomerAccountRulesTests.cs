@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Miretra.IAdapters;
+using Miretra.LocalizedResources;
 using Miretra.Models;
 using Miretra.Models.Customer;
 using Miretra.Models.Enums;
@@ -51,6 +52,89 @@ namespace Miretra.Tests.CustomerApp
             Assert.Equal("FREEDEL", checkout.PromoCode);
             await CustomerApp.Until(() => checkout.PromoCodeValidated);
             Assert.Equal(0.9m, checkout.Total);
+        }
+
+        [Fact]
+        public async Task TheSavedUserLogsInAgainWhenTheCodesAreUsedUpElsewhereAfterAnOlderOneWasChosen()
+        {
+            var store = _app.Api.Store;
+            store.ChangeAccount(store.Account(CustomerApp.UserId), a => a["promoCodes"] = new JArray("FREEDEL", "WELCOME10"));
+            await _app.StartUp();
+            await _app.LogIn();
+            await CustomerApp.Until(() => _app.Navigation.Opened.Contains(PageName.MainMenuChoice));
+            var promos = _app.Get<PromoCodesVm>();
+            promos.OnNavigatedTo();
+            promos.SelectCodeCommand.Execute(promos.PromoCodes.Single(c => c.Code == "WELCOME10"));
+            store.ChangeAccount(store.Account(CustomerApp.UserId), a => a["promoUses"] = new JObject { ["FREEDEL"] = 3, ["WELCOME10"] = 1 });
+
+            var session = _app.Vars.User.Session;
+            _app.Restart();
+            _app.Get<SplashVm>().StartUp();
+            await CustomerApp.Until(() => _app.Vars.User.Session != session);
+            Assert.All(_app.Vars.User.AvailablePromoCodes, c => Assert.Equal(PromoCodeType.FullyUsed, c.DisplayType));
+        }
+
+        [Fact]
+        public async Task FailedRequestsKeepTheShownOrdersAndFreeTheProfileScreen()
+        {
+            await _app.LogIn();
+            var history = _app.Get<OrdersHistoryVm>();
+            await history.OnNavigatedTo();
+            var profile = _app.Get<EditUserProfileVm>();
+            profile.OnNavigatedTo();
+            profile.Name = "Sara K";
+            Environment.SetEnvironmentVariable("MIRETRA_API_URL", _app.Api.BaseAddress + "down/");
+
+            history.GetMoreOrdersCommand.Execute(null);
+            await CustomerApp.Until(() => _app.Dialogs.Titles.Contains(AppResources.Dialog_ServerCommunicationProblemTitle));
+            profile.UpdateProfileCommand.Execute(null);
+            await CustomerApp.Until(() => !profile.LoaderVisible);
+            Assert.Equal(2, _app.Dialogs.Titles.Count(t => t == AppResources.Dialog_ServerCommunicationProblemTitle));
+            Assert.Equal(new[] { "ord-1002", "ord-1001" }, history.HistoryOrders.Select(i => i.Order.Id));
+            Assert.True(history.UpcomingOrderVisibility);
+        }
+
+        [Fact]
+        public async Task AFreeCustomOrderFromANamedPlaceGoesToItsSummaryAgainUnchangedAndWithoutDeliveryAreasServesAll()
+        {
+            await _app.StartUp();
+            await _app.LogIn();
+            MiretraApi.CustomerOrders.Vendor(_app.Api.Store, "miretra")["locations"][0]["delivery"].Parent.Remove();
+            _app.Vars.CustomOrderTutorialWatched = true;
+            var custom = _app.Get<CustomOrderVm>();
+            custom.OnNavigatedTo();
+            custom.SelectPickupAddressCommand.Execute(null);
+            custom.SelectSavedAddressCommand.Execute(custom.SavedAddresses.Single(a => a.Name == "Office"));
+            await CustomerApp.Until(() => custom.CurrentStep == 2);
+            custom.AddProductCommand.Execute(null);
+            var product = _app.Get<CustomProductVm>();
+            product.OnNavigatedTo();
+            product.ProductName = "Parcel";
+            product.BuyItem = false;
+            product.AddProductCommand.Execute(null);
+            custom.OnBackNavigatedTo();
+            await CustomerApp.Until(() => custom.CurrentStep == 3);
+            custom.SelectDeliveryAddressCommand.Execute(null);
+            custom.SelectSavedAddressCommand.Execute(custom.SavedAddresses.Single(a => a.Name == "Home"));
+
+            custom.GoToSummaryCommand.Execute(null);
+            await CustomerApp.Until(() => _app.Navigation.Opened.Contains(PageName.Summary));
+            var address = _app.Orders.Order.From.Address;
+            custom.OnBackNavigatedTo();
+            custom.GoToSummaryCommand.Execute(null);
+            await CustomerApp.Until(() => _app.Navigation.Opened.Count(p => p == PageName.Summary) == 2);
+            Assert.Equal("Office", _app.Orders.Order.Vendor.Name);
+            Assert.Equal(address, _app.Orders.Order.From.Address);
+            Assert.Single(custom.Products);
+        }
+
+        [Fact]
+        public async Task TheCustomOrderOpensWhenItsVendorWasNotDownloadedAtTheStart()
+        {
+            await _app.LogIn();
+            var custom = _app.Get<CustomOrderVm>();
+            custom.OnNavigatedTo();
+            Assert.All(custom.SavedAddresses, a => Assert.True(a.DetailedAddress.Available));
         }
 
         [Fact]

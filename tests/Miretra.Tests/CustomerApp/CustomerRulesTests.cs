@@ -124,6 +124,34 @@ namespace Miretra.Tests.CustomerApp
         }
 
         [Fact]
+        public async Task ASearchRepeatedForAnotherAreaWhileTheFirstRunsListsTheVendorsOfThatArea()
+        {
+            Location In(string area) => new Location { DetailedAddress = new AddressDetails { AreaModel = new Area { Id = area } } };
+            await _app.NewOrder("vendor-grocery", null);
+            _app.Orders.AddDeliveryAddress(In("Sharq"));
+            var vendors = _app.Get<VendorsVm>();
+            await vendors.OnNavigatedTo();
+            vendors.SearchPattern = "milk";
+            _app.Orders.AddDeliveryAddress(In("Salmiya"));
+            vendors.SearchPattern = "milk";
+            await CustomerApp.Until(() => !vendors.SearchingInProgress);
+            Assert.Empty(vendors.Vendors);
+        }
+
+        [Fact]
+        public async Task AProductOutsideTheSubcategoriesLeavesItsCategoryWithItsSubcategories()
+        {
+            var grocery = MiretraApi.CustomerOrders.Vendor(_app.Api.Store, "vendor-grocery");
+            grocery["categories"][0]["subcategories"] = new JArray(new JObject { ["name"] = "Fresh", ["active"] = true });
+            grocery["products"][0]["subcategory"] = "Fresh";
+            grocery["products"][1]["category"] = "Dairy";
+            await _app.NewOrder("vendor-grocery", null);
+            var products = _app.Get<ProductsVm>();
+            await products.OnNavigatedTo();
+            Assert.Equal("Milk 1 l", products.ProductsCategories.Single(c => c.Id == "Dairy").Subcategories.Single().Products.Single().Name);
+        }
+
+        [Fact]
         public async Task AnAreaWithoutStreetAndNumberIsNoAddressToOrderTo()
         {
             await _app.LogIn();

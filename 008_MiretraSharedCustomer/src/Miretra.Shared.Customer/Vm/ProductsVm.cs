@@ -169,7 +169,7 @@ namespace Miretra.Shared.Customer.Vm
 
                                     _productsSubcategory.Products.Add(product);
                                 }
-                                else if (_productsCategory.Products.Count == 0)
+                                else if (_productsCategory.Subcategories.Count == 0)
                                     _categories.Remove(_productsCategory);
                             }
                             else
@@ -217,7 +217,7 @@ namespace Miretra.Shared.Customer.Vm
                             ProductsCategories =
                                 _categories
                                  .FirstOrDefault(c => c.Subcategories.Any(s => s.Id.ToLower() == exposedStartupCategoryId.ToLower()))
-                                 ?.Subcategories;
+                                 ?.Subcategories ?? _categories;
                         }
 
                         StartupCategory = ProductsCategories?.FirstOrDefault(c => c.Id.ToLower() == exposedStartupCategoryId.ToLower());
@@ -232,7 +232,7 @@ namespace Miretra.Shared.Customer.Vm
             }
             else
             {
-                ProductsCategories = new List<ProductsCategory>();
+                ProductsCategories = _categories = new List<ProductsCategory>();
                 _plainProducts = null;
             }
 

@@ -28,7 +28,7 @@ namespace Miretra.Shared.Driver.Classes
         public User User
         {
             get =>
-                _user ?? (_user = SelectProperValue(_user, nameof(User), new User { LoggedIn = false }));
+                _user = SelectProperValue(_user, nameof(User), new User { LoggedIn = false });
             set
             {
                 SaveValue(value,

@@ -1,6 +1,6 @@
-// Stand-in for the push SDK's managed types that the 010 binding lacks: PushNotificationsManager (the SDK's
+// Stand-in for the push SDK's managed types that the binding Solnetra.Droid.Bindings lacks: PushNotificationsManager (the SDK's
 // com/solnetra/Solnetra class, with the device's push token) and Solnetra.Notification.PushMessage (a received
-// push: its text and its custom data JSON), and the Java side's isAppOnForeground, which the 010 binding calls
+// push: its text and its custom data JSON), and the Java side's isAppOnForeground, which Solnetra.Droid.Bindings calls
 // through JNI. Solnetra.Internal.Utils is a namespace the driver app imports.
 using System;
 using System.Runtime.CompilerServices;

@@ -22,7 +22,7 @@ using Drivers = Miretra.Tests.Drivers;
 namespace Miretra.Tests.DriverDevice
 {
     /// <summary>
-    /// The driver app (003) started on the Android stand-in's device from its launcher, against the MiretraApi
+    /// The driver app (Miretra.Android.Driver) started on the Android stand-in's device from its launcher, against the MiretraApi
     /// stand-in (MIRETRA_API_URL), and used as a person uses it: by tapping and typing into views by their ids.
     /// </summary>
     [Collection("SimpleIoc")]

@@ -79,8 +79,7 @@ namespace Miretra.Shared.Classes
 
                 if (result.StatusCode == expectedSuccessStatusCode)
                 {
-                    var x = JsonConvert.DeserializeObject<T>(strResult);
-                    apiResponse.Content = x;
+                    apiResponse.Content = JsonConvert.DeserializeObject<T>(strResult);
                     apiResponse.Success = true;
 
                 }

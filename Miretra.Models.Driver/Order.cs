@@ -21,7 +21,7 @@ namespace Miretra.Models.Driver
 
         public DateTime DeliveryTime => CreatedAt.Add(TimeSpan.FromMinutes((CustomerEstimatedDeliveryTime + EstimatedPreparationTime) ?? 0));
 
-        public OrderType OrderType => (((int)Flags & 2) == 2) ? (SubtotalValue > 0 ? OrderType.CustomBuy : OrderType.CustomPickp) : OrderType.Vendor;
+        public OrderType OrderType => ((Flags & Api.OrderFlags.CustomOrder) == Api.OrderFlags.CustomOrder) ? (SubtotalValue > 0 ? OrderType.CustomBuy : OrderType.CustomPickp) : OrderType.Vendor;
 
         public string FromShortName => OrderType == OrderType.Vendor ? From?.Name : From?.Address;
 

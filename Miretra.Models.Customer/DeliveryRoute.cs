@@ -8,8 +8,8 @@ namespace Miretra.Models.Customer
         {
             get
             {
-                var bounds = Routes?.FirstOrDefault()?.Bounds?.NorthEast;
-                if (bounds == null)
+                var northEast = Routes?.FirstOrDefault()?.Bounds?.NorthEast;
+                if (northEast == null)
                 {
                     return null;
                 }
@@ -22,8 +22,8 @@ namespace Miretra.Models.Customer
         {
             get
             {
-                var bounds = Routes?.FirstOrDefault()?.Bounds?.SouthWest;
-                if (bounds == null)
+                var southWest = Routes?.FirstOrDefault()?.Bounds?.SouthWest;
+                if (southWest == null)
                 {
                     return null;
                 }

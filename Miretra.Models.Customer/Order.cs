@@ -41,7 +41,7 @@ namespace Miretra.Models.Customer
 
         public string VendorImageUrl => Cart?.FirstOrDefault()?.ImageUrl;
 
-        public bool CustomOrder => Flags.HasFlag((Api.OrderFlags)Enums.OrderFlags.CustomOrder);
+        public bool CustomOrder => Flags.HasFlag(Api.OrderFlags.CustomOrder);
 
         public string VendorCategoryId => Cart?.FirstOrDefault()?.Category;
 

@@ -220,7 +220,7 @@ namespace Miretra.Tests.CustomerApp
         {
             var store = _app.Api.Store;
             store.ChangeAccount(store.Account(CustomerApp.UserId), a => ((JArray)a["savedLocations"]).Add(new JObject { ["id"] = "addr-gym", ["name"] = "Gym" }));
-            store.Orders.Change("ord-1001", o => o["flags"] = (int)OrderFlags.CustomOrder);
+            store.Orders.Change("ord-1001", o => o["flags"] = (int)Miretra.Models.Api.OrderFlags.CustomOrder);
             await _app.StartUp();
             await _app.LogIn();
             var details = _app.Get<OrderDetailsVm>();

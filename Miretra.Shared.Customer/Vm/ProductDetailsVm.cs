@@ -80,27 +80,27 @@ namespace Miretra.Shared.Customer.Vm
                 ProductCandidate.SelectedOptions = new List<ProductOption>();
             }
 
-            var optionList = ProductCandidate.SelectedOptions.FirstOrDefault(o =>
+            var selectedOption = ProductCandidate.SelectedOptions.FirstOrDefault(o =>
                 o.Name == pair.Item1.Name);
 
-            if (optionList == null)
+            if (selectedOption == null)
             {
 
-                optionList = new ProductOption()
+                selectedOption = new ProductOption()
                 {
                     Name = pair.Item1.Name,
                     Required = pair.Item1.Required,
                     Suboptions = new List<ProductSuboption>()
                 };
 
-                ProductCandidate.SelectedOptions.Add(optionList);
+                ProductCandidate.SelectedOptions.Add(selectedOption);
             }
-            else if (optionList.Required)
+            else if (selectedOption.Required)
             {
-                optionList.Suboptions.Clear();
+                selectedOption.Suboptions.Clear();
             }
 
-            optionList.Suboptions.Add(new ProductSuboption()
+            selectedOption.Suboptions.Add(new ProductSuboption()
             {
                 Name = pair.Item2.Name, Price = pair.Item2.Price
             });

@@ -60,8 +60,7 @@ namespace Miretra.Shared.Customer.Vm
         {
             foreach (var searchResult in searchResults)
             {
-                var vendorLocations = searchResult.Locations;
-                var vendorLocation = vendorLocations?.FirstOrDefault()?.LocationPoint?.LatLon;
+                var vendorLocation = searchResult.Locations?.FirstOrDefault()?.LocationPoint?.LatLon;
                 searchResult.EstimatedTime = _distanceManager.GetEstimatedDeliveryTime(vendorLocation, 
                     _orderCreator.Order?.To?.LocationPoint?.LatLon, searchResult.AveragePreparationTime);
             }

@@ -103,8 +103,8 @@ namespace Miretra.Shared.Customer.Vm
 
                     var index = (int) selectedDate.DayOfWeek;
                     var openingHour = openingHours[index];
-                    var selectedDateTime = new TimeSpan(0, selectedDate.Hour, selectedDate.Minute, 0);
-                    if (openingHour.From > selectedDateTime || openingHour.To < selectedDateTime)
+                    var selectedTimeOfDay = new TimeSpan(0, selectedDate.Hour, selectedDate.Minute, 0);
+                    if (openingHour.From > selectedTimeOfDay || openingHour.To < selectedTimeOfDay)
                     {
                         _dialogAdapter.Show(AppResources.ScheduleDelivery_InvalidDate
                             , $"{AppResources.ScheduleDelivery_VendorOpenedFrom} " +

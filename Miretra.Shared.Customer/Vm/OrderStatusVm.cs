@@ -86,8 +86,6 @@ namespace Miretra.Shared.Customer.Vm
                     _navigationAdapter.PopTopFromBackstack();
             }
 
-            _ = _navigationAdapter.Backstack;
-
             RouteEndMapPosition = RouteStartMapPosition = null;
             DriverMapPosition = null;
 

@@ -366,8 +366,8 @@ namespace Miretra.Shared.Customer.Vm
                         }
                         else if (Step == 3)
                         {
-                            var d = _order.DeliveryStartedAt.HasValue ? _order.DeliveryStartedAt.Value.LocalDateTime.Add(TimeSpan.FromMinutes(_order.CustomerEstimatedDeliveryTime.Value)) : _order.CreatedAt.Add(TimeSpan.FromMinutes(minutes));
-                            var minutesLeft = (int)d.Subtract(DateTime.Now).TotalMinutes;
+                            var estimatedArrival = _order.DeliveryStartedAt.HasValue ? _order.DeliveryStartedAt.Value.LocalDateTime.Add(TimeSpan.FromMinutes(_order.CustomerEstimatedDeliveryTime.Value)) : _order.CreatedAt.Add(TimeSpan.FromMinutes(minutes));
+                            var minutesLeft = (int)estimatedArrival.Subtract(DateTime.Now).TotalMinutes;
                             // incoming / arriving
 
                             EstimatedTime = minutesLeft > 0 ? $"{minutesLeft} {AppResources.Min}" : AppResources.OrderStatus_Arriving.ToUpper();
@@ -421,8 +421,8 @@ namespace Miretra.Shared.Customer.Vm
 
                             else if (Step == 3)
                             {
-                                var d = _order.DeliveryStartedAt.HasValue ? _order.DeliveryStartedAt.Value.LocalDateTime.Add(TimeSpan.FromMinutes(_order.CustomerEstimatedDeliveryTime.Value)) : _order.CreatedAt.Add(TimeSpan.FromMinutes(minutes));
-                                var minutesLeft = (int)d.Subtract(DateTime.Now).TotalMinutes;
+                                var estimatedArrival = _order.DeliveryStartedAt.HasValue ? _order.DeliveryStartedAt.Value.LocalDateTime.Add(TimeSpan.FromMinutes(_order.CustomerEstimatedDeliveryTime.Value)) : _order.CreatedAt.Add(TimeSpan.FromMinutes(minutes));
+                                var minutesLeft = (int)estimatedArrival.Subtract(DateTime.Now).TotalMinutes;
                                 // incoming / arriving
                                 EstimatedTime = minutesLeft > 0 ? $"{minutesLeft} {AppResources.Min}" : AppResources.OrderStatus_Arriving.ToUpper();
                             }

@@ -289,10 +289,10 @@ namespace Miretra.Shared.Customer.Vm
 
             if (_order.StatusEnum == OrderStatus.Closed)
             {
-                var o = _appVariables.User.OrderList.FirstOrDefault(order => order.Id == _order.Id);
-                if (o != null)
+                var userOrder = _appVariables.User.OrderList.FirstOrDefault(order => order.Id == _order.Id);
+                if (userOrder != null)
                 {
-                    o.Status = OrderStatus.Closed.ToString();
+                    userOrder.Status = OrderStatus.Closed.ToString();
                     _appVariables.User = _appVariables.User;
                 }
                 await _dialogAdapter.Show(AppResources.OrderStatus_OrderClosedTitle, AppResources.OrderStatus_OrderClosedContent + (_order?.VendorNote != null ? "\n" + _order.VendorNote : string.Empty), AppResources.Ok);

@@ -39,7 +39,7 @@ namespace Miretra.Shared.Customer.Vm
         private bool _loggedIn;
         private Location _userAddress;
         private ObservableCollection<Category> _categories;
-        private ObservableCollection<Order> _userOrders;
+        private ObservableCollection<Order> _activeOrders;
         private Language _currentLanguage;
         private bool _orderRefreshStarted;
         private bool _specialOffersRefreshStarted;
@@ -254,10 +254,10 @@ namespace Miretra.Shared.Customer.Vm
 
         public ObservableCollection<Order> ActiveOrders
         {
-            get => _userOrders;
+            get => _activeOrders;
             set
             {
-                _userOrders = value;
+                _activeOrders = value;
                 RaisePropertyChanged(() => ActiveOrders);
             }
         }

@@ -241,16 +241,16 @@ namespace Miretra.Shared.Customer.Vm
                 }
             });
         }
-        private void LocationInProgressChanged(object sender, bool b)
+        private void LocationInProgressChanged(object sender, bool inProgress)
         {
-            _dispatcherAdapter.RunOnUiThread(() => LoadingAddress = b);
+            _dispatcherAdapter.RunOnUiThread(() => LoadingAddress = inProgress);
         }
-        private void GeoCodeInProgressChanged(object sender, bool b)
+        private void GeoCodeInProgressChanged(object sender, bool inProgress)
         {
             _dispatcherAdapter.RunOnUiThread(() =>
             {
-                LoadingAddress = b;
-                InputEditingEnabled = !b;
+                LoadingAddress = inProgress;
+                InputEditingEnabled = !inProgress;
             });
         }
         private void GeoCodeResultChanged(object sender, Location e)

@@ -32,7 +32,7 @@ namespace Miretra.Shared.Driver.Classes
                 RefreshHint();
             };
             
-            _locationAdapter.LocationEstablished += (sender, lon) =>
+            _locationAdapter.LocationEstablished += (sender, latLon) =>
             {
                 RefreshHint();
             };

@@ -64,54 +64,54 @@ namespace Miretra.Shared.Driver.Classes
                     destinationDistanceTextToAdd = " (" + _distanceManager.FormatDistance(distanceToDestination, "NA") + ")";
                 }
             }
-            var status = _ordersRefreshProvider.CurrentOrder?.DriverExpectedAction;
-            if ((status == OrderDriverAction.AskForVendors || status == OrderDriverAction.WaitingForVendors) &&
+            var expectedAction = _ordersRefreshProvider.CurrentOrder?.DriverExpectedAction;
+            if ((expectedAction == OrderDriverAction.AskForVendors || expectedAction == OrderDriverAction.WaitingForVendors) &&
                 !_geofenceProvider.IsNearPickup)
             {
                 CurrentOrderHint = AppResources.Main_GoToPickupHint + pickupDistanceTextToAdd;
             }
-            else if (status == OrderDriverAction.GoToDestination && !_geofenceProvider.IsNearDestination)
+            else if (expectedAction == OrderDriverAction.GoToDestination && !_geofenceProvider.IsNearDestination)
             {
                 CurrentOrderHint = AppResources.Main_GoToCustomerHint + destinationDistanceTextToAdd;
             }
-            else if (status == OrderDriverAction.WaitingForVendors && !_checklistProvider.ChecklistCompleted(_ordersRefreshProvider.CurrentOrder))
+            else if (expectedAction == OrderDriverAction.WaitingForVendors && !_checklistProvider.ChecklistCompleted(_ordersRefreshProvider.CurrentOrder))
             {
                 CurrentOrderHint = AppResources.Main_CompleteChecklistHint;
             }
-            else if ((status == OrderDriverAction.TaskPickup || status == OrderDriverAction.GoToDestination) &&
+            else if ((expectedAction == OrderDriverAction.TaskPickup || expectedAction == OrderDriverAction.GoToDestination) &&
                      _ordersRefreshProvider.CurrentOrder.OrderPhotosMissing)
             {
                 CurrentOrderHint = AppResources.Main_AddOrderPhotosHint;
             }
-            else if (status == OrderDriverAction.ShowOrder)
+            else if (expectedAction == OrderDriverAction.ShowOrder)
             {
                 CurrentOrderHint = AppResources.Main_ShowOrderHint;
             }
-            else if (status == OrderDriverAction.GoAndPickVendors)
+            else if (expectedAction == OrderDriverAction.GoAndPickVendors)
             {
                 CurrentOrderHint = AppResources.Main_GoToPickupHint + pickupDistanceTextToAdd;
             }
-            else if (status == OrderDriverAction.AskForVendors)
+            else if (expectedAction == OrderDriverAction.AskForVendors)
             {
                 CurrentOrderHint = AppResources.Main_GoToPickupHint + pickupDistanceTextToAdd;
             }
-            else if (status == OrderDriverAction.WaitingForVendors)
+            else if (expectedAction == OrderDriverAction.WaitingForVendors)
             {
                 CurrentOrderHint = AppResources.Main_PickupTheOrderHint;
             }
-            else if (status == OrderDriverAction.TaskPickup)
+            else if (expectedAction == OrderDriverAction.TaskPickup)
             {
                 CurrentOrderHint = AppResources.Main_GoToCustomerHint + destinationDistanceTextToAdd;
             }
-            else if (status == OrderDriverAction.GoToDestination)
+            else if (expectedAction == OrderDriverAction.GoToDestination)
             {
                 CurrentOrderHint = AppResources.Main_GoToCustomerHint + destinationDistanceTextToAdd;
             }
-            else if (status == OrderDriverAction.DeliverToCustomer)
+            else if (expectedAction == OrderDriverAction.DeliverToCustomer)
             {
                 CurrentOrderHint = AppResources.Main_GiveTheOrderToTheCustomerHint;
             }
-            else if (status == OrderDriverAction.NotForNow)
+            else if (expectedAction == OrderDriverAction.NotForNow)
             {
                 CurrentOrderHint = AppResources.Main_OrderOnHoldHint;
             }

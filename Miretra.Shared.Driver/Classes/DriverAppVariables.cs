@@ -133,8 +133,8 @@ namespace Miretra.Shared.Driver.Classes
 
         private T ReadValue<T>(string key)
         {
-            string status = _settingsAdapter.ReadValue(key);
-            if (status == null)
+            string storedJson = _settingsAdapter.ReadValue(key);
+            if (storedJson == null)
             {
                 return default(T);
             }
@@ -142,7 +142,7 @@ namespace Miretra.Shared.Driver.Classes
             T value;
             try
             {
-                value = JsonConvert.DeserializeObject<T>(status);
+                value = JsonConvert.DeserializeObject<T>(storedJson);
             }
             catch
             {

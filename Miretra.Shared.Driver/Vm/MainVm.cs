@@ -188,9 +188,9 @@ namespace Miretra.Shared.Driver.Vm
             if (await _dialogAdapter.Show(null, AppResources.Main_Dialog_LogoutQuestion, AppResources.Yes, AppResources.Cancel))
             {
                 ShowLoader = true;
-                var clear = await _apiManager.Logout(_appVariables.User?.PushDeviceId, true, true);
+                var logoutResult = await _apiManager.Logout(_appVariables.User?.PushDeviceId, true, true);
                 ShowLoader = false;
-                if (clear.Success)
+                if (logoutResult.Success)
                 {
                     CurrentOrder = null;
                     _locationAdapter.StopSearchingForLocation();

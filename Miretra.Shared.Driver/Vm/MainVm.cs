@@ -238,9 +238,9 @@ namespace Miretra.Shared.Driver.Vm
                     var currentStatus = CurrentOrder.Status;
                     CurrentOrder.Status = OrderStatus.SendingToTheRecipient.ToString();
                     ShowLoader = true;
-                    var status = await _apiManager.UpdateOrderStatus(CurrentOrder, CurrentOrder.UserId, true);
+                    var result = await _apiManager.UpdateOrderStatus(CurrentOrder, CurrentOrder.UserId, true);
                     ShowLoader = false;
-                    if (!status.Success)
+                    if (!result.Success)
                     {
                         CurrentOrder.Status = currentStatus;
                         CurrentOrder = _ordersRefreshProvider.CurrentOrder;

@@ -52,13 +52,13 @@ namespace Miretra.Shared.Driver.Vm
         {
             get
             {
-                var count1 = Photos?.Count() ?? 0;
-                var count2 = ordersRefreshProvider.CurrentOrder?.Images?.Count ?? 0;
+                var photosCount = Photos?.Count() ?? 0;
+                var orderPhotosCount = ordersRefreshProvider.CurrentOrder?.Images?.Count ?? 0;
 
-                if (count1 != count2) return true;
-                if (count1 == 0) return false;
+                if (photosCount != orderPhotosCount) return true;
+                if (photosCount == 0) return false;
 
-                for (var i = 0; i < count1; i++)
+                for (var i = 0; i < photosCount; i++)
                     if (Photos[i].Url != ordersRefreshProvider.CurrentOrder.Images[i].Url)
                         return true;
 

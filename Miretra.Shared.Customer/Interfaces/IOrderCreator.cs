@@ -12,7 +12,7 @@ namespace Miretra.Shared.Customer.Interfaces
 
         void AddDeliveryAddress(Location deliveryAddress);
 
-        void AddPickupAddress(Location deliveryAddress);
+        void AddPickupAddress(Location pickupAddress);
 
         void AddVendor(Vendor vendor);
     }

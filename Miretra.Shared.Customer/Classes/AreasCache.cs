@@ -22,11 +22,11 @@ namespace Miretra.Shared.Customer.Classes
             return cachedAreas.ContainsKey(category) ? cachedAreas[category] : null;
         }
 
-        public void SaveAreas(List<Area> districts, string category = "")
+        public void SaveAreas(List<Area> areas, string category = "")
         {
             category = string.IsNullOrEmpty(category) ? "all" : category;
             var cachedAreas = _appVariables.Areas ?? new Dictionary<string, List<Area>>();
-            cachedAreas[category] = districts;
+            cachedAreas[category] = areas;
             _appVariables.Areas = cachedAreas;
         }
 

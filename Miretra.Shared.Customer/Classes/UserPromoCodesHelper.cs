@@ -59,16 +59,16 @@ namespace Miretra.Shared.Customer.Classes
 
             if (_appVariables.User?.AvailablePromoCodes?.Where(c => c.DisplayType != PromoCodeType.FullyUsed).Count() > 0)
             {
-                var add = _appVariables.User.AvailablePromoCodes.OrderByDescending(c => c.CreatedAt).First(c => c.DisplayType != PromoCodeType.FullyUsed);
+                var newestUsable = _appVariables.User.AvailablePromoCodes.OrderByDescending(c => c.CreatedAt).First(c => c.DisplayType != PromoCodeType.FullyUsed);
                 var currentActive = _appVariables.User.AvailablePromoCodes.FirstOrDefault(c => c.DisplayType == PromoCodeType.Active);
-                if (add.DisplayType != PromoCodeType.Active)
+                if (newestUsable.DisplayType != PromoCodeType.Active)
                 {
                     if (promoCodes != null && promoCodes.Count > 0 && currentActive != null && promoCodes.Any(c => c.DisplayType == PromoCodeType.Active))
                     {
                         promoCodes.First(c => c.DisplayType == PromoCodeType.Active).DisplayType = PromoCodeType.Used;
-                        var check = promoCodes.FirstOrDefault(c => c.Code == currentActive?.Code);
-                        if (check != null)
-                            check.DisplayType = PromoCodeType.Active;
+                        var currentActiveInList = promoCodes.FirstOrDefault(c => c.Code == currentActive?.Code);
+                        if (currentActiveInList != null)
+                            currentActiveInList.DisplayType = PromoCodeType.Active;
                     }
                 }
             }

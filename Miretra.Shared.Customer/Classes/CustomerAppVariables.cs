@@ -100,9 +100,7 @@ namespace Miretra.Shared.Customer.Classes
 
                 if (segmentAnonymousId == null)
                 {
-                    var segmentAnonymousIdGuid = Guid.NewGuid();
-
-                    segmentAnonymousId = segmentAnonymousIdGuid.ToString();
+                    segmentAnonymousId = Guid.NewGuid().ToString();
 
                     SaveValue(segmentAnonymousId, out _, nameof(SegmentAnonymousId));
                 }

@@ -102,13 +102,13 @@ namespace Miretra.Shared.Customer.Vm
 			}
 			else
 			{
-                var handlerResult = await _apiManager.GetVendor(_specialVendorsCache.GetId(CachedVendor.Miretra));
+                var miretraResponse = await _apiManager.GetVendor(_specialVendorsCache.GetId(CachedVendor.Miretra));
 
-                if (handlerResult.Success && handlerResult.Content != null)
+                if (miretraResponse.Success && miretraResponse.Content != null)
                 {
-                    _specialVendorsCache.Save(CachedVendor.Miretra, handlerResult.Content);
+                    _specialVendorsCache.Save(CachedVendor.Miretra, miretraResponse.Content);
 
-                    if (handlerResult.Content.Active)
+                    if (miretraResponse.Content.Active)
                     {
                         _navigationAdapter.Navigate(PageName.CalculatingShippingLandingPage);
                     }

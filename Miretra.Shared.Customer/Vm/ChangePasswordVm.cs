@@ -124,11 +124,11 @@ namespace Miretra.Shared.Customer.Vm
             {
                 LoaderVisible = true;
 
-                var handlerResult = await _apiManager.ChangePassword(_appVariables.User.Id, _password);
+                var response = await _apiManager.ChangePassword(_appVariables.User.Id, _password);
 
                 LoaderVisible = false;
 
-                if (handlerResult.Success)
+                if (response.Success)
                 {
                     _appVariables.User.Password = _password;
                     _appVariables.User = _appVariables.User;

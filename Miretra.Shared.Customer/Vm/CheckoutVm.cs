@@ -130,9 +130,9 @@ namespace Miretra.Shared.Customer.Vm
         #region Commands
 
         public RelayCommand<bool> UseWalletCommand =>
-            new RelayCommand<bool>(b =>
+            new RelayCommand<bool>(useWallet =>
             {
-                if (b)
+                if (useWallet)
                 {
                     UsedWalletCredits = AvailableWalletCredits;
                     analytics.TrackCheckoutWalletUse(UsedWalletCredits);
@@ -278,8 +278,8 @@ namespace Miretra.Shared.Customer.Vm
                     {
                         SelectedPaymentMethod = AvailablePaymentMethods.FirstOrDefault();
                     }
-                    var u = appVariables.User;
-                    AvailableWalletCredits = (u.WalletBalance > Subtotal + TotalDeliveryFee) ? (Subtotal + TotalDeliveryFee).Value : u.WalletBalance;
+                    var user = appVariables.User;
+                    AvailableWalletCredits = (user.WalletBalance > Subtotal + TotalDeliveryFee) ? (Subtotal + TotalDeliveryFee).Value : user.WalletBalance;
                     EstimatedTime = response.Content.EstimatedPreparationTime + response.Content.CustomerDeliveryTime;
                     RaisePropertyChanged(() => EstimatedTime);
                     RaisePropertyChanged(() => AvailableWalletCredits);
@@ -552,18 +552,18 @@ namespace Miretra.Shared.Customer.Vm
                 }
                 else
                 {
-                    foreach (var a in savedLocations)
+                    foreach (var location in savedLocations)
                     {
-                        if (a.DetailedAddress != null)
+                        if (location.DetailedAddress != null)
                         {
-                            a.DetailedAddress.Available =
+                            location.DetailedAddress.Available =
                                 orderCreator.Order.Vendor?.DeliverAreas == null ||
                                 orderCreator.Order.Vendor.DeliverAreas.Any(deliveryArea =>
-                                    deliveryArea?.Id == a.DetailedAddress.AreaModel?.Id);
+                                    deliveryArea?.Id == location.DetailedAddress.AreaModel?.Id);
                         }
                         else
                         {
-                            a.DetailedAddress = new AddressDetails{Available = false};
+                            location.DetailedAddress = new AddressDetails{Available = false};
                         }
                     }
                 }

@@ -464,8 +464,7 @@ namespace Miretra.Shared.Customer.Vm
                     bottomBarPopupAdapter.ShowError(AppResources.MapPin_SelectedVendorDoesNotDeliverToThisArea);
                     return;
                 }
-                var b = a.DeepClone();
-                orderCreator.AddDeliveryAddress(b);
+                orderCreator.AddDeliveryAddress(a.DeepClone());
                 analytics.TrackCheckoutChangeLocation();
                 SavedAddressesVisibility = false;
                 OnNavigatedTo();

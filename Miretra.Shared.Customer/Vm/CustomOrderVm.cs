@@ -256,13 +256,13 @@ namespace Miretra.Shared.Customer.Vm
         {
             get
             {
-                var invokeShow = PickupLocation != null
+                var summaryVisible = PickupLocation != null
                     && PickUpLocationValid
                     && DeliveryLocation != null
                     && _validator.IsValidAddress(DeliveryLocation)
                     && Products?.Count > 0;
 
-                if(invokeShow)
+                if(summaryVisible)
                 {
                     if(_orderCreator.Order?.Cart?.FirstOrDefault()?.TotalPrice == 0)
                     {
@@ -274,7 +274,7 @@ namespace Miretra.Shared.Customer.Vm
                     }
                 }
 
-                return invokeShow;
+                return summaryVisible;
             }
         }
 

@@ -23,11 +23,11 @@ namespace Miretra.Android.Driver.Fragments
         {
             _buildingTypeImages = new Dictionary<BuildingType, int>
             {
-                [BuildingType.Apartment] = 2131165486,
-                [BuildingType.House] = 2131165520,
-                [BuildingType.Office] = 2131165529,
-                [BuildingType.Room_within_a_house] = 2131165520,
-                [BuildingType.Unknown] = 2131165520
+                [BuildingType.Apartment] = Resource.Drawable.ic_building_apartment,
+                [BuildingType.House] = Resource.Drawable.ic_building_house,
+                [BuildingType.Office] = Resource.Drawable.ic_building_office,
+                [BuildingType.Room_within_a_house] = Resource.Drawable.ic_building_house,
+                [BuildingType.Unknown] = Resource.Drawable.ic_building_house
             };
         }
 
@@ -180,50 +180,50 @@ namespace Miretra.Android.Driver.Fragments
 
         #region Properties
 
-        public AppCompatImageView ImageViewBuildingType => _imageViewBuildingType ?? (_imageViewBuildingType = _rootView.FindViewById<AppCompatImageView>(2131296313));
+        public AppCompatImageView ImageViewBuildingType => _imageViewBuildingType ?? (_imageViewBuildingType = _rootView.FindViewById<AppCompatImageView>(Resource.Id.imageViewBuildingType));
         AppCompatImageView _imageViewBuildingType;
 
-        public CardView CardViewBuildingType => _cardViewBuildingType ?? (_cardViewBuildingType = _rootView.FindViewById<CardView>(2131296269));
+        public CardView CardViewBuildingType => _cardViewBuildingType ?? (_cardViewBuildingType = _rootView.FindViewById<CardView>(Resource.Id.cardViewBuildingType));
         CardView _cardViewBuildingType;
     
-        public AppCompatTextView AddressName => _addressName ?? (_addressName = _rootView.FindViewById<AppCompatTextView>(2131296261));
+        public AppCompatTextView AddressName => _addressName ?? (_addressName = _rootView.FindViewById<AppCompatTextView>(Resource.Id.addressName));
         AppCompatTextView _addressName;
 
-        public AppCompatTextView AddressDetails1 => _addressDetails1 ?? (_addressDetails1 = _rootView.FindViewById<AppCompatTextView>(2131296257));
+        public AppCompatTextView AddressDetails1 => _addressDetails1 ?? (_addressDetails1 = _rootView.FindViewById<AppCompatTextView>(Resource.Id.addressDetails1));
         AppCompatTextView _addressDetails1;
 
-        public AppCompatTextView AddressDetails2 => _addressDetails2 ?? (_addressDetails2 = _rootView.FindViewById<AppCompatTextView>(2131296258));
+        public AppCompatTextView AddressDetails2 => _addressDetails2 ?? (_addressDetails2 = _rootView.FindViewById<AppCompatTextView>(Resource.Id.addressDetails2));
         AppCompatTextView _addressDetails2;
 
-        public AppCompatTextView AddressDetails3 => _addressDetails3 ?? (_addressDetails3 = _rootView.FindViewById<AppCompatTextView>(2131296259));
+        public AppCompatTextView AddressDetails3 => _addressDetails3 ?? (_addressDetails3 = _rootView.FindViewById<AppCompatTextView>(Resource.Id.addressDetails3));
         AppCompatTextView _addressDetails3;
 
-        public AppCompatTextView AddressDetailsExtended => _addressDetailsExtended ?? (_addressDetailsExtended = _rootView.FindViewById<AppCompatTextView>(2131296260));
+        public AppCompatTextView AddressDetailsExtended => _addressDetailsExtended ?? (_addressDetailsExtended = _rootView.FindViewById<AppCompatTextView>(Resource.Id.addressDetailsExtended));
         AppCompatTextView _addressDetailsExtended;
 
-        public AppCompatTextView DeliveryInstructions => _deliveryInstructions ?? (_deliveryInstructions = _rootView.FindViewById<AppCompatTextView>(2131296292));
+        public AppCompatTextView DeliveryInstructions => _deliveryInstructions ?? (_deliveryInstructions = _rootView.FindViewById<AppCompatTextView>(Resource.Id.deliveryInstructions));
         AppCompatTextView _deliveryInstructions;
 
-        public LinearLayout LayoutExtraInstructions => _layoutExtraInstructions ?? (_layoutExtraInstructions = _rootView.FindViewById<LinearLayout>(2131296337));
+        public LinearLayout LayoutExtraInstructions => _layoutExtraInstructions ?? (_layoutExtraInstructions = _rootView.FindViewById<LinearLayout>(Resource.Id.layoutExtraInstructions));
         LinearLayout _layoutExtraInstructions;
 
-        public AppCompatTextView PickupInformation => _pickupInformation ?? (_pickupInformation = _rootView.FindViewById<AppCompatTextView>(2131296362));
+        public AppCompatTextView PickupInformation => _pickupInformation ?? (_pickupInformation = _rootView.FindViewById<AppCompatTextView>(Resource.Id.pickupInformation));
         AppCompatTextView _pickupInformation;
 
-        public LinearLayout LayoutPickupInformation => _layoutPickupInformation ?? (_layoutPickupInformation = _rootView.FindViewById<LinearLayout>(2131296346));
+        public LinearLayout LayoutPickupInformation => _layoutPickupInformation ?? (_layoutPickupInformation = _rootView.FindViewById<LinearLayout>(Resource.Id.layoutPickupInformation));
         LinearLayout _layoutPickupInformation;
 
         // Address Verified?
-        public LinearLayout LayoutAddressVerifiedStatus => _layoutAddressVerifiedStatus ?? (_layoutAddressVerifiedStatus = _rootView.FindViewById<LinearLayout>(2131296325));
+        public LinearLayout LayoutAddressVerifiedStatus => _layoutAddressVerifiedStatus ?? (_layoutAddressVerifiedStatus = _rootView.FindViewById<LinearLayout>(Resource.Id.layoutAddressVerifiedStatus));
         LinearLayout _layoutAddressVerifiedStatus;
 
-        public AppCompatImageView ImageAddressVerified => _imageAddressVerified ?? (_imageAddressVerified = _rootView.FindViewById<AppCompatImageView>(2131296306));
+        public AppCompatImageView ImageAddressVerified => _imageAddressVerified ?? (_imageAddressVerified = _rootView.FindViewById<AppCompatImageView>(Resource.Id.imageAddressVerified));
         AppCompatImageView _imageAddressVerified;
 
-        public AppCompatImageView ImageAddressNotverified => _imageAddressNotverified ?? (_imageAddressNotverified = _rootView.FindViewById<AppCompatImageView>(2131296305));
+        public AppCompatImageView ImageAddressNotverified => _imageAddressNotverified ?? (_imageAddressNotverified = _rootView.FindViewById<AppCompatImageView>(Resource.Id.imageAddressNotverified));
         AppCompatImageView _imageAddressNotverified;
 
-        public AppCompatTextView TextViewAddressVerifiedStatus => _textViewAddressVerifiedStatus ?? (_textViewAddressVerifiedStatus = _rootView.FindViewById<AppCompatTextView>(2131296375));
+        public AppCompatTextView TextViewAddressVerifiedStatus => _textViewAddressVerifiedStatus ?? (_textViewAddressVerifiedStatus = _rootView.FindViewById<AppCompatTextView>(Resource.Id.textViewAddressVerifiedStatus));
         AppCompatTextView _textViewAddressVerifiedStatus;
         #endregion
     }

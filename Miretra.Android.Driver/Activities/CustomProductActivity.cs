@@ -211,8 +211,8 @@ namespace Miretra.Android.Driver.Activities
                 this.LayoutPrice.Visibility = Vm.BuyItem ? ViewStates.Visible : ViewStates.Gone;
             }));
 
-            SwitchBuyPickup.SelectionChanged -= this.SwitchScooter_SelectionChanged;
-            SwitchBuyPickup.SelectionChanged += this.SwitchScooter_SelectionChanged;
+            SwitchBuyPickup.SelectionChanged -= this.SwitchBuyPickup_SelectionChanged;
+            SwitchBuyPickup.SelectionChanged += this.SwitchBuyPickup_SelectionChanged;
 
             Bindings.Add(this.SetBinding(() => Vm.ProductImageUrl).WhenSourceChanges(() =>
             {
@@ -302,7 +302,7 @@ namespace Miretra.Android.Driver.Activities
             this.LayoutMarkAsAvailable.SetOnClickAction(v => Vm.MarkProductCommand.Execute(true));
         }
 
-        private void SwitchScooter_SelectionChanged(object sender, bool e)
+        private void SwitchBuyPickup_SelectionChanged(object sender, bool e)
         {
             Vm.BuyItem = e;
         }

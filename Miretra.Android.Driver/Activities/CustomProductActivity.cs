@@ -76,8 +76,8 @@ namespace Miretra.Android.Driver.Activities
         private AppCompatImageView _imageViewProduct;
         public AppCompatImageView ImageViewProduct => _imageViewProduct ?? (_imageViewProduct = FindViewById<AppCompatImageView>(Resource.Id.imageViewProduct));
 
-        private AppCompatImageView _imageViewProductImage;
-        public AppCompatImageView ImageViewRemoveProductImage => _imageViewProductImage ?? (_imageViewProductImage = FindViewById<AppCompatImageView>(Resource.Id.imageViewRemoveProductImage));
+        private AppCompatImageView _imageViewRemoveProductImage;
+        public AppCompatImageView ImageViewRemoveProductImage => _imageViewRemoveProductImage ?? (_imageViewRemoveProductImage = FindViewById<AppCompatImageView>(Resource.Id.imageViewRemoveProductImage));
 
         private LinearLayout _loaderHoover;
         public LinearLayout LoaderHoover => _loaderHoover ?? (_loaderHoover = FindViewById<LinearLayout>(Resource.Id.loaderHoover));

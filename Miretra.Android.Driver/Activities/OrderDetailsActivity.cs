@@ -318,8 +318,8 @@ namespace Miretra.Android.Driver.Activities
                     }
                 });
 
-                var buttonCustomerUnreachable = dialogLayout.FindViewById<LinearLayout>(Resource.Id.buttonOtherIssues);
-                buttonCustomerUnreachable.SetOnClickAction(async v =>
+                var buttonOtherIssues = dialogLayout.FindViewById<LinearLayout>(Resource.Id.buttonOtherIssues);
+                buttonOtherIssues.SetOnClickAction(async v =>
                 {
                     try
                     {

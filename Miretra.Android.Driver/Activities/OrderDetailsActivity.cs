@@ -271,9 +271,9 @@ namespace Miretra.Android.Driver.Activities
                 }
                 else
                 {
-                    var permissionsLocation = new[] { Manifest.Permission.CallPhone };
+                    var permissionsCallPhone = new[] { Manifest.Permission.CallPhone };
                     callPermissionRequested = true;
-                    RunOnUiThread(() => ActivityCompat.RequestPermissions(this, permissionsLocation, 99));
+                    RunOnUiThread(() => ActivityCompat.RequestPermissions(this, permissionsCallPhone, 99));
                 }
             });
 
@@ -284,9 +284,9 @@ namespace Miretra.Android.Driver.Activities
                 }
                 else
                 {
-                    var permissionsLocation = new[] { Manifest.Permission.CallPhone };
+                    var permissionsCallPhone = new[] { Manifest.Permission.CallPhone };
                     callPermissionRequested = pickupCallPermissionRequested = true;
-                    RunOnUiThread(() => ActivityCompat.RequestPermissions(this, permissionsLocation, 99));
+                    RunOnUiThread(() => ActivityCompat.RequestPermissions(this, permissionsCallPhone, 99));
                 }
             });
 

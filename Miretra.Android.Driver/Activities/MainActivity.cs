@@ -364,18 +364,18 @@ namespace Miretra.Android.Driver.Activities
                 .SetCancelable(false)
                 .Create();
 
-                View d = LayoutInflater.From(this).Inflate(Resource.Layout.layout_dialog_updt_driver_wallet, null);
+                View dialogView = LayoutInflater.From(this).Inflate(Resource.Layout.layout_dialog_updt_driver_wallet, null);
 
-                var editTextInput = d.FindViewById<AppCompatEditText>(Resource.Id.editTextAmount);
-                SwitchWalletOperationType = d.FindViewById<YesNoSwitch>(Resource.Id.switchWalletUpdate);
+                var editTextInput = dialogView.FindViewById<AppCompatEditText>(Resource.Id.editTextAmount);
+                SwitchWalletOperationType = dialogView.FindViewById<YesNoSwitch>(Resource.Id.switchWalletUpdate);
                 SwitchWalletOperationType.YesSelected.Text = SwitchWalletOperationType.YesUnselected.Text = AppResources.Wallet_Fund;
                 SwitchWalletOperationType.NoSelected.Text= SwitchWalletOperationType.NoUnselected.Text = AppResources.Wallet_Charge;
                 SwitchWalletOperationType.IsSelected =Vm.FundWalletOperation=true;
                 SwitchWalletOperationType.SelectionChanged-= SwitchChargeRechargeWallet_OnSelectionChanged;
                 SwitchWalletOperationType.SelectionChanged += SwitchChargeRechargeWallet_OnSelectionChanged;
-                var ok = d.FindViewById<CardView>(Resource.Id.cardViweDialogOk);
+                var ok = dialogView.FindViewById<CardView>(Resource.Id.cardViweDialogOk);
                 
-                var ja = d.FindViewById<RelativeLayout>(Resource.Id.layoutDialogJustCancel); ;
+                var layoutJustCancel = dialogView.FindViewById<RelativeLayout>(Resource.Id.layoutDialogJustCancel); ;
                 ok.Enabled = false;
                 ok.Alpha = 0.3f;
                 editTextInput.TextChanged += (sender,args) =>
@@ -394,7 +394,7 @@ namespace Miretra.Android.Driver.Activities
                     };
 
 
-                ja.SetOnClickAction(v => dialog?.Dismiss());
+                layoutJustCancel.SetOnClickAction(v => dialog?.Dismiss());
                 ok.SetOnClickAction(v =>
                 {
                     if (!string.IsNullOrEmpty(editTextInput.Text) && decimal.TryParse(editTextInput.Text.Replace(",","."), NumberStyles.Number, CultureInfo.InvariantCulture, out var walletAmount))
@@ -405,7 +405,7 @@ namespace Miretra.Android.Driver.Activities
                 }
 );
 
-                dialog.SetView(d);
+                dialog.SetView(dialogView);
                 dialog.Show();
             });
 

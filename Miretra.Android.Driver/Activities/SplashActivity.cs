@@ -114,17 +114,17 @@ namespace Miretra.Android.Driver.Activities {
 				return;
 			}
 			RunOnUiThread(() => {
-				var navigationCase = PageName.Home;
+				var startPage = PageName.Home;
 
 				var vm = SimpleIoc.Default.GetInstance<SplashVm>();
 
-				navigationCase = vm.GetStartPage();
+				startPage = vm.GetStartPage();
 
 				NavigationAdapter._navigatedTo = IAdapters.NavigationCase.Normal;
 
-				if (navigationCase == PageName.Home) {
+				if (startPage == PageName.Home) {
 					StartActivity(typeof(MainActivity));
-				} else if (navigationCase == PageName.LocationPermission) {
+				} else if (startPage == PageName.LocationPermission) {
 					StartActivity(typeof(LocationPermissionActivity));
 				}
 

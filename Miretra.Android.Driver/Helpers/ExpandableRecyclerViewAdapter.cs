@@ -144,17 +144,17 @@ namespace Miretra.Android.Driver.Helpers
 				eHolder.TextViewProductQuantity.Text = "x " + product.Quantity.ToString("##");
 		        eHolder.TextViewProductSpecialNotes.Text = product.SpecialInstructions;
 
-		        var llv = eHolder.LayoutViewActionsWrapper;
+		        var actionsWrapper = eHolder.LayoutViewActionsWrapper;
 				
 				//hide check/uncheck for swaps
 		        if (activity.Vm.OrderStatus == OrderStatus.Supply)
 		        {
-			        llv.Visibility = ViewStates.Invisible;
+			        actionsWrapper.Visibility = ViewStates.Invisible;
 			        return;
 		        }
 		        
 				//display check/uncheck
-		        llv.Visibility = ViewStates.Visible;
+		        actionsWrapper.Visibility = ViewStates.Visible;
 
 		        if (!product.Active)
 		        {

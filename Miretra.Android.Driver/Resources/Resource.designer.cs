@@ -36,26 +36,26 @@ namespace Miretra.Android.Driver
 		public partial class Color
 		{
 			
-			// aapt resource value: 0x7F080002
-			public const int colorAccent = 2131230722;
+			// aapt resource value: 0x7F090002
+			public const int colorAccent = 2131296258;
 			
-			// aapt resource value: 0x7F080003
-			public const int colorAccentDark = 2131230723;
+			// aapt resource value: 0x7F090003
+			public const int colorAccentDark = 2131296259;
 			
-			// aapt resource value: 0x7F080000
-			public const int colorPrimary = 2131230720;
+			// aapt resource value: 0x7F090000
+			public const int colorPrimary = 2131296256;
 			
-			// aapt resource value: 0x7F080001
-			public const int colorPrimaryDark = 2131230721;
+			// aapt resource value: 0x7F090001
+			public const int colorPrimaryDark = 2131296257;
 			
-			// aapt resource value: 0x7F080004
-			public const int orange = 2131230724;
+			// aapt resource value: 0x7F090004
+			public const int orange = 2131296260;
 			
-			// aapt resource value: 0x7F080005
-			public const int product_available = 2131230725;
+			// aapt resource value: 0x7F090005
+			public const int product_available = 2131296261;
 			
-			// aapt resource value: 0x7F080006
-			public const int product_unavailable = 2131230726;
+			// aapt resource value: 0x7F090006
+			public const int product_unavailable = 2131296262;
 			
 			private Color()
 			{
@@ -65,29 +65,29 @@ namespace Miretra.Android.Driver
 		public partial class Drawable
 		{
 			
-			// aapt resource value: 0x7F07012E
-			public const int ic_building_apartment = 2131165486;
+			// aapt resource value: 0x7F020000
+			public const int ic_building_apartment = 2130837504;
 			
-			// aapt resource value: 0x7F070150
-			public const int ic_building_house = 2131165520;
+			// aapt resource value: 0x7F020001
+			public const int ic_building_house = 2130837505;
 			
-			// aapt resource value: 0x7F070159
-			public const int ic_building_office = 2131165529;
+			// aapt resource value: 0x7F020002
+			public const int ic_building_office = 2130837506;
 			
-			// aapt resource value: 0x7F070000
-			public const int ic_group = 2131165184;
+			// aapt resource value: 0x7F020003
+			public const int ic_group = 2130837507;
 			
-			// aapt resource value: 0x7F070001
-			public const int icon_buy = 2131165185;
+			// aapt resource value: 0x7F020004
+			public const int icon_buy = 2130837508;
 			
-			// aapt resource value: 0x7F070002
-			public const int icon_pickup = 2131165186;
+			// aapt resource value: 0x7F020005
+			public const int icon_pickup = 2130837509;
 			
-			// aapt resource value: 0x7F070003
-			public const int image = 2131165187;
+			// aapt resource value: 0x7F020006
+			public const int image = 2130837510;
 			
-			// aapt resource value: 0x7F070004
-			public const int placeholder = 2131165188;
+			// aapt resource value: 0x7F020007
+			public const int placeholder = 2130837511;
 			
 			private Drawable()
 			{
@@ -97,11 +97,11 @@ namespace Miretra.Android.Driver
 		public partial class Font
 		{
 			
-			// aapt resource value: 0x7F030000
-			public const int lato_regular = 2130903040;
+			// aapt resource value: 0x7F040000
+			public const int lato_regular = 2130968576;
 			
-			// aapt resource value: 0x7F030001
-			public const int Roboto_Light = 2130903041;
+			// aapt resource value: 0x7F040001
+			public const int Roboto_Light = 2130968577;
 			
 			private Font()
 			{
@@ -111,509 +111,509 @@ namespace Miretra.Android.Driver
 		public partial class Id
 		{
 			
-			// aapt resource value: 0x7F0900F0
-			public const int activeOrderHint = 2131296496;
+			// aapt resource value: 0x7F080088
+			public const int activeOrderHint = 2131230856;
 			
-			// aapt resource value: 0x7F0900EB
-			public const int activeOrderLocationArea = 2131296491;
+			// aapt resource value: 0x7F080083
+			public const int activeOrderLocationArea = 2131230851;
 			
-			// aapt resource value: 0x7F0900EA
-			public const int activeOrderStoreName = 2131296490;
+			// aapt resource value: 0x7F080082
+			public const int activeOrderStoreName = 2131230850;
 			
-			// aapt resource value: 0x7F0900E9
-			public const int activeOrderTime = 2131296489;
+			// aapt resource value: 0x7F080081
+			public const int activeOrderTime = 2131230849;
 			
-			// aapt resource value: 0x7F0900E8
-			public const int activeOrderTitle = 2131296488;
+			// aapt resource value: 0x7F080080
+			public const int activeOrderTitle = 2131230848;
 			
-			// aapt resource value: 0x7F0900ED
-			public const int activeOrderToLocationArea = 2131296493;
+			// aapt resource value: 0x7F080085
+			public const int activeOrderToLocationArea = 2131230853;
 			
-			// aapt resource value: 0x7F0900EE
-			public const int activeOrderToPayDescription = 2131296494;
+			// aapt resource value: 0x7F080086
+			public const int activeOrderToPayDescription = 2131230854;
 			
-			// aapt resource value: 0x7F0900EF
-			public const int activeOrderToPayValue = 2131296495;
+			// aapt resource value: 0x7F080087
+			public const int activeOrderToPayValue = 2131230855;
 			
-			// aapt resource value: 0x7F0900EC
-			public const int activeOrderToStoreName = 2131296492;
+			// aapt resource value: 0x7F080084
+			public const int activeOrderToStoreName = 2131230852;
 			
-			// aapt resource value: 0x7F090001
-			public const int addressDetails1 = 2131296257;
+			// aapt resource value: 0x7F080001
+			public const int addressDetails1 = 2131230721;
 			
-			// aapt resource value: 0x7F090002
-			public const int addressDetails2 = 2131296258;
+			// aapt resource value: 0x7F080002
+			public const int addressDetails2 = 2131230722;
 			
-			// aapt resource value: 0x7F090003
-			public const int addressDetails3 = 2131296259;
+			// aapt resource value: 0x7F080003
+			public const int addressDetails3 = 2131230723;
 			
-			// aapt resource value: 0x7F090004
-			public const int addressDetailsExtended = 2131296260;
+			// aapt resource value: 0x7F080004
+			public const int addressDetailsExtended = 2131230724;
 			
-			// aapt resource value: 0x7F090005
-			public const int addressName = 2131296261;
+			// aapt resource value: 0x7F080005
+			public const int addressName = 2131230725;
 			
-			// aapt resource value: 0x7F0900DF
-			public const int buttonAddressDoesntExist = 2131296479;
+			// aapt resource value: 0x7F080077
+			public const int buttonAddressDoesntExist = 2131230839;
 			
-			// aapt resource value: 0x7F0900DD
-			public const int buttonCannotFindLocation = 2131296477;
+			// aapt resource value: 0x7F080075
+			public const int buttonCannotFindLocation = 2131230837;
 			
-			// aapt resource value: 0x7F0900DE
-			public const int buttonOtherIssues = 2131296478;
+			// aapt resource value: 0x7F080076
+			public const int buttonOtherIssues = 2131230838;
 			
-			// aapt resource value: 0x7F0900AC
-			public const int card_view_order_details_arrived_destination = 2131296428;
+			// aapt resource value: 0x7F080044
+			public const int card_view_order_details_arrived_destination = 2131230788;
 			
-			// aapt resource value: 0x7F0900A4
-			public const int card_view_order_details_arrived_pickup = 2131296420;
+			// aapt resource value: 0x7F08003C
+			public const int card_view_order_details_arrived_pickup = 2131230780;
 			
-			// aapt resource value: 0x7F0900A1
-			public const int card_view_order_details_complete_checklist = 2131296417;
+			// aapt resource value: 0x7F080039
+			public const int card_view_order_details_complete_checklist = 2131230777;
 			
-			// aapt resource value: 0x7F0900A7
-			public const int card_view_order_details_edit_order_photos = 2131296423;
+			// aapt resource value: 0x7F08003F
+			public const int card_view_order_details_edit_order_photos = 2131230783;
 			
-			// aapt resource value: 0x7F0900AB
-			public const int card_view_order_details_go_to_destination = 2131296427;
+			// aapt resource value: 0x7F080043
+			public const int card_view_order_details_go_to_destination = 2131230787;
 			
-			// aapt resource value: 0x7F0900A0
-			public const int card_view_order_details_go_to_pickup = 2131296416;
+			// aapt resource value: 0x7F080038
+			public const int card_view_order_details_go_to_pickup = 2131230776;
 			
-			// aapt resource value: 0x7F0900B0
-			public const int card_view_order_details_issue_at_destination = 2131296432;
+			// aapt resource value: 0x7F080048
+			public const int card_view_order_details_issue_at_destination = 2131230792;
 			
-			// aapt resource value: 0x7F0900AF
-			public const int card_view_order_details_order_delivered = 2131296431;
+			// aapt resource value: 0x7F080047
+			public const int card_view_order_details_order_delivered = 2131230791;
 			
-			// aapt resource value: 0x7F0900B1
-			public const int card_view_order_details_order_holded = 2131296433;
+			// aapt resource value: 0x7F080049
+			public const int card_view_order_details_order_holded = 2131230793;
 			
-			// aapt resource value: 0x7F0900A8
-			public const int card_view_order_details_order_picked_up = 2131296424;
+			// aapt resource value: 0x7F080040
+			public const int card_view_order_details_order_picked_up = 2131230784;
 			
-			// aapt resource value: 0x7F0900CE
-			public const int cardViewAddImage = 2131296462;
+			// aapt resource value: 0x7F080066
+			public const int cardViewAddImage = 2131230822;
 			
-			// aapt resource value: 0x7F090106
-			public const int cardViewAddProduct = 2131296518;
+			// aapt resource value: 0x7F08009E
+			public const int cardViewAddProduct = 2131230878;
 			
-			// aapt resource value: 0x7F09000D
-			public const int cardViewBuildingType = 2131296269;
+			// aapt resource value: 0x7F080006
+			public const int cardViewBuildingType = 2131230726;
 			
-			// aapt resource value: 0x7F090078
-			public const int cardViewDriverData = 2131296376;
+			// aapt resource value: 0x7F080010
+			public const int cardViewDriverData = 2131230736;
 			
-			// aapt resource value: 0x7F09007B
-			public const int cardViewDriverWallet = 2131296379;
+			// aapt resource value: 0x7F080013
+			public const int cardViewDriverWallet = 2131230739;
 			
-			// aapt resource value: 0x7F0900F5
-			public const int cardViewLogin = 2131296501;
+			// aapt resource value: 0x7F08008D
+			public const int cardViewLogin = 2131230861;
 			
-			// aapt resource value: 0x7F09007F
-			public const int cardViewNoActiveOrders = 2131296383;
+			// aapt resource value: 0x7F080017
+			public const int cardViewNoActiveOrders = 2131230743;
 			
-			// aapt resource value: 0x7F0900C8
-			public const int cardViewPrice = 2131296456;
+			// aapt resource value: 0x7F080060
+			public const int cardViewPrice = 2131230816;
 			
-			// aapt resource value: 0x7F0900C5
-			public const int cardViewProductDescription = 2131296453;
+			// aapt resource value: 0x7F08005D
+			public const int cardViewProductDescription = 2131230813;
 			
-			// aapt resource value: 0x7F0900C3
-			public const int cardViewProductName = 2131296451;
+			// aapt resource value: 0x7F08005B
+			public const int cardViewProductName = 2131230811;
 			
-			// aapt resource value: 0x7F090107
-			public const int cardViewSaveCart = 2131296519;
+			// aapt resource value: 0x7F08009F
+			public const int cardViewSaveCart = 2131230879;
 			
-			// aapt resource value: 0x7F0900B5
-			public const int cardViewSaveOrderPhotos = 2131296437;
+			// aapt resource value: 0x7F08004D
+			public const int cardViewSaveOrderPhotos = 2131230797;
 			
-			// aapt resource value: 0x7F0900D8
-			public const int cardViewSaveProduct = 2131296472;
+			// aapt resource value: 0x7F080070
+			public const int cardViewSaveProduct = 2131230832;
 			
-			// aapt resource value: 0x7F0900E6
-			public const int cardViweDialogOk = 2131296486;
+			// aapt resource value: 0x7F08007E
+			public const int cardViweDialogOk = 2131230846;
 			
-			// aapt resource value: 0x7F0900CC
-			public const int controlQuantity = 2131296460;
+			// aapt resource value: 0x7F080064
+			public const int controlQuantity = 2131230820;
 			
-			// aapt resource value: 0x7F090024
-			public const int deliveryInstructions = 2131296292;
+			// aapt resource value: 0x7F080007
+			public const int deliveryInstructions = 2131230727;
 			
-			// aapt resource value: 0x7F0900DA
-			public const int edit_text_dialog_selectable_input = 2131296474;
+			// aapt resource value: 0x7F080072
+			public const int edit_text_dialog_selectable_input = 2131230834;
 			
-			// aapt resource value: 0x7F0900E4
-			public const int editTextAmount = 2131296484;
+			// aapt resource value: 0x7F08007C
+			public const int editTextAmount = 2131230844;
 			
-			// aapt resource value: 0x7F0900F4
-			public const int editTextPassword = 2131296500;
+			// aapt resource value: 0x7F08008C
+			public const int editTextPassword = 2131230860;
 			
-			// aapt resource value: 0x7F0900F3
-			public const int editTextPhone = 2131296499;
+			// aapt resource value: 0x7F08008B
+			public const int editTextPhone = 2131230859;
 			
-			// aapt resource value: 0x7F0900C9
-			public const int editTextPrice = 2131296457;
+			// aapt resource value: 0x7F080061
+			public const int editTextPrice = 2131230817;
 			
-			// aapt resource value: 0x7F0900C6
-			public const int editTextProductDescription = 2131296454;
+			// aapt resource value: 0x7F08005E
+			public const int editTextProductDescription = 2131230814;
 			
-			// aapt resource value: 0x7F0900C4
-			public const int editTextProductName = 2131296452;
+			// aapt resource value: 0x7F08005C
+			public const int editTextProductName = 2131230812;
 			
-			// aapt resource value: 0x7F0900BD
-			public const int gifImageView = 2131296445;
+			// aapt resource value: 0x7F080055
+			public const int gifImageView = 2131230805;
 			
-			// aapt resource value: 0x7F0900AD
-			public const int image_view_order_details_arrived_destination_correct_location = 2131296429;
+			// aapt resource value: 0x7F080045
+			public const int image_view_order_details_arrived_destination_correct_location = 2131230789;
 			
-			// aapt resource value: 0x7F0900AE
-			public const int image_view_order_details_arrived_destination_incorrect_location = 2131296430;
+			// aapt resource value: 0x7F080046
+			public const int image_view_order_details_arrived_destination_incorrect_location = 2131230790;
 			
-			// aapt resource value: 0x7F0900A5
-			public const int image_view_order_details_arrived_pickup_correct_location = 2131296421;
+			// aapt resource value: 0x7F08003D
+			public const int image_view_order_details_arrived_pickup_correct_location = 2131230781;
 			
-			// aapt resource value: 0x7F0900A6
-			public const int image_view_order_details_arrived_pickup_incorrect_location = 2131296422;
+			// aapt resource value: 0x7F08003E
+			public const int image_view_order_details_arrived_pickup_incorrect_location = 2131230782;
 			
-			// aapt resource value: 0x7F0900A2
-			public const int image_view_order_details_complete_checklist_completed = 2131296418;
+			// aapt resource value: 0x7F08003A
+			public const int image_view_order_details_complete_checklist_completed = 2131230778;
 			
-			// aapt resource value: 0x7F0900A3
-			public const int image_view_order_details_complete_checklist_incompleted = 2131296419;
+			// aapt resource value: 0x7F08003B
+			public const int image_view_order_details_complete_checklist_incompleted = 2131230779;
 			
-			// aapt resource value: 0x7F0900A9
-			public const int image_view_order_details_order_picked_up_correct_location = 2131296425;
+			// aapt resource value: 0x7F080041
+			public const int image_view_order_details_order_picked_up_correct_location = 2131230785;
 			
-			// aapt resource value: 0x7F0900AA
-			public const int image_view_order_details_order_picked_up_incorrect_location = 2131296426;
+			// aapt resource value: 0x7F080042
+			public const int image_view_order_details_order_picked_up_incorrect_location = 2131230786;
 			
-			// aapt resource value: 0x7F090083
-			public const int image_view_order_details_order_type = 2131296387;
+			// aapt resource value: 0x7F08001B
+			public const int image_view_order_details_order_type = 2131230747;
 			
-			// aapt resource value: 0x7F090031
-			public const int imageAddressNotverified = 2131296305;
+			// aapt resource value: 0x7F080008
+			public const int imageAddressNotverified = 2131230728;
 			
-			// aapt resource value: 0x7F090032
-			public const int imageAddressVerified = 2131296306;
+			// aapt resource value: 0x7F080009
+			public const int imageAddressVerified = 2131230729;
 			
-			// aapt resource value: 0x7F0900CB
-			public const int imageDecrease = 2131296459;
+			// aapt resource value: 0x7F080063
+			public const int imageDecrease = 2131230819;
 			
-			// aapt resource value: 0x7F0900CD
-			public const int imageIncrease = 2131296461;
+			// aapt resource value: 0x7F080065
+			public const int imageIncrease = 2131230821;
 			
-			// aapt resource value: 0x7F090102
-			public const int imageViewActionCheck = 2131296514;
+			// aapt resource value: 0x7F08009A
+			public const int imageViewActionCheck = 2131230874;
 			
-			// aapt resource value: 0x7F090104
-			public const int imageViewActionEdit = 2131296516;
+			// aapt resource value: 0x7F08009C
+			public const int imageViewActionEdit = 2131230876;
 			
-			// aapt resource value: 0x7F090103
-			public const int imageViewActionUncheck = 2131296515;
+			// aapt resource value: 0x7F08009B
+			public const int imageViewActionUncheck = 2131230875;
 			
-			// aapt resource value: 0x7F090039
-			public const int imageViewBuildingType = 2131296313;
+			// aapt resource value: 0x7F08000A
+			public const int imageViewBuildingType = 2131230730;
 			
-			// aapt resource value: 0x7F090109
-			public const int imageViewExpandedProduct = 2131296521;
+			// aapt resource value: 0x7F0800A1
+			public const int imageViewExpandedProduct = 2131230881;
 			
-			// aapt resource value: 0x7F0900D0
-			public const int imageViewProduct = 2131296464;
+			// aapt resource value: 0x7F080068
+			public const int imageViewProduct = 2131230824;
 			
-			// aapt resource value: 0x7F0900E2
-			public const int imageViewRemove = 2131296482;
+			// aapt resource value: 0x7F08007A
+			public const int imageViewRemove = 2131230842;
 			
-			// aapt resource value: 0x7F0900D1
-			public const int imageViewRemoveProductImage = 2131296465;
+			// aapt resource value: 0x7F080069
+			public const int imageViewRemoveProductImage = 2131230825;
 			
-			// aapt resource value: 0x7F0900E7
-			public const int ivActiveOrderType = 2131296487;
+			// aapt resource value: 0x7F08007F
+			public const int ivActiveOrderType = 2131230847;
 			
-			// aapt resource value: 0x7F0900B7
-			public const int ivExpandedImage = 2131296439;
+			// aapt resource value: 0x7F08004F
+			public const int ivExpandedImage = 2131230799;
 			
-			// aapt resource value: 0x7F0900FB
-			public const int ivProductEmpty = 2131296507;
+			// aapt resource value: 0x7F080093
+			public const int ivProductEmpty = 2131230867;
 			
-			// aapt resource value: 0x7F0900FA
-			public const int ivProductImage = 2131296506;
+			// aapt resource value: 0x7F080092
+			public const int ivProductImage = 2131230866;
 			
-			// aapt resource value: 0x7F0900E1
-			public const int ivProductPhoto = 2131296481;
+			// aapt resource value: 0x7F080079
+			public const int ivProductPhoto = 2131230841;
 			
-			// aapt resource value: 0x7F09008E
-			public const int layout_order_details_collect_amount = 2131296398;
+			// aapt resource value: 0x7F080026
+			public const int layout_order_details_collect_amount = 2131230758;
 			
-			// aapt resource value: 0x7F09009B
-			public const int layout_order_details_customer_delivery = 2131296411;
+			// aapt resource value: 0x7F080033
+			public const int layout_order_details_customer_delivery = 2131230771;
 			
-			// aapt resource value: 0x7F090098
-			public const int layout_order_details_customer_pickup = 2131296408;
+			// aapt resource value: 0x7F080030
+			public const int layout_order_details_customer_pickup = 2131230768;
 			
-			// aapt resource value: 0x7F090096
-			public const int layout_order_details_driver_instructions = 2131296406;
+			// aapt resource value: 0x7F08002E
+			public const int layout_order_details_driver_instructions = 2131230766;
 			
-			// aapt resource value: 0x7F0900E0
-			public const int layoutAddPhoto = 2131296480;
+			// aapt resource value: 0x7F080078
+			public const int layoutAddPhoto = 2131230840;
 			
-			// aapt resource value: 0x7F090045
-			public const int layoutAddressVerifiedStatus = 2131296325;
+			// aapt resource value: 0x7F08000B
+			public const int layoutAddressVerifiedStatus = 2131230731;
 			
-			// aapt resource value: 0x7F0900BF
-			public const int layoutBreak = 2131296447;
+			// aapt resource value: 0x7F080057
+			public const int layoutBreak = 2131230807;
 			
-			// aapt resource value: 0x7F0900B3
-			public const int layoutContainer = 2131296435;
+			// aapt resource value: 0x7F08004B
+			public const int layoutContainer = 2131230795;
 			
-			// aapt resource value: 0x7F0900E5
-			public const int layoutDialogJustCancel = 2131296485;
+			// aapt resource value: 0x7F08007D
+			public const int layoutDialogJustCancel = 2131230845;
 			
-			// aapt resource value: 0x7F0900B6
-			public const int layoutEnlargedImageBackground = 2131296438;
+			// aapt resource value: 0x7F08004E
+			public const int layoutEnlargedImageBackground = 2131230798;
 			
-			// aapt resource value: 0x7F090051
-			public const int layoutExtraInstructions = 2131296337;
+			// aapt resource value: 0x7F08000C
+			public const int layoutExtraInstructions = 2131230732;
 			
-			// aapt resource value: 0x7F090087
-			public const int layoutGalnenixOrderNumber = 2131296391;
+			// aapt resource value: 0x7F08001F
+			public const int layoutGalnenixOrderNumber = 2131230751;
 			
-			// aapt resource value: 0x7F090088
-			public const int layoutGalnenixOrderNumber2 = 2131296392;
+			// aapt resource value: 0x7F080020
+			public const int layoutGalnenixOrderNumber2 = 2131230752;
 			
-			// aapt resource value: 0x7F0900CF
-			public const int layoutImageSection = 2131296463;
+			// aapt resource value: 0x7F080067
+			public const int layoutImageSection = 2131230823;
 			
-			// aapt resource value: 0x7F09007D
-			public const int layoutLogout = 2131296381;
+			// aapt resource value: 0x7F080015
+			public const int layoutLogout = 2131230741;
 			
-			// aapt resource value: 0x7F0900D4
-			public const int layoutMarkAsAvailable = 2131296468;
+			// aapt resource value: 0x7F08006C
+			public const int layoutMarkAsAvailable = 2131230828;
 			
-			// aapt resource value: 0x7F0900D3
-			public const int layoutMarkAsUnavailable = 2131296467;
+			// aapt resource value: 0x7F08006B
+			public const int layoutMarkAsUnavailable = 2131230827;
 			
-			// aapt resource value: 0x7F09010D
-			public const int layoutNo = 2131296525;
+			// aapt resource value: 0x7F0800A5
+			public const int layoutNo = 2131230885;
 			
-			// aapt resource value: 0x7F0900F1
-			public const int layoutOfActiveOrderAcceptOrder = 2131296497;
+			// aapt resource value: 0x7F080089
+			public const int layoutOfActiveOrderAcceptOrder = 2131230857;
 			
-			// aapt resource value: 0x7F09005A
-			public const int layoutPickupInformation = 2131296346;
+			// aapt resource value: 0x7F08000D
+			public const int layoutPickupInformation = 2131230733;
 			
-			// aapt resource value: 0x7F0900C7
-			public const int layoutPrice = 2131296455;
+			// aapt resource value: 0x7F08005F
+			public const int layoutPrice = 2131230815;
 			
-			// aapt resource value: 0x7F0900BC
-			public const int layoutQuit = 2131296444;
+			// aapt resource value: 0x7F080054
+			public const int layoutQuit = 2131230804;
 			
-			// aapt resource value: 0x7F09007E
-			public const int layoutTakeBreak = 2131296382;
+			// aapt resource value: 0x7F080016
+			public const int layoutTakeBreak = 2131230742;
 			
-			// aapt resource value: 0x7F090082
-			public const int layoutWrapper = 2131296386;
+			// aapt resource value: 0x7F08001A
+			public const int layoutWrapper = 2131230746;
 			
-			// aapt resource value: 0x7F09010A
-			public const int layoutYes = 2131296522;
+			// aapt resource value: 0x7F0800A2
+			public const int layoutYes = 2131230882;
 			
-			// aapt resource value: 0x7F0900F6
-			public const int linearLayoutLoaderHoover = 2131296502;
+			// aapt resource value: 0x7F08008E
+			public const int linearLayoutLoaderHoover = 2131230862;
 			
-			// aapt resource value: 0x7F0900B2
-			public const int loader = 2131296434;
+			// aapt resource value: 0x7F08004A
+			public const int loader = 2131230794;
 			
-			// aapt resource value: 0x7F090081
-			public const int loaderHoover = 2131296385;
+			// aapt resource value: 0x7F080019
+			public const int loaderHoover = 2131230745;
 			
-			// aapt resource value: 0x7F0900B8
-			public const int loaderHover = 2131296440;
+			// aapt resource value: 0x7F080050
+			public const int loaderHover = 2131230800;
 			
-			// aapt resource value: 0x7F090108
-			public const int photoViewProductImageEnlarged = 2131296520;
+			// aapt resource value: 0x7F0800A0
+			public const int photoViewProductImageEnlarged = 2131230880;
 			
-			// aapt resource value: 0x7F09006A
-			public const int pickupInformation = 2131296362;
+			// aapt resource value: 0x7F08000E
+			public const int pickupInformation = 2131230734;
 			
-			// aapt resource value: 0x7F090080
-			public const int recyclerViewCurrentOrders = 2131296384;
+			// aapt resource value: 0x7F080018
+			public const int recyclerViewCurrentOrders = 2131230744;
 			
-			// aapt resource value: 0x7F0900B4
-			public const int recyclerViewPhotos = 2131296436;
+			// aapt resource value: 0x7F08004C
+			public const int recyclerViewPhotos = 2131230796;
 			
-			// aapt resource value: 0x7F090105
-			public const int recyclerViewProducts = 2131296517;
+			// aapt resource value: 0x7F08009D
+			public const int recyclerViewProducts = 2131230877;
 			
-			// aapt resource value: 0x7F0900F2
-			public const int relativeLayoutNext = 2131296498;
+			// aapt resource value: 0x7F08008A
+			public const int relativeLayoutNext = 2131230858;
 			
-			// aapt resource value: 0x7F090000
-			public const int snackbar_text = 2131296256;
+			// aapt resource value: 0x7F080000
+			public const int snackbar_text = 2131230720;
 			
-			// aapt resource value: 0x7F0900C2
-			public const int switchBuyPickup = 2131296450;
+			// aapt resource value: 0x7F08005A
+			public const int switchBuyPickup = 2131230810;
 			
-			// aapt resource value: 0x7F0900E3
-			public const int switchWalletUpdate = 2131296483;
+			// aapt resource value: 0x7F08007B
+			public const int switchWalletUpdate = 2131230843;
 			
-			// aapt resource value: 0x7F09009E
-			public const int tabLayout_custom_home_addresses = 2131296414;
+			// aapt resource value: 0x7F080036
+			public const int tabLayout_custom_home_addresses = 2131230774;
 			
-			// aapt resource value: 0x7F09008F
-			public const int text_to_pay = 2131296399;
+			// aapt resource value: 0x7F080027
+			public const int text_to_pay = 2131230759;
 			
-			// aapt resource value: 0x7F0900DB
-			public const int text_view_cancel = 2131296475;
+			// aapt resource value: 0x7F080073
+			public const int text_view_cancel = 2131230835;
 			
-			// aapt resource value: 0x7F0900DC
-			public const int text_view_ok = 2131296476;
+			// aapt resource value: 0x7F080074
+			public const int text_view_ok = 2131230836;
 			
-			// aapt resource value: 0x7F090090
-			public const int text_view_order_details_collect_amount = 2131296400;
+			// aapt resource value: 0x7F080028
+			public const int text_view_order_details_collect_amount = 2131230760;
 			
-			// aapt resource value: 0x7F09009C
-			public const int text_view_order_details_customer_name_delivery = 2131296412;
+			// aapt resource value: 0x7F080034
+			public const int text_view_order_details_customer_name_delivery = 2131230772;
 			
-			// aapt resource value: 0x7F090099
-			public const int text_view_order_details_customer_name_pickup = 2131296409;
+			// aapt resource value: 0x7F080031
+			public const int text_view_order_details_customer_name_pickup = 2131230769;
 			
-			// aapt resource value: 0x7F09009D
-			public const int text_view_order_details_customer_number_delivery = 2131296413;
+			// aapt resource value: 0x7F080035
+			public const int text_view_order_details_customer_number_delivery = 2131230773;
 			
-			// aapt resource value: 0x7F09009A
-			public const int text_view_order_details_customer_number_pickup = 2131296410;
+			// aapt resource value: 0x7F080032
+			public const int text_view_order_details_customer_number_pickup = 2131230770;
 			
-			// aapt resource value: 0x7F090093
-			public const int text_view_order_details_delivery_fee = 2131296403;
+			// aapt resource value: 0x7F08002B
+			public const int text_view_order_details_delivery_fee = 2131230763;
 			
-			// aapt resource value: 0x7F09008A
-			public const int text_view_order_details_delivery_time = 2131296394;
+			// aapt resource value: 0x7F080022
+			public const int text_view_order_details_delivery_time = 2131230754;
 			
-			// aapt resource value: 0x7F09008B
-			public const int text_view_order_details_delivery_time_hurry = 2131296395;
+			// aapt resource value: 0x7F080023
+			public const int text_view_order_details_delivery_time_hurry = 2131230755;
 			
-			// aapt resource value: 0x7F090097
-			public const int text_view_order_details_driver_instructions = 2131296407;
+			// aapt resource value: 0x7F08002F
+			public const int text_view_order_details_driver_instructions = 2131230767;
 			
-			// aapt resource value: 0x7F090089
-			public const int text_view_order_details_galnenix_order_number = 2131296393;
+			// aapt resource value: 0x7F080021
+			public const int text_view_order_details_galnenix_order_number = 2131230753;
 			
-			// aapt resource value: 0x7F090085
-			public const int text_view_order_details_order_number = 2131296389;
+			// aapt resource value: 0x7F08001D
+			public const int text_view_order_details_order_number = 2131230749;
 			
-			// aapt resource value: 0x7F090084
-			public const int text_view_order_details_order_type = 2131296388;
+			// aapt resource value: 0x7F08001C
+			public const int text_view_order_details_order_type = 2131230748;
 			
-			// aapt resource value: 0x7F090092
-			public const int text_view_order_details_service_fee = 2131296402;
+			// aapt resource value: 0x7F08002A
+			public const int text_view_order_details_service_fee = 2131230762;
 			
-			// aapt resource value: 0x7F090086
-			public const int text_view_order_details_status = 2131296390;
+			// aapt resource value: 0x7F08001E
+			public const int text_view_order_details_status = 2131230750;
 			
-			// aapt resource value: 0x7F090091
-			public const int text_view_order_details_subtotal = 2131296401;
+			// aapt resource value: 0x7F080029
+			public const int text_view_order_details_subtotal = 2131230761;
 			
-			// aapt resource value: 0x7F090094
-			public const int text_view_order_details_total = 2131296404;
+			// aapt resource value: 0x7F08002C
+			public const int text_view_order_details_total = 2131230764;
 			
-			// aapt resource value: 0x7F090095
-			public const int text_view_order_details_type_of_payment = 2131296405;
+			// aapt resource value: 0x7F08002D
+			public const int text_view_order_details_type_of_payment = 2131230765;
 			
-			// aapt resource value: 0x7F0900BE
-			public const int textView_version = 2131296446;
+			// aapt resource value: 0x7F080056
+			public const int textView_version = 2131230806;
 			
-			// aapt resource value: 0x7F0900D9
-			public const int textViewAddProduct = 2131296473;
+			// aapt resource value: 0x7F080071
+			public const int textViewAddProduct = 2131230833;
 			
-			// aapt resource value: 0x7F090077
-			public const int textViewAddressVerifiedStatus = 2131296375;
+			// aapt resource value: 0x7F08000F
+			public const int textViewAddressVerifiedStatus = 2131230735;
 			
-			// aapt resource value: 0x7F0900D5
-			public const int textViewCount = 2131296469;
+			// aapt resource value: 0x7F08006D
+			public const int textViewCount = 2131230829;
 			
-			// aapt resource value: 0x7F0900CA
-			public const int textViewCurrency = 2131296458;
+			// aapt resource value: 0x7F080062
+			public const int textViewCurrency = 2131230818;
 			
-			// aapt resource value: 0x7F090079
-			public const int textViewDriverName = 2131296377;
+			// aapt resource value: 0x7F080011
+			public const int textViewDriverName = 2131230737;
 			
-			// aapt resource value: 0x7F09007A
-			public const int textViewDriverNumber = 2131296378;
+			// aapt resource value: 0x7F080012
+			public const int textViewDriverNumber = 2131230738;
 			
-			// aapt resource value: 0x7F09010E
-			public const int textViewNoSelected = 2131296526;
+			// aapt resource value: 0x7F0800A6
+			public const int textViewNoSelected = 2131230886;
 			
-			// aapt resource value: 0x7F09010F
-			public const int textViewNoUnselected = 2131296527;
+			// aapt resource value: 0x7F0800A7
+			public const int textViewNoUnselected = 2131230887;
 			
-			// aapt resource value: 0x7F0900C1
-			public const int textViewPageTitle = 2131296449;
+			// aapt resource value: 0x7F080059
+			public const int textViewPageTitle = 2131230809;
 			
-			// aapt resource value: 0x7F0900D6
-			public const int textViewPrice = 2131296470;
+			// aapt resource value: 0x7F08006E
+			public const int textViewPrice = 2131230830;
 			
-			// aapt resource value: 0x7F0900D2
-			public const int textViewProductStatus = 2131296466;
+			// aapt resource value: 0x7F08006A
+			public const int textViewProductStatus = 2131230826;
 			
-			// aapt resource value: 0x7F0900D7
-			public const int textViewTotalPrice = 2131296471;
+			// aapt resource value: 0x7F08006F
+			public const int textViewTotalPrice = 2131230831;
 			
-			// aapt resource value: 0x7F09007C
-			public const int textViewWalletAmount = 2131296380;
+			// aapt resource value: 0x7F080014
+			public const int textViewWalletAmount = 2131230740;
 			
-			// aapt resource value: 0x7F09010B
-			public const int textViewYesSelected = 2131296523;
+			// aapt resource value: 0x7F0800A3
+			public const int textViewYesSelected = 2131230883;
 			
-			// aapt resource value: 0x7F09010C
-			public const int textViewYesUnselected = 2131296524;
+			// aapt resource value: 0x7F0800A4
+			public const int textViewYesUnselected = 2131230884;
 			
-			// aapt resource value: 0x7F0900C0
-			public const int toolbar = 2131296448;
+			// aapt resource value: 0x7F080058
+			public const int toolbar = 2131230808;
 			
-			// aapt resource value: 0x7F0900F8
-			public const int tvProductCategoryCheckedCount = 2131296504;
+			// aapt resource value: 0x7F080090
+			public const int tvProductCategoryCheckedCount = 2131230864;
 			
-			// aapt resource value: 0x7F0900F7
-			public const int tvProductCategoryName = 2131296503;
+			// aapt resource value: 0x7F08008F
+			public const int tvProductCategoryName = 2131230863;
 			
-			// aapt resource value: 0x7F0900FD
-			public const int tvProductDescription = 2131296509;
+			// aapt resource value: 0x7F080095
+			public const int tvProductDescription = 2131230869;
 			
-			// aapt resource value: 0x7F0900FC
-			public const int tvProductName = 2131296508;
+			// aapt resource value: 0x7F080094
+			public const int tvProductName = 2131230868;
 			
-			// aapt resource value: 0x7F090100
-			public const int tvProductPrice = 2131296512;
+			// aapt resource value: 0x7F080098
+			public const int tvProductPrice = 2131230872;
 			
-			// aapt resource value: 0x7F0900FF
-			public const int tvProductQuantity = 2131296511;
+			// aapt resource value: 0x7F080097
+			public const int tvProductQuantity = 2131230871;
 			
-			// aapt resource value: 0x7F0900FE
-			public const int tvProductSpecialNotes = 2131296510;
+			// aapt resource value: 0x7F080096
+			public const int tvProductSpecialNotes = 2131230870;
 			
-			// aapt resource value: 0x7F09008C
-			public const int view_order_details_progress_bar_background = 2131296396;
+			// aapt resource value: 0x7F080024
+			public const int view_order_details_progress_bar_background = 2131230756;
 			
-			// aapt resource value: 0x7F09008D
-			public const int view_order_details_progress_bar_filling = 2131296397;
+			// aapt resource value: 0x7F080025
+			public const int view_order_details_progress_bar_filling = 2131230757;
 			
-			// aapt resource value: 0x7F0900B9
-			public const int viewDot1 = 2131296441;
+			// aapt resource value: 0x7F080051
+			public const int viewDot1 = 2131230801;
 			
-			// aapt resource value: 0x7F0900BA
-			public const int viewDot2 = 2131296442;
+			// aapt resource value: 0x7F080052
+			public const int viewDot2 = 2131230802;
 			
-			// aapt resource value: 0x7F0900BB
-			public const int viewDot3 = 2131296443;
+			// aapt resource value: 0x7F080053
+			public const int viewDot3 = 2131230803;
 			
-			// aapt resource value: 0x7F09009F
-			public const int viewPager_custom_home_addresses = 2131296415;
+			// aapt resource value: 0x7F080037
+			public const int viewPager_custom_home_addresses = 2131230775;
 			
-			// aapt resource value: 0x7F0900F9
-			public const int wrapperProduct = 2131296505;
+			// aapt resource value: 0x7F080091
+			public const int wrapperProduct = 2131230865;
 			
-			// aapt resource value: 0x7F090101
-			public const int wrapperViewActions = 2131296513;
+			// aapt resource value: 0x7F080099
+			public const int wrapperViewActions = 2131230873;
 			
 			private Id()
 			{
@@ -623,86 +623,86 @@ namespace Miretra.Android.Driver
 		public partial class Layout
 		{
 			
-			// aapt resource value: 0x7F040000
-			public const int activity_main = 2130968576;
+			// aapt resource value: 0x7F050000
+			public const int activity_main = 2131034112;
 			
-			// aapt resource value: 0x7F040001
-			public const int activity_order_details_v2 = 2130968577;
+			// aapt resource value: 0x7F050001
+			public const int activity_order_details_v2 = 2131034113;
 			
-			// aapt resource value: 0x7F040002
-			public const int activity_photos = 2130968578;
+			// aapt resource value: 0x7F050002
+			public const int activity_photos = 2131034114;
 			
-			// aapt resource value: 0x7F040003
-			public const int activity_shift_awaitng = 2130968579;
+			// aapt resource value: 0x7F050003
+			public const int activity_shift_awaitng = 2131034115;
 			
-			// aapt resource value: 0x7F040004
-			public const int activity_splash = 2130968580;
+			// aapt resource value: 0x7F050004
+			public const int activity_splash = 2131034116;
 			
-			// aapt resource value: 0x7F040005
-			public const int Break = 2130968581;
+			// aapt resource value: 0x7F050005
+			public const int Break = 2131034117;
 			
-			// aapt resource value: 0x7F040006
-			public const int CustomProduct = 2130968582;
+			// aapt resource value: 0x7F050006
+			public const int CustomProduct = 2131034118;
 			
-			// aapt resource value: 0x7F040007
-			public const int dialog_collected_money_input = 2130968583;
+			// aapt resource value: 0x7F050007
+			public const int dialog_collected_money_input = 2131034119;
 			
-			// aapt resource value: 0x7F040008
-			public const int dialog_delivery_issues = 2130968584;
+			// aapt resource value: 0x7F050008
+			public const int dialog_delivery_issues = 2131034120;
 			
-			// aapt resource value: 0x7F040009
-			public const int dialog_numeric_input = 2130968585;
+			// aapt resource value: 0x7F050009
+			public const int dialog_numeric_input = 2131034121;
 			
-			// aapt resource value: 0x7F04000A
-			public const int fragment_address_from = 2130968586;
+			// aapt resource value: 0x7F05000A
+			public const int fragment_address_from = 2131034122;
 			
-			// aapt resource value: 0x7F04000B
-			public const int fragment_address_to = 2130968587;
+			// aapt resource value: 0x7F05000B
+			public const int fragment_address_to = 2131034123;
 			
-			// aapt resource value: 0x7F04000C
-			public const int item_add_product_photo = 2130968588;
+			// aapt resource value: 0x7F05000C
+			public const int item_add_product_photo = 2131034124;
 			
-			// aapt resource value: 0x7F04000D
-			public const int item_empty_view = 2130968589;
+			// aapt resource value: 0x7F05000D
+			public const int item_empty_view = 2131034125;
 			
-			// aapt resource value: 0x7F04000E
-			public const int item_product_photo = 2130968590;
+			// aapt resource value: 0x7F05000E
+			public const int item_product_photo = 2131034126;
 			
-			// aapt resource value: 0x7F04000F
-			public const int layout_address = 2130968591;
+			// aapt resource value: 0x7F05000F
+			public const int layout_address = 2131034127;
 			
-			// aapt resource value: 0x7F040010
-			public const int layout_dialog_updt_driver_wallet = 2130968592;
+			// aapt resource value: 0x7F050010
+			public const int layout_dialog_updt_driver_wallet = 2131034128;
 			
-			// aapt resource value: 0x7F040011
-			public const int list_item_current_order = 2130968593;
+			// aapt resource value: 0x7F050011
+			public const int list_item_current_order = 2131034129;
 			
-			// aapt resource value: 0x7F040012
-			public const int list_item_current_order_empty = 2130968594;
+			// aapt resource value: 0x7F050012
+			public const int list_item_current_order_empty = 2131034130;
 			
-			// aapt resource value: 0x7F040013
-			public const int location_permission_layout = 2130968595;
+			// aapt resource value: 0x7F050013
+			public const int location_permission_layout = 2131034131;
 			
-			// aapt resource value: 0x7F040014
-			public const int location_permission_required_layout = 2130968596;
+			// aapt resource value: 0x7F050014
+			public const int location_permission_required_layout = 2131034132;
 			
-			// aapt resource value: 0x7F040015
-			public const int login_layout = 2130968597;
+			// aapt resource value: 0x7F050015
+			public const int login_layout = 2131034133;
 			
-			// aapt resource value: 0x7F040016
-			public const int product_group_list_item = 2130968598;
+			// aapt resource value: 0x7F050016
+			public const int product_group_list_item = 2131034134;
 			
-			// aapt resource value: 0x7F040017
-			public const int product_list_bottom_stub = 2130968599;
+			// aapt resource value: 0x7F050017
+			public const int product_list_bottom_stub = 2131034135;
 			
-			// aapt resource value: 0x7F040018
-			public const int product_list_item = 2130968600;
+			// aapt resource value: 0x7F050018
+			public const int product_list_item = 2131034136;
 			
-			// aapt resource value: 0x7F040019
-			public const int Products = 2130968601;
+			// aapt resource value: 0x7F050019
+			public const int Products = 2131034137;
 			
-			// aapt resource value: 0x7F04001A
-			public const int yes_no_switch = 2130968602;
+			// aapt resource value: 0x7F05001A
+			public const int yes_no_switch = 2131034138;
 			
 			private Layout()
 			{
@@ -712,20 +712,20 @@ namespace Miretra.Android.Driver
 		public partial class Mipmap
 		{
 			
-			// aapt resource value: 0x7F020000
-			public const int ic_launcher = 2130837504;
+			// aapt resource value: 0x7F030000
+			public const int ic_launcher = 2130903040;
 			
-			// aapt resource value: 0x7F020001
-			public const int ic_order_type_delivery = 2130837505;
+			// aapt resource value: 0x7F030001
+			public const int ic_order_type_delivery = 2130903041;
 			
-			// aapt resource value: 0x7F020002
-			public const int ic_order_type_grocery = 2130837506;
+			// aapt resource value: 0x7F030002
+			public const int ic_order_type_grocery = 2130903042;
 			
-			// aapt resource value: 0x7F020003
-			public const int ic_order_type_laundery = 2130837507;
+			// aapt resource value: 0x7F030003
+			public const int ic_order_type_laundery = 2130903043;
 			
-			// aapt resource value: 0x7F020004
-			public const int Image_placeholder = 2130837508;
+			// aapt resource value: 0x7F030004
+			public const int Image_placeholder = 2130903044;
 			
 			private Mipmap()
 			{
@@ -735,11 +735,11 @@ namespace Miretra.Android.Driver
 		public partial class Raw
 		{
 			
-			// aapt resource value: 0x7F050000
-			public const int new_order_sound = 2131034112;
+			// aapt resource value: 0x7F060000
+			public const int new_order_sound = 2131099648;
 			
-			// aapt resource value: 0x7F050001
-			public const int notification_sound = 2131034113;
+			// aapt resource value: 0x7F060001
+			public const int notification_sound = 2131099649;
 			
 			private Raw()
 			{
@@ -749,20 +749,20 @@ namespace Miretra.Android.Driver
 		public partial class Style
 		{
 			
-			// aapt resource value: 0x7F060000
-			public const int Theme_AppCompat = 2131099648;
+			// aapt resource value: 0x7F070000
+			public const int Theme_AppCompat = 2131165184;
 			
-			// aapt resource value: 0x7F060001
-			public const int Theme_AppCompat_Light = 2131099649;
+			// aapt resource value: 0x7F070001
+			public const int Theme_AppCompat_Light = 2131165185;
 			
-			// aapt resource value: 0x7F060002
-			public const int Theme_AppCompat_Light_NoActionBar = 2131099650;
+			// aapt resource value: 0x7F070002
+			public const int Theme_AppCompat_Light_NoActionBar = 2131165186;
 			
-			// aapt resource value: 0x7F060003
-			public const int Theme_Miretra = 2131099651;
+			// aapt resource value: 0x7F070003
+			public const int Theme_Miretra = 2131165187;
 			
-			// aapt resource value: 0x7F060004
-			public const int Theme_Miretra_Splash = 2131099652;
+			// aapt resource value: 0x7F070004
+			public const int Theme_Miretra_Splash = 2131165188;
 			
 			private Style()
 			{

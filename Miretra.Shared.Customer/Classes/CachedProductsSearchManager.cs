@@ -30,30 +30,31 @@ namespace Miretra.Shared.Customer.Classes
             if (pattern.Length < 3)
                 return;
 
-            if(_cachedResults.ContainsKey(pattern + categoryName + area))
+            var searchKey = pattern + categoryName + area;
+            if(_cachedResults.ContainsKey(searchKey))
             {
                 SearchInProgressStatusChanged?.Invoke(this, false);
 
-                SearchResultChanged?.Invoke(this, _cachedResults[pattern + categoryName + area]);
+                SearchResultChanged?.Invoke(this, _cachedResults[searchKey]);
                 return;
             }
-            if(_patternsDuringSearch.Contains(pattern + categoryName + area))
+            if(_patternsDuringSearch.Contains(searchKey))
             {
                 SearchInProgressStatusChanged?.Invoke(this, true);
-                _lastSearchRequestPattern = pattern + categoryName + area;
+                _lastSearchRequestPattern = searchKey;
                 return;
             }
-            _lastSearchRequestPattern = pattern + categoryName + area;
-            _patternsDuringSearch.Add(pattern + categoryName + area);
+            _lastSearchRequestPattern = searchKey;
+            _patternsDuringSearch.Add(searchKey);
 
             SearchInProgressStatusChanged?.Invoke(this, true);
 
             Task.Run(async () =>
             {
                 await Task.Delay(TimeSpan.FromSeconds(1));
-                if(_lastSearchRequestPattern != pattern + categoryName + area)
+                if(_lastSearchRequestPattern != searchKey)
                 {
-                    _patternsDuringSearch.Remove(pattern + categoryName + area);
+                    _patternsDuringSearch.Remove(searchKey);
                     return;
                 }
 
@@ -61,11 +62,11 @@ namespace Miretra.Shared.Customer.Classes
 
                 if(apiResponse.Success)
                 {
-                    _cachedResults.Add(pattern + categoryName + area, apiResponse.Content);
+                    _cachedResults.Add(searchKey, apiResponse.Content);
                 }
-                _patternsDuringSearch.Remove(pattern + categoryName + area);
+                _patternsDuringSearch.Remove(searchKey);
 
-                if (_lastSearchRequestPattern == pattern + categoryName + area)
+                if (_lastSearchRequestPattern == searchKey)
                 {
                     SearchInProgressStatusChanged?.Invoke(this, false);
 
